@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable()]
+public class SoundItem {
+	public AudioClip soundFile;
+	public string soundName;
+}
