@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using System;
+using Object = UnityEngine.Object;
 
 public class AnimationManager : MonoBehaviour {
 
