@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using ServerNamespace.Server;
+using static ServerNamespace.Server;
 using UnityEngine;
 
 public class GameManager : Manager<ManagedItem> 
@@ -116,7 +116,7 @@ public class GameManager : Manager<ManagedItem>
 
         }
 
-        ServerNamespace.Server.Connection.Environment = (isProdBuild ? ServerNamespace.Server.ServersEnvironment.Production : ServerNamespace.Server.ServersEnvironment.Staging);
+        ServerNamespace.Server.Connection.Environment = (isProdBuild ? ServerNamespace.Server.ServersEnvironment.Production : ServerNamespace.Server.ServersEnvironment.Development);
 		base.Init();
 
         if (m_items.Contains(this))
@@ -216,10 +216,10 @@ public class GameManager : Manager<ManagedItem>
         bool rotationLocked = IsRotationLocked();
         isInBackground = paused;
         
-        Screen.autorotateToLandscapeLeft = !paused && PlayerProfile.orientationLandscapeLeft && !rotationLocked;
-        Screen.autorotateToLandscapeRight = !paused && PlayerProfile.orientationLandscapeRight && !rotationLocked;
-        Screen.autorotateToPortrait = !paused && PlayerProfile.orientationPortrait && !rotationLocked;
-        Screen.autorotateToPortraitUpsideDown = !paused && PlayerProfile.orientationPortraitUpsideDown && !rotationLocked;
+        Screen.autorotateToLandscapeLeft = !paused && PlayerProfile.ol && !rotationLocked;
+        Screen.autorotateToLandscapeRight = !paused && PlayerProfile.or && !rotationLocked;
+        Screen.autorotateToPortrait = !paused && PlayerProfile.ou && !rotationLocked;
+        Screen.autorotateToPortraitUpsideDown = !paused && PlayerProfile.od && !rotationLocked;
 
         if (isInBackground)
         {

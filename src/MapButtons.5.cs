@@ -677,7 +677,7 @@ public partial class MapButtons : MonoBehaviour
 	/// </summary>
 	void DelayPlayV4VC()
 	{
-		PlayV4VCAd(adcolonyZoneID);
+		PlayV4VCAd(adcolonyZoneID, false, false);
 		
 		state = GameState.Searching1;
 	}

@@ -11,7 +11,7 @@
 using System;
 
 using UnityEngine;
-using ServerNamespace.Server;
+using static ServerNamespace.Server;
 
 public partial class MapButtons : MonoBehaviour {
 	/// <summary>
@@ -316,10 +316,10 @@ public partial class MapButtons : MonoBehaviour {
 		}
 
 		// Validate Statuses
-		if(connectionStatus == ConnectionStatus.TimeOut || connectionStatus == ConnectionStatus.CurruptedData) {
+		if(connectionStatus == ConnectionStatus.Fail || connectionStatus == ConnectionStatus.CurruptedData) {
 			supportCode_Message1.text = "<color=#ff0000ff>" + Localization.Get("code_failed") + "</color>";
 			supportCode_Message2.text = "<color=#ff0000ff>" + connectionResult + "</color>";
-		} else if(transactionStatus == TransactionStatus.Invalid) {
+		} else if(transactionStatus == TransactionStatus.Rejected) {
 			supportCode_Message1.text = "<color=#ff0000ff>" + Localization.Get("code_failed") + "</color>";
 			supportCode_Message2.text = " ";
 		}

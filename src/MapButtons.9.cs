@@ -9,18 +9,6 @@ using UnityEngine;
 
 public partial class MapButtons : MonoBehaviour
 {
-    /// <summary>
-    /// No member has an explicit value, so the integers follow declaration order, with None as
-    /// zero.
-    /// </summary>
-    public enum GameState
-    {
-        None, Default, MapBlocker, MapBlocker2, NextClue, ClueDiscovered, ThoughtBubble, SpeechBubble,
-        PreGame, PreGame2, BuyBooster, Pause, Exiting, AllFound, TitleScreen, Currency,
-        Settings, Legal, Languages, Info, SupportCode, BuyLives, HelpFriends,ResetGame, FacebookPrompt, BuyLives2, BuySpecial, ExitGame,
-        WatchVideos, Searching1, Searching2
-    }
-
     // Enables the game menu
     private void EnablePause( bool result )
     {

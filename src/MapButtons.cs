@@ -594,13 +594,13 @@ public partial class MapButtons : MonoBehaviour
 	private void OnVideoFinished(bool result) {
 		// Runs when the ad closes, whatever its outcome, and repeats the steps of UnlockScreen
 		// after resuming music. Each flag is the profile permission AND NOT the global lock. For
-		// example, allowPort true with the lock on gives false, so portrait rotation stays off.
+		// example, ou (portrait allowed) true with the lock on gives false, so portrait rotation stays off.
 		music.Play();
 		bool rotationLock = GameManager.IsRotationLocked();
-		Screen.autorotateToLandscapeLeft = PlayerProfile.allowLandLeft && !rotationLock;
-		Screen.autorotateToLandscapeRight = PlayerProfile.allowLandRight && !rotationLock;
-		Screen.autorotateToPortraitUpsideDown = PlayerProfile.allowPortUD && !rotationLock;
-		Screen.autorotateToPortrait = PlayerProfile.allowPort && !rotationLock;
+		Screen.autorotateToLandscapeLeft = PlayerProfile.ol && !rotationLock;
+		Screen.autorotateToLandscapeRight = PlayerProfile.or && !rotationLock;
+		Screen.autorotateToPortraitUpsideDown = PlayerProfile.od && !rotationLock;
+		Screen.autorotateToPortrait = PlayerProfile.ou && !rotationLock;
 		GameManager.SetOrientation(ScreenOrientation.AutoRotation);
 		
 		Debug.Log("On Video Finished");
@@ -753,16 +753,16 @@ public partial class MapButtons : MonoBehaviour
 	
 	/// <summary>
 	/// Allows each orientation only if the profile permits it and the global rotation lock is off,
-	/// then switches to auto-rotation so those flags take effect. For example, allowLandLeft true
+	/// then switches to auto-rotation so those flags take effect. For example, ol (landscape left) true
 	/// with the lock off lets the screen turn to landscape left.
 	/// </summary>
 	private void UnlockScreen() {
 		bool rotationLock = GameManager.IsRotationLocked();
 		
-		Screen.autorotateToLandscapeLeft = PlayerProfile.allowLandLeft && !rotationLock;
-		Screen.autorotateToLandscapeRight = PlayerProfile.allowLandRight && !rotationLock;
-		Screen.autorotateToPortraitUpsideDown = PlayerProfile.allowPortUD && !rotationLock;
-		Screen.autorotateToPortrait = PlayerProfile.allowPort && !rotationLock;
+		Screen.autorotateToLandscapeLeft = PlayerProfile.ol && !rotationLock;
+		Screen.autorotateToLandscapeRight = PlayerProfile.or && !rotationLock;
+		Screen.autorotateToPortraitUpsideDown = PlayerProfile.od && !rotationLock;
+		Screen.autorotateToPortrait = PlayerProfile.ou && !rotationLock;
 		
 		GameManager.SetOrientation(ScreenOrientation.AutoRotation);	
 	}

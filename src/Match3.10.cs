@@ -2,62 +2,8 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-public class Match3 : MonoBehaviour
+public partial class Match3 : MonoBehaviour
 {
-    float uiScale;
-
-    #region Public Vars
-    public LevelStateMachine level;
-
-    public Transform levelObjects;
-
-    public UnityEngine.Object candyDummy;
-
-    public UnityEngine.Object squareBlast;
-    public UnityEngine.Object squareBlastBig;
-
-    public UnityEngine.Object silverFoilFX;
-    public UnityEngine.Object goldFoilFX;
-
-    public UnityEngine.Object[] candyModels;
-    public UnityEngine.Object[] levelEditorModels;
-    #endregion
-
-    #region Private Vars
-    private Match3.CandyType targetType;
-    private int nChocolate;
-
-    private bool bombTriggered;
-
-    public bool isLevelEditor = false;
-    private bool wasChocolateCleared;
-
-    public Tutorial tutorial;
-    public bool isTutorial = false;
-
-    private float SFXnextPopping2;
-
-    private bool isMoveHuman;
-
-    private float cBombDelay;
-    private float nextCBombDelay;
-    private float nextSuggestion;
-
-    //Grid size
-    public int nX;
-    public int nY;
-
-    private int[] nCandies;
-    #endregion
-
-    private float SFXdurationPopping2 = 0.6f;
-
-
-
-
-    public bool isBot = false;
-
-    private Match3.Int2 colourBombPos;
 
     private void SetMajorityTarget()
     {

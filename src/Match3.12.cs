@@ -1170,7 +1170,7 @@ public partial class Match3 : MonoBehaviour
 
     public void ReDrawLevel(bool result)
     {
-        ArrayFcn(new del(CreateCandyModel));
+        ArrayFcn(pos => CreateCandyModel(pos));
         ArrayFcn(new del(CreateMaskModel));
 
         if(result)

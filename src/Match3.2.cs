@@ -1030,7 +1030,7 @@ public partial class Match3 : MonoBehaviour {
 			}
 		}
 		
-		if(!canSelect || inputMode != InputMode.Swap || Time.time < nextSuggestion)
+		if(!canSelect || inputMode != InputMode.Default || Time.time < nextSuggestion)
 		{
 			glowStart = Time.time;
 		}

@@ -1018,7 +1018,7 @@ public partial class Match3 : MonoBehaviour
 
         switch (state)
         {
-            case MainState.Tidy:
+            case MainState.None:
                 state = MainState.CheckArray;
                 break;
         }

@@ -310,7 +310,7 @@ public partial class Match3 : MonoBehaviour
 
                     if (GetCandy(pos).modifier == CandyModifier.Meringe)
                     {
-                        if (GetCandy(pos).type == CandyType.Chocolate)
+                        if (GetCandy(pos).type == CandyType.None)
                         {
                             GetCandy(pos).type = CandyType.None;
                             GetCandy(pos).modifier = CandyModifier.EmptyCell;

@@ -157,7 +157,6 @@ public partial class Match3 : MonoBehaviour {
 		return cascaded;
 	}
 	
-	delegate bool redel(Int2 ind);
 
 	private bool ReArrayFcn(redel fcn) {
 		bool cascaded = false;

@@ -45,6 +45,7 @@ public class PlayerProfile {
 	public static DateTime nextClue;
 	public static DateTime allClues;
 	public static int MAX_LEVEL = 180;
+	public static int LEVELS_PER_MAP = 15;
 	public static int MIN_LEVEL = 0;
 	public static int MAX_COOKIES = 25;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class ScreenOrientation : MonoBehaviour {
+public class OrientationWatcher : MonoBehaviour {
 
 	static ArrayList uiElements = new ArrayList();
 	static int width = 0;
