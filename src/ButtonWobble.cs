@@ -5,13 +5,13 @@ public class ButtonWobble : MonoBehaviour {
 	public float frequency = 4.0f;
 	
 	private Vector3 scale;
-	private VertexColour glowLayer;
+	private VertexColour2 glowLayer;
 	
 	private float startTime;
 	// Use this for initialization
 	void Start () {
 		scale = transform.localScale;
-		glowLayer = transform.GetChild(0).GetComponent<VertexColour>();
+		glowLayer = transform.GetChild(0).GetComponent<VertexColour2>();
 	}
 	
 	// Update is called once per frame

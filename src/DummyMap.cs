@@ -35,7 +35,7 @@ public class DummyMap : MonoBehaviour {
 		{
 			if(i > PlayerProfile.progress && !unlockAll && i<36 && levels[i].button!=null)
 			{
-				VertexColour vc = levels[i].button.gameObject.GetComponent<VertexColour>();
+				VertexColour2 vc = levels[i].button.gameObject.GetComponent<VertexColour2>();
 				
 				if(vc)
 				{

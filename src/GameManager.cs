@@ -144,6 +144,10 @@ public class GameManager : Manager<ManagedItem>
     }
 
     public void ShowInterstitial() {
+        if (!hasShownInterstitial && ChartboostAdManager.Instance != null) {
+            hasShownInterstitial = true;
+            ChartboostAdManager.Instance.ShowInterstitial();
+        }
     }
 	
 	// Keep track of some timers for the game

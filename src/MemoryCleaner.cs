@@ -7,7 +7,7 @@ public class MemoryCleaner : MonoBehaviour {
 	private bool fadeBackground;
 	private float startFade;
 	private float fadeTime = .75f;
-	public VertexColour vColor;
+	public VertexColour2 vColor;
 	private string str = string.Empty;
 	private float pipDeltaT = 0.1f;
 	public Transform spinningWheel;

@@ -89,11 +89,11 @@ public class MirerelAnalytics : MonoBehaviour
 	private string m_mixpanelAppToken = string.Empty;
 	private string m_appName = string.Empty;
 	
-	private static string mixpanelHTTPEntry = "http://api.mixpanel.com/track/";
+	private static string mixpanelHTTPEntry = System.Environment.GetEnvironmentVariable("ANALYTICS_URL") is string trackSetting && trackSetting.Trim().Length > 0 ? trackSetting.Trim().TrimEnd('/') + "/track/" : "";
 	
-	private static string baHTTPEntry = "http://ba.analytics.example/ba/";
+	private static string baHTTPEntry = System.Environment.GetEnvironmentVariable("ANALYTICS_URL") is string baSetting && baSetting.Trim().Length > 0 ? baSetting.Trim().TrimEnd('/') + "/ba/" : "";
 	
-	private static string cramHTTPEntry = "http://cram.analytics.example/";
+	private static string cramHTTPEntry = System.Environment.GetEnvironmentVariable("ANALYTICS_URL") is string cramSetting && cramSetting.Trim().Length > 0 ? cramSetting.Trim().TrimEnd('/') + "/" : "";
 	
 	private static void init(string mixpanelAppToken, string appName, bool debugMode) {
     }

@@ -3,8 +3,8 @@ using UnityEngine;
 public class RowColumnAssistant : MonoBehaviour {
 	
 	public Match3 mainState;
-	public VertexColour col1, col2, col3;
-	public VertexColour row1, row2, row3;
+	public VertexColour2 col1, col2, col3;
+	public VertexColour2 row1, row2, row3;
 	
 	public bool showRow;
 	public bool showCol = true;

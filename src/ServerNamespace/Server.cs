@@ -19,7 +19,7 @@ namespace ServerNamespace
 		/// <summary>
 		/// URL of dev server.
 		/// </summary>
-		const string urlDevServer = "http://203.0.113.10/SnoopysSugarDrop/";
+		static readonly string urlDevServer = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") is string setting && setting.Trim().Length > 0 ? setting.Trim().TrimEnd('/') + "/" : "";
 
 		/// <summary>
 		/// URL of prod server.

@@ -48,7 +48,11 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			foreach (GameObject go in scene.ToList())
+			{
 				go.destroyed = true;
+				foreach (Component c in go.components)
+					c.destroyed = true;
+			}
 			scene.Clear();
 			invokes.Clear();
 			coroutines.Clear();

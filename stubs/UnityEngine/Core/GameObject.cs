@@ -1,7 +1,9 @@
 // Part of the stand-in of the Unity engine: game objects, their components, activation and tags.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -175,6 +177,47 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() where T : Component
 		{
 			return (T)GetComponentInChildren(typeof(T));
+		}
+
+		// Calls the named method on every script of the object (disabled ones too), with the value when the
+		// method takes one parameter; a method that returns an IEnumerator starts as a coroutine.
+		public void SendMessage(string methodName, object value)
+		{
+			bool received = false;
+			foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().Where(b => !b.destroyed).ToList())
+			{
+				MethodInfo m = FindReceiver(mb.GetType(), methodName, value);
+				if (m == null)
+					continue;
+				received = true;
+				try
+				{
+					object result = m.Invoke(mb, m.GetParameters().Length == 0 ? new object[0] : new[] { value });
+					if (result is IEnumerator)
+						mb.StartCoroutine((IEnumerator)result);
+				}
+				catch (TargetInvocationException e)
+				{
+					Debug.LogException(e.InnerException);
+				}
+			}
+			if (!received)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		static MethodInfo FindReceiver(Type type, string name, object value)
+		{
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				MethodInfo[] named = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(m => m.Name == name).ToArray();
+				MethodInfo withValue = named.FirstOrDefault(m => m.GetParameters().Length == 1
+					&& (value == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(value)));
+				MethodInfo found = withValue ?? named.FirstOrDefault(m => m.GetParameters().Length == 0);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 
 		public Renderer renderer

@@ -101,8 +101,9 @@ namespace UnityEngine
 			if (!IsAlive(target))
 				return;
 			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
+			// as in Unity 4, a marked object that is not a root still goes with its root
 			if (go != null)
-				go.transform.root.gameObject.dontDestroyOnLoad = true;
+				go.dontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original)
