@@ -527,7 +527,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void LoadLevelNow(string name, bool additive)
+		internal static void LoadLevelNow(string name, bool additive, bool firstLevel = false)
 		{
 			Action builder;
 			if (!sceneBuilders.TryGetValue(name, out builder))
@@ -559,6 +559,8 @@ namespace UnityEngine
 				Time.timeSinceLevelLoad = 0f;
 			}
 			AwakenAll(scene.Where(go => !existing.Contains(go)));
+			if (firstLevel)
+				return; // Unity sends no OnLevelWasLoaded for the level the game starts in
 			int level = sceneBuilders.Keys.ToList().FindIndex(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase));
 			foreach (MonoBehaviour mb in LiveScripts())
 				SendLevelWasLoaded(mb, level);

@@ -55,7 +55,7 @@ namespace UnityEngine
 		{
 			if (HasScene(scene))
 			{
-				Engine.LoadLevelNow(scene, false);
+				Engine.LoadLevelNow(scene, false, true);
 				return true;
 			}
 			Type type = Engine.FindComponentType(scene);
