@@ -2,7 +2,6 @@
 // frames, touches, keys, OnGUI clicks, typing and screen dumps (README.md lists the commands).
 using System;
 using System.Globalization;
-using System.Reflection;
 using UnityEngine;
 
 static class Program
@@ -17,7 +16,7 @@ static class Program
 			else if (args[i] == "--data")
 				data = args[i + 1];
 		}
-		Assembly.Load("Game");
+		SceneBuilders.Register();
 		FrameDriver.Reset(data);
 		if (!FrameDriver.Start(scene))
 			return 1;
