@@ -568,7 +568,9 @@ public class GameManager : Manager<ManagedItem>
                     m_friendsPlaying[i] = new List<FriendPlayerData>();
                 }
             }
-            MapManager.Instance.ClearAllFacesOnMap();
+            if (MapManager.Instance != null) {
+                MapManager.Instance.ClearAllFacesOnMap();
+            }
 			
             foreach (KeyValuePair<string, string> result in friends) {
                 if (Friends != null && Friends.ContainsKey(result.Key)) {
