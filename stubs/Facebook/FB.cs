@@ -28,6 +28,12 @@ namespace Facebook
 	{
 		static int posts;
 
+		// The game fetches friends' pictures from the Graph host by URL: a blank picture answers here.
+		static FB()
+		{
+			WWW.standInHosts["graph.facebook.com"] = url => new Texture2D(75, 75).EncodeToPNG();
+		}
+
 		// "" while signed out.
 		public static string UserId
 		{

@@ -22,6 +22,10 @@ namespace UnityEngine
 
 		static readonly HttpClient client = NewClient();
 
+		// Hosts answered by a stand-in in this process (url in, body out; null for 404), so no
+		// request to them leaves the machine.
+		public static readonly Dictionary<string, Func<string, byte[]>> standInHosts = new Dictionary<string, Func<string, byte[]>>(StringComparer.OrdinalIgnoreCase);
+
 		readonly string requestUrl;
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
@@ -65,6 +69,21 @@ namespace UnityEngine
 			if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
 			{
 				Finish("Unsupported protocol");
+				return;
+			}
+			Func<string, byte[]> standIn;
+			if (standInHosts.TryGetValue(uri.Host, out standIn))
+			{
+				Task.Run(() =>
+				{
+					byte[] answer = standIn(url);
+					if (answer != null)
+					{
+						result = answer;
+						received = answer.Length;
+					}
+					Finish(answer == null ? "404 Not Found" : null);
+				});
 				return;
 			}
 			HttpRequestMessage request = new HttpRequestMessage(post ? HttpMethod.Post : HttpMethod.Get, uri);
