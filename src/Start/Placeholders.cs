@@ -112,7 +112,7 @@ public static class Placeholders {
 		}
 	}
 
-	static Object Make(Type type, string name, Transform owner) {
+	public static Object Make(Type type, string name, Transform owner) {
 		if (type == typeof(GameObject))
 			return Quad(name, owner);
 		if (type == typeof(Transform))

@@ -1,0 +1,224 @@
+/*
+ * The map scene: the title screen, the chapter map and every out-of-level pop-up (MapButtons), the chapter
+ * cards (MapManager with one MapItem per 15 levels), the level-button prefabs and the map characters.
+ * Each MapButtons panel is a blank quad with its buttons and texts as children (fields named
+ * <panel>_<name>; the HUD's default_* fields sit under map), so hiding a panel hides its buttons.
+ */
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class SceneBuilders {
+
+	const int chapters = 3;
+
+	static ImportFNT mapFont;
+	static GameObject letterSeed;
+
+	static partial void RegisterMap() {
+		FrameDriver.RegisterScene("map", BuildMap);
+	}
+
+	static void BuildMap() {
+		BuildPersistent();
+
+		GameObject font = new GameObject("Font");
+		mapFont = font.AddComponent<ImportFNT>();
+		letterSeed = Placeholders.Prefab("Letter");
+
+		GameObject root = new GameObject("MapRoot");
+		root.transform.position = new Vector3(0, 0, 2);
+		GameObject cards = new GameObject("Map");
+		cards.transform.parent = root.transform;
+		cards.transform.localPosition = Vector3.zero;
+		GameObject levels = new GameObject("Levels");
+		levels.transform.parent = cards.transform;
+		levels.transform.localPosition = Vector3.zero;
+
+		GameObject ui = new GameObject("MapButtons", typeof(AudioSource));
+		ui.transform.position = new Vector3(0, 0, 0);
+		MapButtons buttons = ui.AddComponent<MapButtons>();
+
+		MapManager manager = root.AddComponent<MapManager>();
+		manager.mapButtons = buttons;
+		manager.m_levelsRoot = levels.transform;
+		manager.m_finishedFont = mapFont;
+		manager.m_unlockedFont = mapFont;
+		manager.m_nextMapPosition = new Vector3(0, 1, 0);
+		manager.m_nextNextMapPosition = new Vector3(0, 2, 0);
+		manager.m_previousMapPosition = new Vector3(0, -1, 0);
+		manager.m_unlockedLevelPrefab = LevelButtonPrefab("UnlockedLevel", true);
+		manager.m_finishedLevelPrefab = LevelButtonPrefab("FinishedLevel", true);
+		manager.m_aheadLevelPrefab = LevelButtonPrefab("AheadLevel", false);
+		manager.m_snoopy = Character("Snoopy", root.transform);
+		Placeholders.Add<RandomAnim>(manager.m_snoopy.gameObject);
+		Placeholders.Add<ClickableAnimation>(manager.m_snoopy.gameObject);
+		manager.m_spike = Character("Spike", root.transform);
+		manager.m_woodstock = Character("Woodstock", root.transform);
+		manager.m_snoopyAnimations = Detective("Snoopy");
+		manager.m_spikeAnimations = Detective("Spike");
+		manager.bkgHills = Placeholders.Add<UIElement>(Placeholders.Quad("bkgHills", root.transform));
+
+		buttons.mapManager = manager;
+		buttons.music = ui.audio;
+		buttons.mapCharacters = new Transform[chapters];
+		for (int i = 0; i < chapters; i++) {
+			GameObject chapter = new GameObject("Chapter" + (i + 1));
+			chapter.transform.parent = levels.transform;
+			chapter.transform.localPosition = Vector3.zero;
+			MapItem item = chapter.AddComponent<MapItem>();
+			item.mapButtons = buttons;
+			item.m_background = Character("Background", chapter.transform, PlayerProfile.LEVELS_PER_MAP + 1);
+			item.m_levelFiles = new Object[0];
+			item.m_levelFilesStr = new string[PlayerProfile.LEVELS_PER_MAP];
+			for (int l = 0; l < PlayerProfile.LEVELS_PER_MAP; l++)
+				item.m_levelFilesStr[l] = "level" + (i * PlayerProfile.LEVELS_PER_MAP + l + 1);
+			item.m_sidekickPos = Placeholders.Quad("SidekickPos", chapter.transform);
+			item.m_sidekickPos.AddComponent<MapScreenItem>();
+			AnimationManager character = Character("Character", chapter.transform);
+			Placeholders.Add<AnimClips>(character.gameObject);
+			item.m_character = character;
+			buttons.mapCharacters[i] = character.transform;
+		}
+
+		FillScreen(buttons);
+		buttons.settings_Flags = Quads("settings_Flag", 6, buttons.settings.transform);
+		buttons.currency_abGroup0 = Quads("currency_abGroup0_", 6, buttons.currency.transform);
+		buttons.currency_abGroup1 = Quads("currency_abGroup1_", 6, buttons.currency.transform);
+		buttons.currency_abGroup2 = Quads("currency_abGroup2_", 6, buttons.currency.transform);
+		buttons.currency_Bundles = new BitmapText[6];
+		for (int i = 0; i < 6; i++)
+			buttons.currency_Bundles[i] = Text("currency_Bundle" + i, buttons.currency.transform);
+		buttons.allFound_animations = Quads("allFound_animation", 3, buttons.allFound.transform);
+		buttons.androidCorr = new UIElement[0];
+		// Buttons whose two looks are the button's own renderer and its first child's.
+		foreach (Renderer r in new Renderer[] { buttons.pause_Music, buttons.pause_Sound, buttons.settings_Music, buttons.settings_Sound,
+				buttons.language_US, buttons.language_FR, buttons.language_IT, buttons.language_DE, buttons.language_ES, buttons.language_PT })
+			Overlay(r.transform);
+		buttons.default_NextLifeText.gameObject.AddComponent<AutoWrap>();
+		Overlay(buttons.default_NextLifeText.transform, typeof(TextMesh));
+		// The support code's text field draws whenever it is enabled: it lives in its panel.
+		buttons.supportCodeClass.transform.parent = buttons.supportCode.transform;
+		// The scene opens on the title screen, the map and the black overlay; every pop-up starts hidden.
+		foreach (FieldInfo f in typeof(MapButtons).GetFields(BindingFlags.Instance | BindingFlags.Public)) {
+			GameObject panel = f.GetValue(buttons) as GameObject;
+			if (f.FieldType == typeof(GameObject) && !f.Name.Contains("_") && panel != buttons.titleScreen && panel != buttons.map && panel != buttons.blackOverlay)
+				panel.SetActive(false);
+		}
+		// The map's camera is 0.9 units high on a portrait screen (MapManager.SetOrientation): the screen's grid shrinks to it.
+		float fit = 0.9f / Placeholders.orthographicSize;
+		ui.transform.localScale = new Vector3(fit, fit, 1);
+	}
+
+	// The map's own AnimationManager objects (characters, chapter backgrounds): blank quads, no animation data.
+	static AnimationManager Character(string name, Transform parent, int layers = 1) {
+		GameObject go = Placeholders.Quad(name, parent);
+		AnimationManager anim = go.AddComponent<AnimationManager>();
+		anim.playOnAwake = false;
+		anim.textAsset = BlankAnimation(name, layers);
+		return anim;
+	}
+
+	static DetectiveAnimations Detective(string name) {
+		DetectiveAnimations d = new DetectiveAnimations();
+		d.m_baseTextAsset = BlankAnimation(name + "Base", 1);
+		d.m_idleTextAsset = BlankAnimation(name + "Idle", 1);
+		d.m_randomTextAssets = new TextAsset[] { BlankAnimation(name + "Random", 1) };
+		return d;
+	}
+
+	// A placeholder for a missing animation file: one frame of blank layers, in AnimationType's format
+	// (big-endian frames, layers, 8 colour-layer bytes, default colour, a pad byte, each layer's image
+	// index, then 8 shorts per layer and frame).
+	static TextAsset BlankAnimation(string name, int layers) {
+		List<byte> data = new List<byte>();
+		data.AddRange(new byte[] { 0, 1, (byte)(layers >> 8), (byte)layers });
+		data.AddRange(new byte[8]);
+		data.AddRange(new byte[] { 0, 0xFF, 0xFF, 0xFF, 0 });
+		for (int i = 0; i < layers; i++)
+			data.AddRange(new byte[] { 0, 0 });
+		data.AddRange(new byte[layers * 8 * 2]);
+		return new TextAsset(name, data.ToArray());
+	}
+
+	// A level button: a quad (the hit area), 5 m_stars (3 stars, the friend's face, its frame) and its number.
+	static GameObject LevelButtonPrefab(string name, bool selectable) {
+		GameObject go = Placeholders.Quad(name, null);
+		BitmapText number = Text("Number", go.transform);
+		if (selectable) {
+			SelectLevel select = go.AddComponent<SelectLevel>();
+			select.m_bitmapText = number;
+			select.m_stars = Quads("Star", 5, go.transform);
+			go.AddComponent<UIButtonSound>();
+		}
+		return FrameDriver.MakePrefab(go);
+	}
+
+	static GameObject[] Quads(string name, int count, Transform parent) {
+		GameObject[] quads = new GameObject[count];
+		for (int i = 0; i < count; i++)
+			quads[i] = Placeholders.Quad(name + i, parent);
+		return quads;
+	}
+
+	static BitmapText Text(string name, Transform parent) {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(0, 0, -0.01f);
+		BitmapText text = go.AddComponent<BitmapText>();
+		text.font = mapFont;
+		text.meshSeed = letterSeed;
+		return text;
+	}
+
+	// A first child on top of the object, with a renderer (or the given component).
+	static void Overlay(Transform t, Type type = null) {
+		GameObject go = type == null ? Placeholders.Quad(t.name + "On", null) : new GameObject(t.name + "Child", typeof(MeshRenderer), type);
+		if (type == typeof(TextMesh))
+			go.GetComponent<TextMesh>().font = new Font();
+		go.transform.parent = t;
+		go.transform.localPosition = new Vector3(0, 0, -0.01f);
+	}
+
+	// The panels (GameObject fields without '_') first, each with a BouncePopAnimationLossy; then every other
+	// field under its panel: engine types as placeholders, the game's display classes on quads of their own.
+	static void FillScreen(MonoBehaviour script) {
+		Transform root = script.transform;
+		FieldInfo[] fields = script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
+		Dictionary<string, Transform> panels = new Dictionary<string, Transform>();
+		foreach (FieldInfo f in fields) {
+			if (f.FieldType != typeof(GameObject) || f.Name.Contains("_") || (Object)f.GetValue(script) != null)
+				continue;
+			GameObject panel = Placeholders.Quad(f.Name, root);
+			panel.AddComponent<BouncePopAnimationLossy>();
+			f.SetValue(script, panel);
+			panels[f.Name] = panel.transform;
+		}
+		if (panels.ContainsKey("map"))
+			panels["default"] = panels["map"];
+		foreach (FieldInfo f in fields) {
+			if (f.FieldType.IsArray || !typeof(Object).IsAssignableFrom(f.FieldType))
+				continue;
+			object value = f.GetValue(script);
+			if (value != null && (Object)value != null)
+				continue;
+			int cut = f.Name.IndexOf('_');
+			Transform owner = root;
+			if (cut > 0 && panels.ContainsKey(f.Name.Substring(0, cut)))
+				owner = panels[f.Name.Substring(0, cut)];
+			Object made;
+			if (f.FieldType == typeof(BitmapText)) {
+				made = Text(f.Name, owner);
+			} else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(MapButtons).Assembly) {
+				made = Placeholders.Add(Placeholders.Quad(f.Name, owner), f.FieldType);
+			} else {
+				made = Placeholders.Make(f.FieldType, f.Name, owner);
+			}
+			if (made != null)
+				f.SetValue(script, made);
+		}
+		Placeholders.Fill(script);
+	}
+}

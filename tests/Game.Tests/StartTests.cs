@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The game as the host starts it: LandingScene first, then the map's title screen.
+public class StartTests
+{
+	static List<string> Start()
+	{
+		var log = new List<string>();
+		// A fresh run of the app: the statics that a run starts with.
+		MapButtons.firstLoadedGame = true;
+		PlayerProfile.hasBeenLoaded = false;
+		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		Debug.sink = log.Add;
+		SceneBuilders.Register();
+		FrameDriver.Start("LandingScene");
+		FrameDriver.RunSeconds(3f);
+		return log;
+	}
+
+	[Fact]
+	public void FirstSceneReachesTheTitleScreen()
+	{
+		try
+		{
+			List<string> log = Start();
+			Assert.NotNull(FrameDriver.ScreenRect("titleScreen_Play"));
+			Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
+			Assert.Equal(MapButtons.GameState.TitleScreen, ((MapButtons)GameObject.FindObjectOfType(typeof(MapButtons))).GetState());
+		}
+		finally
+		{
+			Debug.sink = Console.WriteLine;
+		}
+	}
+
+	[Fact]
+	public void PlayOnTheTitleScreenGoesToTheIntroOrTheMap()
+	{
+		try
+		{
+			List<string> log = Start();
+			Assert.True(FrameDriver.Tap("titleScreen_Play"));
+			FrameDriver.RunSeconds(1f);
+			MapButtons map = (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+			Assert.True(log.Exists(l => l.Contains("'IntroAnimation'")) || Application.loadedLevelName == "IntroAnimation"
+				|| (map != null && map.GetState() == MapButtons.GameState.Default));
+		}
+		finally
+		{
+			Debug.sink = Console.WriteLine;
+		}
+	}
+}
