@@ -11,6 +11,8 @@ namespace UnityEngine
 		public static string root;
 
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+		// Assets made in code under a Resources path (the prefabs of the missing Resources folder's art).
+		static readonly Dictionary<string, Object> made = new Dictionary<string, Object>();
 		static readonly object sync = new object();
 
 		static string Root
@@ -38,6 +40,9 @@ namespace UnityEngine
 				systemTypeInstance = typeof(Object);
 			lock (sync)
 			{
+				Object own;
+				if (made.TryGetValue(path, out own) && own != null && systemTypeInstance.IsInstanceOfType(own))
+					return own;
 				foreach (string file in Candidates(path))
 				{
 					Type kind = KindOf(file);
@@ -52,6 +57,13 @@ namespace UnityEngine
 				}
 				return null;
 			}
+		}
+
+		// Puts an asset made in code (a prefab) under a path, for Load to find before the files.
+		public static void Add(string path, Object asset)
+		{
+			lock (sync)
+				made[path] = asset;
 		}
 
 		public static AsyncOperation UnloadUnusedAssets()
