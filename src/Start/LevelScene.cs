@@ -1,0 +1,501 @@
+/*
+ * The level scenes: "BasicScene" (the board of one level: LevelStateMachine, Match3 with its Tutorial,
+ * InGameButtons, the LevelEditor, the HUD and the effects' prefabs) and "MemoryCleaningScene" (the
+ * loading screen between the map and a level: it loads MemoryCleaner.targetScene additively and then
+ * removes itself).
+ * The map chooses the level through statics before it loads the scene (MapButtons.LoadLevel,
+ * SelectLevel.LaunchLevel); a level scene entered with none set plays level 1, as the map sets it.
+ * Every field of the game's own scripts that nothing else wires gets a blank child holding that script,
+ * filled in turn; arrays, child counts and the components that the code asks prefabs for are by hand.
+ */
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class SceneBuilders {
+
+	// The level scene opens with the level editor active (it needs no level file).
+	public static bool levelEditorWanted = false;
+
+	// The scene's scripts that other scripts refer to, by type: a field of one of these types gets the one instance.
+	static Dictionary<Type, Component> levelParts;
+
+	static partial void RegisterLevel() {
+		FrameDriver.RegisterScene("BasicScene", BuildLevelScene);
+		FrameDriver.RegisterScene("MemoryCleaningScene", BuildMemoryCleaningScene);
+	}
+
+	static void BuildMemoryCleaningScene() {
+		GameObject go = new GameObject("MemoryCleaner");
+		MemoryCleaner cleaner = go.AddComponent<MemoryCleaner>();
+		// The loading screen's own camera goes with it; the scene it loads brings the main camera.
+		GameObject cam = Placeholders.MainCamera("Loading Camera", 10);
+		cam.tag = "Untagged";
+		cam.transform.parent = go.transform;
+		levelParts = new Dictionary<Type, Component>();
+		Wire(cleaner, 2);
+		for (int i = 0; i < 12; i++)
+			Placeholders.Quad("Pip" + i, cleaner.wheelBackground);
+	}
+
+	static void BuildLevelScene() {
+		EnsureLevelManagers();
+		if (LevelStateMachine.levelFileName == string.Empty && !levelEditorWanted) {
+			// What the map sets for level 1 (SelectLevel.LaunchLevel and MapButtons.LoadLevel).
+			LevelStateMachine.levelIndex = 1;
+			LevelStateMachine.levelID = "1";
+			LevelStateMachine.levelFileName = "level1";
+			PlayerProfile.isPlayingLastLevel = (1 == PlayerProfile.progress);
+			Tutorial.tutorialIndex = 0;
+			PlayerProfile.isTutorial = true;
+		}
+
+		Placeholders.MainCamera("Main Camera", 0);
+
+		GameObject levelGo = new GameObject("Level");
+		LevelStateMachine level = levelGo.AddComponent<LevelStateMachine>();
+		GameObject boardGo = new GameObject("Match3");
+		// Match3's child 2 parents the floating scores.
+		new GameObject("Board").transform.parent = boardGo.transform;
+		new GameObject("Effects").transform.parent = boardGo.transform;
+		new GameObject("FloatingScores").transform.parent = boardGo.transform;
+		Match3 board = boardGo.AddComponent<Match3>();
+		Tutorial tutorial = boardGo.AddComponent<Tutorial>();
+		GameObject buttonsGo = new GameObject("InGameButtons");
+		InGameButtons buttons = buttonsGo.AddComponent<InGameButtons>();
+		GameObject editorGo = new GameObject("LevelEditor");
+		LevelEditor editor = editorGo.AddComponent<LevelEditor>();
+		editorGo.SetActive(levelEditorWanted);
+
+		levelParts = new Dictionary<Type, Component>();
+		levelParts[typeof(LevelStateMachine)] = level;
+		levelParts[typeof(Match3)] = board;
+		levelParts[typeof(Tutorial)] = tutorial;
+		levelParts[typeof(InGameButtons)] = buttons;
+		levelParts[typeof(LevelEditor)] = editor;
+
+		board.isBot = false;
+		board.levelEditor = editorGo;
+		board.levelObjects = new GameObject("LevelObjects").transform;
+		board.levelObjects.parent = boardGo.transform.GetChild(0);
+		BuildBoardModels(board);
+		levelParts[typeof(WordArt)] = BuildWordArt(levelGo.transform);
+
+		BuildLevelStateMachine(level);
+		BuildInGameButtons(buttons);
+		BuildLevelEditor(editor);
+		Wire(board, 2);
+		Wire(tutorial, 2);
+		Wire(level, 2);
+		Wire(buttons, 2);
+		Wire(editor, 2);
+		Wire(levelParts[typeof(WordArt)], 2);
+		Part(tutorial.popup.gameObject, typeof(UIElement));
+		foreach (TextMesh text in new[] { tutorial.instructions, tutorial.instructions2 }) {
+			Part(text.gameObject, typeof(AutoWrap));
+			Part(text.gameObject, typeof(UIElement));
+		}
+		// The level's music (LevelStateMachine.SetupMusic): MusicNode1 timed, 2 other, 3 ingredient levels.
+		for (int i = 1; i <= 3; i++) {
+			GameObject node = new GameObject("MusicNode" + i, typeof(AudioSource));
+			node.audio.clip = AudioClip.Create("music" + i, 44100, 1, 44100, false);
+			node.audio.loop = true;
+			Resources.Add("MusicNode" + i, FrameDriver.MakePrefab(node));
+		}
+	}
+
+	// One of the game's scripts on an object, with its fields wired.
+	static Component Part(GameObject go, Type type) {
+		Component c = go.AddComponent(type);
+		Wire(c, 1);
+		return c;
+	}
+
+	// The two-word banner: each word a bitmap text and its shadow, each with one warp.
+	static WordArt BuildWordArt(Transform parent) {
+		GameObject go = new GameObject("WordArt");
+		go.transform.parent = parent;
+		WordArt art = go.AddComponent<WordArt>();
+		art.left = new GameObject("left").transform;
+		art.left.parent = go.transform;
+		art.right = new GameObject("right").transform;
+		art.right.parent = go.transform;
+		art.leftText = WarpedText("leftText", art.left);
+		art.leftText2 = WarpedText("leftText2", art.left);
+		art.rightText = WarpedText("rightText", art.right);
+		art.rightText2 = WarpedText("rightText2", art.right);
+		return art;
+	}
+
+	static BitmapText WarpedText(string name, Transform parent) {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		Part(go, typeof(UIElement));
+		BitmapText text = (BitmapText)Part(go, typeof(BitmapText));
+		text.warp = new Warp[] { new Warp() };
+		text.text = " ";
+		return text;
+	}
+
+	// The persistent managers the level reaches, when the scene is entered without the first scene.
+	static void EnsureLevelManagers() {
+		if (GameManager.Instance == null) {
+			GameObject gm = new GameObject("GameManager");
+			Placeholders.Add(gm, typeof(GameManager));
+			Placeholders.Add(new GameObject("FaceAtlas"), typeof(FaceAtlas)).transform.parent = gm.transform;
+		}
+		if (UISoundManager.Instance == null)
+			new GameObject("UISoundManager").AddComponent<UISoundManager>();
+		if (FXSoundManager.Instance == null)
+			new GameObject("FXSoundManager").AddComponent<FXSoundManager>();
+	}
+
+	static readonly string[] colours = { "None", "Red", "Orange", "Yellow", "Green", "Blue", "Purple" };
+
+	// Match3.GetLookupIndex: 0-6 plain, then six of a colour per kind, then the single models.
+	static string CandyModelName(int i) {
+		if (i < 7)
+			return "Candy" + colours[i];
+		string[] kinds = { "HStriped", "VStriped", "Wrapped", "ColourBomb", "Gobstopper", "Ingredient", "Locked" };
+		if (i < 49)
+			return kinds[(i - 7) / 6] + colours[(i - 7) % 6 + 1];
+		if (i >= 59 && i < 65)
+			return "Collectable" + colours[i - 58];
+		if (i >= 65 && i < 71)
+			return "Collectable2" + colours[i - 64];
+		switch (i) {
+			case 49: return "PawPrint";
+			case 50: return "Meringe";
+			case 51: return "EmptyCell";
+			case 52: return "Jelly1";
+			case 53: return "Jelly2";
+			case 54: return "PortalAbove";
+			case 55: return "PortalBelow";
+			case 56: return "Exit";
+			case 58: return "Liquorice";
+			case 77: return "ColourBombWrapped";
+			case 78: return "FortuneCookie";
+			case 79: return "CostumeContainer";
+			case 80: return "Ice";
+			case 81: return "IceBomb";
+			case 82: return "IceBombTriggered";
+			case 84: return "Meringe2";
+			case 85: return "BoardBomb";
+			case 86: return "BoardBombTriggered";
+			case 87: return "Wildcard";
+			case 90: return "MetalWall";
+			case 91: return "Meringe3";
+			case 92: return "Marshmallow";
+			case 93: return "SugarCube";
+			case 94: return "MarshmallowTriggered";
+		}
+		return "CandyModel" + i;
+	}
+
+	// The board's models lie in the x-z plane, turned to face the camera when placed (Euler 90, 180, 0).
+	static Mesh flatQuad;
+
+	static GameObject FlatQuad(string name) {
+		if (flatQuad == null) {
+			flatQuad = Mesh.Quad(0.6f, 0.6f);
+			Vector3[] v = flatQuad.vertices;
+			for (int k = 0; k < v.Length; k++)
+				v[k] = new Vector3(v[k].x, 0f, v[k].y);
+			flatQuad.vertices = v;
+			flatQuad.RecalculateBounds();
+		}
+		GameObject go = Placeholders.Quad(name, null);
+		go.GetComponent<MeshFilter>().sharedMesh = flatQuad;
+		return go;
+	}
+
+	static GameObject CandyModel(int i) {
+		GameObject go = FlatQuad(CandyModelName(i));
+		go.AddComponent<BouncePopAnimation>();
+		if (i == 50 || i == 84 || i == 91) {
+			ChildQuad("Top", go);
+			ChildQuad("Base", go);
+		}
+		if (i == 85) {
+			BurstFX burst = ChildQuad("Burst", go).AddComponent<BurstFX>();
+			burst.obj1 = ChildQuad("Fuse", burst.gameObject).renderer;
+			burst.obj2 = ChildQuad("Lit", burst.gameObject).renderer;
+			burst.blastFX = Effect("BoardBombBlast");
+		}
+		if (i == 87)
+			ChildQuad("Bounce", go).AddComponent<BouncePopAnimation>();
+		return FrameDriver.MakePrefab(go);
+	}
+
+	static GameObject ChildQuad(string name, GameObject parent) {
+		GameObject go = Placeholders.Quad(name, null);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	// A particle effect prefab that removes itself.
+	static GameObject Effect(string name) {
+		GameObject go = new GameObject(name, typeof(ParticleSystem));
+		go.AddComponent<AutoDestruct>().duration = 1f;
+		return FrameDriver.MakePrefab(go);
+	}
+
+	static GameObject Flyer(string name) {
+		return Placeholders.Prefab(name, typeof(PolyTrailMoveTo), typeof(BouncePopAnimation), typeof(AutoDestruct));
+	}
+
+	static Object[] Models(string name, int count) {
+		Object[] models = new Object[count];
+		for (int i = 0; i < count; i++)
+			models[i] = FrameDriver.MakePrefab(FlatQuad(name + i));
+		return models;
+	}
+
+	static void BuildBoardModels(Match3 board) {
+		board.candyModels = new Object[95];
+		for (int i = 0; i < board.candyModels.Length; i++)
+			board.candyModels[i] = CandyModel(i);
+		board.levelEditorModels = Models("EditorModel", 35);
+		board.gridCellModels = Models("GridCell", 22);
+		board.gridModels2 = Models("GridEdge", 24);
+		board.gridModels = Models("GridOld", 24);
+		board.extraGlowModels = Models("ExtraGlow", 7);
+		board.costumeModels = new Object[9];
+		for (int i = 0; i < 9; i++)
+			board.costumeModels[i] = Flyer("Costume" + i);
+		board.powerUpModels = new Object[0];
+		board.glowCandies = new GameObject[3];
+		board.glowCandyScale = new float[] { 1f, 1f, 1f };
+
+		GameObject dummy = new GameObject("CandyDummy", typeof(TranslateCandy), typeof(RotateCandy));
+		board.candyDummy = FrameDriver.MakePrefab(dummy);
+		GameObject destroyer = new GameObject("CandyDestroyer", typeof(TranslateCandy));
+		destroyer.AddComponent<ShrinkAndDestroy>().candyBlast = Effect("CandyBlast");
+		board.candyDestroyer = FrameDriver.MakePrefab(destroyer);
+
+		board.squareBlast = Effect("SquareBlast");
+		board.squareBlastBig = Effect("SquareBlastBig");
+		board.flameJetHit = Effect("FlameJetHit");
+		board.silverFoilFX = Effect("SilverFoilFX");
+		board.goldFoilFX = Effect("GoldFoilFX");
+		board.iceFX = Effect("IceFX");
+		board.eggFX = Effect("EggFX");
+		board.cookieFX = Effect("CookieFX");
+		board.cookieFX2 = Effect("CookieFX2");
+		board.joeCoolParticles = Effect("JoeCoolParticles");
+		GameObject cookie = new GameObject("FortuneCookieFX", typeof(ParticleSystem));
+		cookie.AddComponent<AutoDestruct>().duration = 2f;
+		Placeholders.Quad("Cookie", cookie.transform).AddComponent<BouncePopAnimationLossy>();
+		new GameObject("Crumbs", typeof(ParticleSystem)).transform.parent = cookie.transform;
+		board.fortuneCookieFX = FrameDriver.MakePrefab(cookie);
+		board.flameJet = Placeholders.Prefab("FlameJet", typeof(PolyTrailMoveTo), typeof(SineTranslate), typeof(AutoDestruct));
+		board.flameJet2 = Placeholders.Prefab("FlameJet2", typeof(PolyTrailMoveTo), typeof(SineTranslate), typeof(AutoDestruct));
+		board.trailFX = Placeholders.Prefab("TrailFX", typeof(PolyTrailMoveTo), typeof(AutoDestruct));
+	}
+
+	// A transform with children named by the given prefix, each a blank quad.
+	static Transform WithChildren(string name, Transform parent, int count) {
+		GameObject go = Placeholders.Quad(name, parent);
+		for (int i = 0; i < count; i++)
+			ChildQuad(name + "_" + i, go);
+		return go.transform;
+	}
+
+	static void BuildLevelStateMachine(LevelStateMachine level) {
+		Transform t = level.transform;
+		string[] itexts = { "movesIText", "timeIText", "scoreIText", "movesIText2", "timeIText2", "scoreIText2", "targetIText" };
+		Transform[] made = new Transform[itexts.Length];
+		for (int i = 0; i < itexts.Length; i++)
+			made[i] = WithChildren(itexts[i], t, 6);
+		level.movesIText = made[0];
+		level.timeIText = made[1];
+		level.scoreIText = made[2];
+		level.movesIText2 = made[3];
+		level.timeIText2 = made[4];
+		level.scoreIText2 = made[5];
+		level.targetIText = made[6];
+		for (int i = 0; i < level.targetIText.childCount; i++)
+			ChildQuad("Tick", ChildQuad("Target", level.targetIText.GetChild(i).gameObject));
+		level.objective1 = Objective("objective1", t);
+		level.objective2 = Objective("objective2", t);
+		level.objective3 = Objective("objective3", t);
+		level.clueModels = new Object[3];
+		for (int i = 0; i < 3; i++)
+			level.clueModels[i] = Flyer("Clue" + i);
+		level.objectiveIcons = new Transform[0];
+		GameObject popup = Placeholders.Quad("winLosePopup", t);
+		Part(popup, typeof(BouncePopAnimationLossy));
+		level.winLosePopup = new Transform[] { popup.transform };
+		GameObject instructions = Placeholders.Quad("instructions", t);
+		Part(instructions, typeof(BouncePopAnimationLossy));
+		level.levelInstructions = TextChild("levelInstructions", instructions.transform);
+		GameObject shuffle = Placeholders.Quad("shufflePopup", t);
+		level.shufflePopup = (BouncePopAnimationLossy)Part(shuffle, typeof(BouncePopAnimationLossy));
+		Part(ChildQuad("Twist", shuffle), typeof(ShufflePopupTwist));
+		level.scoreBar = (ScoreBarBackground)Part(Placeholders.Quad("scoreBar", t), typeof(ScoreBarBackground));
+		foreach (string s in new[] { "star1", "star2", "star3" }) {
+			GameObject star = Placeholders.Quad(s, t);
+			star.AddComponent<BouncePopAnimation>();
+			typeof(LevelStateMachine).GetField(s).SetValue(level, Part(star, typeof(UIElement)));
+		}
+		foreach (string s in new[] { "movesText", "movesText2", "objectiveScore1", "objectiveScore2", "objectiveScore3" }) {
+			GameObject text = new GameObject(s);
+			text.transform.parent = t;
+			if (s.StartsWith("objective"))
+				Part(text, typeof(UIElement));
+			UIText ui = (UIText)Part(text, typeof(UIText));
+			Part(text, typeof(PopUIText));
+			typeof(LevelStateMachine).GetField(s).SetValue(level, ui);
+		}
+		foreach (string s in new[] { "n1", "n2", "n3" }) {
+			GameObject n = Placeholders.Quad(s, t);
+			n.AddComponent<VertexColorFade>();
+			typeof(LevelStateMachine).GetField(s).SetValue(level, Part(n, typeof(BouncePopAnimation)));
+		}
+		foreach (string s in new[] { "winPopupStar1", "winPopupStar2", "winPopupStar3" }) {
+			GameObject star = Placeholders.Quad(s, t);
+			star.AddComponent<BouncePopAnimation>();
+			typeof(LevelStateMachine).GetField(s).SetValue(level, star.renderer);
+		}
+		foreach (string s in new[] { "lose", "timeUp" }) {
+			GameObject p = Placeholders.Quad(s, t);
+			Part(p, typeof(BouncePopAnimationLossy));
+			typeof(LevelStateMachine).GetField(s).SetValue(level, p.transform);
+		}
+		GameObject loseTitle = Placeholders.Quad("lose_title", level.lose);
+		loseTitle.AddComponent<AutoWrap>();
+		level.lose_title = (BitmapText)Part(loseTitle, typeof(BitmapText));
+	}
+
+	static TextMesh TextChild(string name, Transform parent) {
+		GameObject go = new GameObject(name, typeof(MeshRenderer), typeof(TextMesh));
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		go.GetComponent<TextMesh>().font = new Font();
+		return go.GetComponent<TextMesh>();
+	}
+
+	// An objective: an icon per objective kind (LevelStateMachine.GetObjectiveIndex) and last the tick.
+	static Transform Objective(string name, Transform parent) {
+		GameObject go = Placeholders.Quad(name, parent);
+		Part(go, typeof(UIElement));
+		for (int i = 0; i < 26; i++)
+			ChildQuad(name + "_icon" + i, go);
+		Part(ChildQuad(name + "_tick", go), typeof(UIElement));
+		return go.transform;
+	}
+
+	static void BuildInGameButtons(InGameButtons buttons) {
+		Transform t = buttons.transform;
+		buttons.costumesPieces = Renderers("costumePiece", t, 15);
+		buttons.fortuneCookieCharacters = Renderers("fortuneCookieCharacter", t, 7);
+		buttons.inGameText = new Transform[0];
+		buttons.currency_abGroup0 = new GameObject[0];
+		buttons.currency_abGroup1 = new GameObject[0];
+		buttons.currency_abGroup2 = new GameObject[0];
+		buttons.currency_Bundles = new BitmapText[6];
+		for (int i = 0; i < 6; i++)
+			buttons.currency_Bundles[i] = (BitmapText)Part(Placeholders.Quad("currency_Bundle" + i, t), typeof(BitmapText));
+		for (int i = 1; i <= 4; i++) {
+			GameObject frame = Placeholders.Quad("buttonPowerupFrame" + i, t);
+			Part(frame, typeof(UIElement));
+			GameObject b = ChildQuad("buttonPowerup" + i, frame);
+			Part(b, typeof(ButtonWobble));
+			typeof(InGameButtons).GetField("buttonPowerup" + i).SetValue(buttons, b.renderer);
+		}
+		GameObject costume = Placeholders.Quad("costumePowerUpButton", t);
+		Part(costume, typeof(SineScaleCandyLossy));
+		Part(costume, typeof(UIElement));
+		ChildQuad("Glow", costume);
+		Part(ChildQuad("Spinner", ChildQuad("Icon", costume)), typeof(SmoothDampRotate));
+		buttons.costumePowerUpButton = costume.renderer;
+		foreach (string s in new[] { "pause_musicButton", "pause_soundButton" }) {
+			GameObject b = Placeholders.Quad(s, t);
+			ChildQuad("Off", b);
+			typeof(InGameButtons).GetField(s).SetValue(buttons, b.renderer);
+		}
+		GameObject pause = Placeholders.Quad("pauseButton", t);
+		Part(pause, typeof(UIElement));
+		buttons.pauseButton = pause.renderer;
+	}
+
+	static Renderer[] Renderers(string name, Transform parent, int count) {
+		Renderer[] r = new Renderer[count];
+		for (int i = 0; i < count; i++)
+			r[i] = Placeholders.Quad(name + i, parent).renderer;
+		return r;
+	}
+
+	static void BuildLevelEditor(LevelEditor editor) {
+		editor.buttons = new Transform[49];
+		for (int i = 0; i < 49; i++)
+			editor.buttons[i] = Placeholders.Quad("brush" + i, editor.transform).transform;
+		editor.objectiveButtons = new Transform[19];
+		for (int i = 0; i < 19; i++)
+			editor.objectiveButtons[i] = WithChildren("objectiveButton" + i, editor.transform, (i >= 9 && i <= 14) ? 3 : 0);
+	}
+
+	static bool IsSerialized(FieldInfo f) {
+		return !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
+			&& (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0);
+	}
+
+	// Gives each null field of one of the game's scripts the scene's instance of it, or a blank child holding
+	// a new one (wired in turn, depth levels down); then the engine fields their placeholders.
+	static void Wire(Component c, int depth) {
+		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (!IsSerialized(f) || !typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)
+					continue;
+				Object value = f.GetValue(c) as Object;
+				if (value != null)
+					continue;
+				if (f.FieldType == typeof(PackedImage))
+					continue;
+				Component known;
+				if (levelParts.TryGetValue(f.FieldType, out known)) {
+					f.SetValue(c, known);
+					continue;
+				}
+				if (depth <= 0)
+					continue;
+				GameObject go;
+				if (f.FieldType == typeof(UIText) || f.FieldType == typeof(BitmapText)) {
+					// A text shows its own meshes.
+					go = new GameObject(f.Name);
+					go.transform.parent = c.transform;
+					go.transform.position = Placeholders.Quad(f.Name + "Cell", c.transform).transform.position;
+				}
+				else
+					go = Placeholders.Quad(f.Name, c.transform);
+				if (f.FieldType == typeof(WarpText))
+					go.AddComponent<TextMesh>().font = new Font();
+				Component made = go.AddComponent(f.FieldType);
+				Wire(made, depth - 1);
+				f.SetValue(c, made);
+			}
+		}
+		// UIText makes its own text object.
+		if (!(c is UIText))
+			Placeholders.Fill(c);
+		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
+				if (f.FieldType == typeof(GUIText) && (Object)f.GetValue(c) == null) {
+					GameObject go = new GameObject(f.Name, typeof(GUIText));
+					go.transform.parent = c.transform;
+					f.SetValue(c, go.GetComponent<GUIText>());
+				}
+			}
+		}
+		AnimationManager anim = c as AnimationManager;
+		if (anim != null) {
+			// The characters' animation files and packed images are missing art: none, as the manager allows.
+			anim.resourceFile = null;
+			anim.packedImage = null;
+		}
+	}
+}
