@@ -238,6 +238,19 @@ namespace UnityEngine
 				TextMesh text = go.GetComponent<TextMesh>();
 				if (text != null)
 					sb.Append(" \"" + text.text + "\"");
+				else if (go.transform.parent != null && go.transform.parent.renderer == null)
+				{
+					// A script's text drawn as a mesh on a child (the game's HUD texts): the script's public string text.
+					foreach (Component c in go.transform.parent.GetComponents<Component>())
+					{
+						System.Reflection.FieldInfo f = c.GetType().GetField("text");
+						if (f != null && f.FieldType == typeof(string) && !(c is TextMesh))
+						{
+							sb.Append(" \"" + f.GetValue(c) + "\"");
+							break;
+						}
+					}
+				}
 				sb.AppendLine();
 			}
 			foreach (GUIControl c in GUI.drawn)
