@@ -28,6 +28,9 @@ public static partial class SceneBuilders {
 	}
 
 	static void BuildMemoryCleaningScene() {
+		// Entered with no target (the host can't set one): the level, as MapButtons.LoadLevel sets it.
+		if (MemoryCleaner.targetScene == string.Empty)
+			MemoryCleaner.targetScene = "BasicScene";
 		GameObject go = new GameObject("MemoryCleaner");
 		MemoryCleaner cleaner = go.AddComponent<MemoryCleaner>();
 		// The loading screen's own camera goes with it; the scene it loads brings the main camera.
