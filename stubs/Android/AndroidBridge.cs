@@ -42,6 +42,8 @@ public static class AndroidBridge
 	{
 		AndroidJavaObject.handler = Handle;
 		FrameDriver.dialogAnswerer = Answer;
+		FrameDriver.reset -= open.Clear;
+		FrameDriver.reset += open.Clear;
 	}
 
 	// The dialog on top, as "<title> / <message> [button] [button]", or null when none is open.

@@ -22,6 +22,9 @@ namespace UnityEngine
 		// Set by the stand-in of the Android side: answers the open native dialog with the named button.
 		public static Func<string, bool> dialogAnswerer;
 
+		// Raised by Reset, for stand-ins that keep state outside the scene.
+		public static event Action reset;
+
 		public static void RegisterScene(string name, Action builder)
 		{
 			Engine.sceneBuilders[name] = builder;
@@ -47,6 +50,8 @@ namespace UnityEngine
 			Application.openedURLs.Clear();
 			Application.hasQuit = false;
 			Random.seed = 0;
+			if (reset != null)
+				reset();
 		}
 
 		// Loads a registered scene now; or, for the name of a MonoBehaviour class, a scene of that one script
