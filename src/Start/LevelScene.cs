@@ -31,12 +31,9 @@ public static partial class SceneBuilders {
 		// Entered with no target (the host can't set one): the level, as MapButtons.LoadLevel sets it.
 		if (MemoryCleaner.targetScene == string.Empty)
 			MemoryCleaner.targetScene = "BasicScene";
+		BuildPersistent();
 		GameObject go = new GameObject("MemoryCleaner");
 		MemoryCleaner cleaner = go.AddComponent<MemoryCleaner>();
-		// The loading screen's own camera goes with it; the scene it loads brings the main camera.
-		GameObject cam = Placeholders.MainCamera("Loading Camera", 10);
-		cam.tag = "Untagged";
-		cam.transform.parent = go.transform;
 		levelParts = new Dictionary<Type, Component>();
 		Wire(cleaner, 2);
 		for (int i = 0; i < 12; i++)
@@ -44,7 +41,7 @@ public static partial class SceneBuilders {
 	}
 
 	static void BuildLevelScene() {
-		EnsureLevelManagers();
+		BuildPersistent();
 		if (LevelStateMachine.levelFileName == string.Empty && !levelEditorWanted) {
 			// What the map sets for level 1 (SelectLevel.LaunchLevel and MapButtons.LoadLevel).
 			LevelStateMachine.levelIndex = 1;
@@ -54,8 +51,6 @@ public static partial class SceneBuilders {
 			Tutorial.tutorialIndex = 0;
 			PlayerProfile.isTutorial = true;
 		}
-
-		Placeholders.MainCamera("Main Camera", 0);
 
 		GameObject levelGo = new GameObject("Level");
 		LevelStateMachine level = levelGo.AddComponent<LevelStateMachine>();
@@ -141,19 +136,6 @@ public static partial class SceneBuilders {
 		text.warp = new Warp[] { new Warp() };
 		text.text = " ";
 		return text;
-	}
-
-	// The persistent managers the level reaches, when the scene is entered without the first scene.
-	static void EnsureLevelManagers() {
-		if (GameManager.Instance == null) {
-			GameObject gm = new GameObject("GameManager");
-			Placeholders.Add(gm, typeof(GameManager));
-			Placeholders.Add(new GameObject("FaceAtlas"), typeof(FaceAtlas)).transform.parent = gm.transform;
-		}
-		if (UISoundManager.Instance == null)
-			new GameObject("UISoundManager").AddComponent<UISoundManager>();
-		if (FXSoundManager.Instance == null)
-			new GameObject("FXSoundManager").AddComponent<FXSoundManager>();
 	}
 
 	static readonly string[] colours = { "None", "Red", "Orange", "Yellow", "Green", "Blue", "Purple" };
