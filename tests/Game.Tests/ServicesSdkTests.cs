@@ -41,6 +41,8 @@ public class ServicesSdkTests
 	static MapButtons Map()
 	{
 		PlayerProfile.hasBeenLoaded = false;
+		// this run has had its one unsupported-device detour to LandingScene (MapButtons.CheckBadDevices)
+		typeof(MapButtons).GetField("isBadDevice", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		Scenes.Camera();
 		MapButtons map = new GameObject("Map", typeof(AudioSource), typeof(MapButtons)).GetComponent<MapButtons>();
 		map.enabled = false;
