@@ -28,7 +28,11 @@ public static partial class SceneBuilders {
 		mapFont = font.AddComponent<ImportFNT>();
 		letterSeed = Placeholders.Prefab("Letter");
 
+		// MapManager (a Manager) marks its object DontDestroyOnLoad; as in Unity 4 a marked object that is
+		// not a root still goes with its root, so the map's manager dies with the map scene.
+		GameObject scene = new GameObject("MapScene");
 		GameObject root = new GameObject("MapRoot");
+		root.transform.parent = scene.transform;
 		root.transform.position = new Vector3(0, 0, 2);
 		GameObject cards = new GameObject("Map");
 		cards.transform.parent = root.transform;
