@@ -101,6 +101,15 @@ public static partial class SceneBuilders {
 		foreach (Renderer r in new Renderer[] { buttons.pause_Music, buttons.pause_Sound, buttons.settings_Music, buttons.settings_Sound,
 				buttons.language_US, buttons.language_FR, buttons.language_IT, buttons.language_DE, buttons.language_ES, buttons.language_PT })
 			Overlay(r.transform);
+		// SetupBoosters pulses each pre-game booster's parent (SineScaleCandyLossy): each booster gets a holder of its own.
+		foreach (Renderer r in new Renderer[] { buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl,
+				buttons.preGame2_BoosterStripes, buttons.preGame2_BoosterPopping, buttons.preGame2_BoosterSwirl }) {
+			GameObject holder = new GameObject(r.name + "Holder", typeof(SineScaleCandyLossy));
+			holder.transform.parent = r.transform.parent;
+			holder.transform.localPosition = r.transform.localPosition;
+			r.transform.parent = holder.transform;
+			r.transform.localPosition = Vector3.zero;
+		}
 		buttons.default_NextLifeText.gameObject.AddComponent<AutoWrap>();
 		Overlay(buttons.default_NextLifeText.transform, typeof(TextMesh));
 		// The support code's text field draws whenever it is enabled: it lives in its panel.
