@@ -165,11 +165,19 @@ public class ServerTests : IDisposable
 		string served = Path.Combine(StandIn.Folder, "dlc", "v1.5.0.2");
 		Directory.CreateDirectory(served);
 		File.WriteAllText(Path.Combine(served, "level181.txt"), "a new level");
-		GameManager game = Play("erin");
-		game.GetDLC();
-		string landed = Path.Combine(Application.persistentDataPath, "DLC", "v1.5.0.2", "level181.txt");
-		Assert.True(Until(() => File.Exists(landed)));
-		Assert.Equal("a new level", File.ReadAllText(landed));
+		try
+		{
+			GameManager game = Play("erin");
+			game.GetDLC();
+			string landed = Path.Combine(Application.persistentDataPath, "DLC", "v1.5.0.2", "level181.txt");
+			Assert.True(Until(() => File.Exists(landed)));
+			Assert.Equal("a new level", File.ReadAllText(landed));
+		}
+		finally
+		{
+			// the server lives for the whole test run: later games must not download this
+			Directory.Delete(served, true);
+		}
 	}
 
 	[Fact]
