@@ -13,9 +13,11 @@ public static partial class SceneBuilders {
 		RegisterPersistent();
 		RegisterMap();
 		RegisterLevel();
+		RegisterOther();
 	}
 
 	static partial void RegisterPersistent();
 	static partial void RegisterMap();
 	static partial void RegisterLevel();
+	static partial void RegisterOther();
 }

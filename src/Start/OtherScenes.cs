@@ -1,0 +1,144 @@
+/*
+ * The rest of the scenes: "IntroAnimation" (the intro, which plays 27.5 s and then loads the map through
+ * MemoryCleaningScene), "MainMenu" (the legacy front end: Play loads the map) and, under their class names,
+ * the screens nothing loads by name: the legacy level list (DummyMap with its MapUI, registered as both
+ * "DummyMap" and "MapUI") and the developer screens. Each builder starts with the persistent managers and
+ * the main camera (BuildPersistent); the managers' duplicate checks drop the copies.
+ */
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class SceneBuilders {
+
+	// Developer screens that need only the persistent managers: one object each, named after its class.
+	static readonly Type[] devScreens = {
+		typeof(TestServer), typeof(SSDSocialTestUI), typeof(FakeUI), typeof(FakeSoundUI),
+		typeof(BAGUI), typeof(JailBreakTest), typeof(SupportCode)
+	};
+
+	const int dummyLevels = 45;
+
+	// What a screen that lives on the map adds to it. MapButtons' first start in a run detours through
+	// LandingScene, which loads "map" again: the screen comes back with it, for the rest of the run.
+	static Action mapOverlay;
+
+	static partial void RegisterOther() {
+		FrameDriver.RegisterScene("IntroAnimation", BuildIntroAnimation);
+		FrameDriver.RegisterScene("MainMenu", BuildMainMenu);
+		FrameDriver.RegisterScene("DummyMap", BuildDummyMap);
+		FrameDriver.RegisterScene("MapUI", BuildDummyMap);
+		FrameDriver.RegisterScene("QAMenu", delegate { BuildOnMap(AddQAMenu); });
+		FrameDriver.RegisterScene("FakeMapUI", delegate { BuildOnMap(AddFakeMapUI); });
+		FrameDriver.RegisterScene("map", BuildMapWithOverlay);
+		FrameDriver.reset += delegate { mapOverlay = null; };
+		foreach (Type type in devScreens) {
+			Type screen = type;
+			FrameDriver.RegisterScene(screen.Name, delegate { BuildDevScreen(screen); });
+		}
+	}
+
+	static void BuildIntroAnimation() {
+		BuildPersistent();
+		GameObject go = new GameObject("IntroAnimation", typeof(AudioSource));
+		go.audio.clip = AudioClip.Create("intro", 44100, 1, 44100, false);
+		go.audio.enabled = false;
+		IntroAnimation intro = go.AddComponent<IntroAnimation>();
+		intro.anim = Character("Intro", go.transform);
+		intro.anim.transform.localPosition = Vector3.zero;
+		intro.letterBoxTop = Placeholders.Add<UIElement>(Placeholders.Quad("letterBoxTop", go.transform));
+		intro.letterBoxTop.screenPos = new Vector3(0.5f, 1, 0);
+		intro.letterBoxTop.landscapeScreenPos = new Vector3(0.5f, 1, 0);
+		intro.letterBoxBottom = Placeholders.Add<UIElement>(Placeholders.Quad("letterBoxBottom", go.transform));
+		intro.letterBoxBottom.screenPos = new Vector3(0.5f, 0, 0);
+		intro.letterBoxBottom.landscapeScreenPos = new Vector3(0.5f, 0, 0);
+	}
+
+	static void BuildMainMenu() {
+		BuildPersistent();
+		GameObject go = new GameObject("MainMenu");
+		Placeholders.Add<MainMenu>(go);
+	}
+
+	// The legacy level list: a button per level (child 0 its number, child 1 three stars) and the MapUI's pause menu.
+	static void BuildDummyMap() {
+		BuildPersistent();
+		GameObject go = new GameObject("DummyMap");
+		DummyMap dummy = go.AddComponent<DummyMap>();
+		dummy.levels = new LevelListItem[dummyLevels];
+		for (int i = 0; i < dummyLevels; i++) {
+			LevelListItem item = new LevelListItem();
+			item.file = Resources.Load("level" + (i + 1));
+			item.type = LevelEnum.None;
+			GameObject button = Placeholders.Quad("Level" + (i + 1), go.transform);
+			button.AddComponent<VertexColour2>();
+			ChildAt("Number", button.transform);
+			Transform stars = ChildAt("Stars", button.transform).transform;
+			for (int s = 0; s < 3; s++)
+				ChildAt("Star" + s, stars);
+			item.button = button.renderer;
+			dummy.levels[i] = item;
+		}
+
+		GameObject uiGo = new GameObject("MapUI");
+		uiGo.transform.position = new Vector3(0, 0, -1);
+		MapUI ui = uiGo.AddComponent<MapUI>();
+		ui.dummyMap = dummy;
+		dummy.mapUI = ui;
+		ui.pause_darkenBackground = Placeholders.Quad("pause_darkenBackground", uiGo.transform).AddComponent<VertexColorFade>();
+		Placeholders.Fill(ui);
+		ui.pauseButton.gameObject.AddComponent<BouncePopAnimation>();
+		foreach (Renderer r in new Renderer[] { ui.pause_exitButton, ui.pause_backButton, ui.pause_musicButton, ui.pause_soundButton }) {
+			r.transform.parent = ui.pauseMenu;
+			r.gameObject.AddComponent<BouncePopAnimation>();
+		}
+		// The music and sound buttons: off art on the button, on art on child 0.
+		foreach (Renderer r in new Renderer[] { ui.pause_musicButton, ui.pause_soundButton })
+			ChildAt(r.name + "On", r.transform).AddComponent<BouncePopAnimation>();
+		foreach (Component c in new Component[] { ui.popup_yesButton, ui.popup_noButton, ui.popup_backButton, ui.popup_title, ui.popup_description })
+			c.transform.parent = ui.popupMenu;
+		foreach (Component c in new Component[] { ui.exitGame_yesButton, ui.exitGame_noButton, ui.exitGame_title })
+			c.transform.parent = ui.exitGame;
+		foreach (Transform panel in new Transform[] { ui.pauseMenu, ui.popupMenu, ui.exitGame }) {
+			panel.gameObject.AddComponent<BouncePopAnimationLossy>();
+			panel.gameObject.SetActive(false);
+		}
+	}
+
+	// A blank quad on its parent's place, in front of it.
+	static GameObject ChildAt(string name, Transform parent) {
+		GameObject go = Placeholders.Quad(name, null);
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(0, 0, -0.01f);
+		return go;
+	}
+
+	static void BuildOnMap(Action overlay) {
+		mapOverlay = overlay;
+		BuildMapWithOverlay();
+	}
+
+	static void BuildMapWithOverlay() {
+		BuildMap();
+		if (mapOverlay != null)
+			mapOverlay();
+	}
+
+	// The QA menu sits on the map, with QALock on its object.
+	static void AddQAMenu() {
+		GameObject go = new GameObject("QAMenu");
+		QAMenu menu = Placeholders.Add<QAMenu>(go);
+		menu.mapButtons = (MapButtons)Object.FindObjectOfType(typeof(MapButtons));
+		go.AddComponent<QALock>();
+	}
+
+	// FakeMapUI drives MapManager.Instance.
+	static void AddFakeMapUI() {
+		Placeholders.Add<FakeMapUI>(new GameObject("FakeMapUI"));
+	}
+
+	static void BuildDevScreen(Type type) {
+		BuildPersistent();
+		Placeholders.Add(new GameObject(type.Name), type);
+	}
+}
