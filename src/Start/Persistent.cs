@@ -37,8 +37,11 @@ public static partial class SceneBuilders {
 		new GameObject("LandingScreen", typeof(LandingScreen));
 	}
 
-	// The persistent managers and the main camera, as the first scene holds them.
+	// The persistent managers and the main camera, as the first scene holds them. A later scene holds no
+	// copies: a second ChartboostAdManager going away would stop the ad service the first one runs.
 	public static void BuildPersistent() {
+		if (GameManager.Instance != null)
+			return;
 		GameObject camera = Placeholders.MainCamera("Main Camera", 0);
 		camera.AddComponent<ThereCanBeOnlyOne>();
 
