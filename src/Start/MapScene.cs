@@ -68,6 +68,8 @@ public static partial class SceneBuilders {
 		buttons.mapManager = manager;
 		buttons.music = ui.audio;
 		buttons.mapCharacters = new Transform[chapters];
+		GameObject mapImage = MapPackedImage(scene.transform);
+		GameObject layerSeed = FrameDriver.MakePrefab(new GameObject("Layer", typeof(MeshFilter), typeof(MeshRenderer)));
 		for (int i = 0; i < chapters; i++) {
 			GameObject chapter = new GameObject("Chapter" + (i + 1));
 			chapter.transform.parent = levels.transform;
@@ -75,6 +77,10 @@ public static partial class SceneBuilders {
 			MapItem item = chapter.AddComponent<MapItem>();
 			item.mapButtons = buttons;
 			item.m_background = Character("Background", chapter.transform, PlayerProfile.LEVELS_PER_MAP + 1);
+			item.m_background.packedImage = mapImage;
+			item.m_background.meshSeed = layerSeed;
+			item.m_background.textAsset = MapBackgroundAnimation("Background" + (i + 1));
+			item.m_background.transform.localPosition = Vector3.zero;
 			item.m_levelFiles = new Object[0];
 			item.m_levelFilesStr = new string[PlayerProfile.LEVELS_PER_MAP];
 			for (int l = 0; l < PlayerProfile.LEVELS_PER_MAP; l++)
@@ -132,6 +138,69 @@ public static partial class SceneBuilders {
 		anim.playOnAwake = false;
 		anim.textAsset = BlankAnimation(name, layers);
 		return anim;
+	}
+
+	// The chapter backgrounds' blank packed image (tagged "PackedImage"): a blank texture and its sub-images,
+	// "mapBackground" then one spot per level, in PackedImage's version-2 file under Resources/MapPackedImage.
+	static GameObject MapPackedImage(Transform parent) {
+		List<byte> data = new List<byte>();
+		data.Add(2);
+		Short(data, PlayerProfile.LEVELS_PER_MAP + 1);
+		SubImage(data, "mapBackground", 0, 160, 320, 320);
+		for (int l = 0; l < PlayerProfile.LEVELS_PER_MAP; l++)
+			SubImage(data, "mapLevel" + (l + 1), l % 6 * spotSize, l / 6 * spotSize, spotSize, spotSize);
+		TextAsset file = new TextAsset("MapPackedImage", data.ToArray());
+		Resources.Add(file.name, file);
+		GameObject go = new GameObject("MapPackedImage");
+		go.tag = "PackedImage";
+		go.transform.parent = parent;
+		PackedImage image = go.AddComponent<PackedImage>();
+		image.resourceFile = file;
+		image.packedImageMaterial = new Material(Shader.Find("Unlit/Transparent"));
+		image.packedImageMaterial.mainTexture = new Texture2D(512, 512);
+		return go;
+	}
+
+	const int spotSize = 80;
+
+	static void SubImage(List<byte> data, string name, int x, int y, int w, int h) {
+		Short(data, name.Length);
+		foreach (char c in name)
+			data.Add((byte)c);
+		foreach (int v in new int[] { x, y, w, h, 0, 0, 0, 0 })
+			Short(data, v);
+	}
+
+	static void Short(List<byte> data, int v) {
+		data.Add((byte)(v >> 8));
+		data.Add((byte)v);
+	}
+
+	// A chapter background: one frame, layer 0 the screen-sized background, then the level spots from
+	// level 15 down to level 1 (MapItem puts level i on the i-th layer from the end), snaking up the screen.
+	// Coordinates are twentieths of a screen pixel around the background's centre, y down.
+	static TextAsset MapBackgroundAnimation(string name) {
+		int levels = PlayerProfile.LEVELS_PER_MAP;
+		List<byte> data = new List<byte>();
+		data.AddRange(new byte[] { 0, 1 });
+		Short(data, levels + 1);
+		data.AddRange(new byte[8]);
+		data.AddRange(new byte[] { 0, 0xFF, 0xFF, 0xFF, 0 });
+		Short(data, 0);
+		for (int layer = 1; layer <= levels; layer++)
+			Short(data, 1 + levels - layer);
+		Corners(data, 0, 0, 640, 1136);
+		for (int layer = 1; layer <= levels; layer++) {
+			int level = levels - layer;
+			Corners(data, Mathf.RoundToInt(200 * Mathf.Sin(level * 0.9f)), 490 - level * 70, spotSize, spotSize);
+		}
+		return new TextAsset(name, data.ToArray());
+	}
+
+	// A quad's four corners (top left, bottom left, top right, bottom right) around its centre, in twentieths of a pixel.
+	static void Corners(List<byte> data, int x, int y, int w, int h) {
+		foreach (int v in new int[] { x - w / 2, y - h / 2, x - w / 2, y + h / 2, x + w / 2, y - h / 2, x + w / 2, y + h / 2 })
+			Short(data, v * 20);
 	}
 
 	static DetectiveAnimations Detective(string name) {

@@ -54,4 +54,29 @@ public class StartTests
 			Debug.sink = Console.WriteLine;
 		}
 	}
+
+	[Fact]
+	public void TheMapShowsChapterOnesLevelButtonsAndLevelOneOpensItsBriefing()
+	{
+		try
+		{
+			Start();
+			FrameDriver.Tap("titleScreen_Play");
+			FrameDriver.RunSeconds(30f);
+			var places = new HashSet<Vector2>();
+			foreach (Transform t in GameObject.Find("Chapter1").GetComponentsInChildren<Transform>())
+				if (t.name.EndsWith("Level(Clone)"))
+					places.Add(FrameDriver.ScreenRect(t.gameObject).Value.center);
+			Assert.Equal(15, places.Count);
+			Assert.True(FrameDriver.Tap("UnlockedLevel(Clone)"));
+			FrameDriver.RunSeconds(1f);
+			// The online briefing, or the offline one it turns into without a connection.
+			MapButtons.GameState state = ((MapButtons)GameObject.FindObjectOfType(typeof(MapButtons))).GetState();
+			Assert.True(state == MapButtons.GameState.PreGame2 || state == MapButtons.GameState.PreGame, state.ToString());
+		}
+		finally
+		{
+			Debug.sink = Console.WriteLine;
+		}
+	}
 }
