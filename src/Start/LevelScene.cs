@@ -31,7 +31,6 @@ public static partial class SceneBuilders {
 		// Entered with no target (the host can't set one): the level, as MapButtons.LoadLevel sets it.
 		if (MemoryCleaner.targetScene == string.Empty)
 			MemoryCleaner.targetScene = "BasicScene";
-		BuildPersistent();
 		GameObject go = new GameObject("MemoryCleaner");
 		MemoryCleaner cleaner = go.AddComponent<MemoryCleaner>();
 		levelParts = new Dictionary<Type, Component>();

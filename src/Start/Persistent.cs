@@ -32,12 +32,13 @@ public static partial class SceneBuilders {
 		FrameDriver.RegisterScene("LandingScene", BuildLandingScene);
 	}
 
+	// The persistent managers come with the map that LandingScreen loads: there MapButtons.Awake loads the
+	// profile before GameManager's Start saves it, as both wake in one scene.
 	static void BuildLandingScene() {
-		BuildPersistent();
 		new GameObject("LandingScreen", typeof(LandingScreen));
 	}
 
-	// The persistent managers and the main camera, as the first scene holds them. A later scene holds no
+	// The persistent managers and the main camera, as the map scene holds them. A later scene holds no
 	// copies: a second ChartboostAdManager going away would stop the ad service the first one runs.
 	public static void BuildPersistent() {
 		if (GameManager.Instance != null)

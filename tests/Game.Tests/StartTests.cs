@@ -7,13 +7,13 @@ using Xunit;
 // The game as the host starts it: LandingScene first, then the map's title screen.
 public class StartTests
 {
-	static List<string> Start()
+	static List<string> Start(string data = null)
 	{
 		var log = new List<string>();
 		// A fresh run of the app: the statics that a run starts with.
 		MapButtons.firstLoadedGame = true;
 		PlayerProfile.hasBeenLoaded = false;
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		FrameDriver.Reset(data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
 		Debug.sink = log.Add;
 		SceneBuilders.Register();
 		FrameDriver.Start("LandingScene");
@@ -42,12 +42,33 @@ public class StartTests
 	{
 		try
 		{
-			List<string> log = Start();
+			Start();
 			Assert.True(FrameDriver.Tap("titleScreen_Play"));
 			FrameDriver.RunSeconds(1f);
-			MapButtons map = (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
-			Assert.True(log.Exists(l => l.Contains("'IntroAnimation'")) || Application.loadedLevelName == "IntroAnimation"
-				|| (map != null && map.GetState() == MapButtons.GameState.Default));
+			Assert.Equal("IntroAnimation", Application.loadedLevelName);
+		}
+		finally
+		{
+			Debug.sink = Console.WriteLine;
+		}
+	}
+
+	[Fact]
+	public void ALaterStartKeepsTheIntroWatchedAndPlayGoesStraightToTheMap()
+	{
+		try
+		{
+			string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Start(data);
+			FrameDriver.Tap("titleScreen_Play");
+			FrameDriver.RunSeconds(32f);
+			Assert.Equal(1, PlayerProfile.hasWatchedIntro);
+			PlayerProfile.hasWatchedIntro = 0;
+			List<string> log = Start(data);
+			Assert.DoesNotContain(log, l => l.StartsWith("Dialog: "));
+			Assert.True(FrameDriver.Tap("titleScreen_Play"));
+			FrameDriver.RunSeconds(1f);
+			Assert.Equal(MapButtons.GameState.Default, ((MapButtons)GameObject.FindObjectOfType(typeof(MapButtons))).GetState());
 		}
 		finally
 		{
