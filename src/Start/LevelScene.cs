@@ -423,45 +423,38 @@ public static partial class SceneBuilders {
 			editor.objectiveButtons[i] = WithChildren("objectiveButton" + i, editor.transform, (i >= 9 && i <= 14) ? 3 : 0);
 	}
 
-	static bool IsSerialized(FieldInfo f) {
-		return !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
-			&& (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0);
-	}
-
 	// Gives each null field of one of the game's scripts the scene's instance of it, or a blank child holding
 	// a new one (wired in turn, depth levels down); then the engine fields their placeholders.
 	static void Wire(Component c, int depth) {
-		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (!IsSerialized(f) || !typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)
-					continue;
-				Object value = f.GetValue(c) as Object;
-				if (value != null)
-					continue;
-				if (f.FieldType == typeof(PackedImage))
-					continue;
-				Component known;
-				if (levelParts.TryGetValue(f.FieldType, out known)) {
-					f.SetValue(c, known);
-					continue;
-				}
-				if (depth <= 0)
-					continue;
-				GameObject go;
-				if (f.FieldType == typeof(UIText) || f.FieldType == typeof(BitmapText)) {
-					// A text shows its own meshes.
-					go = new GameObject(f.Name);
-					go.transform.parent = c.transform;
-					go.transform.position = Placeholders.Quad(f.Name + "Cell", c.transform).transform.position;
-				}
-				else
-					go = Placeholders.Quad(f.Name, c.transform);
-				if (f.FieldType == typeof(WarpText))
-					go.AddComponent<TextMesh>().font = new Font();
-				Component made = go.AddComponent(f.FieldType);
-				Wire(made, depth - 1);
-				f.SetValue(c, made);
+		foreach (FieldInfo f in Placeholders.SerializedFields(c)) {
+			if (!typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract)
+				continue;
+			Object value = f.GetValue(c) as Object;
+			if (value != null)
+				continue;
+			if (f.FieldType == typeof(PackedImage))
+				continue;
+			Component known;
+			if (levelParts.TryGetValue(f.FieldType, out known)) {
+				f.SetValue(c, known);
+				continue;
 			}
+			if (depth <= 0)
+				continue;
+			GameObject go;
+			if (f.FieldType == typeof(UIText) || f.FieldType == typeof(BitmapText)) {
+				// A text shows its own meshes.
+				go = new GameObject(f.Name);
+				go.transform.parent = c.transform;
+				go.transform.position = Placeholders.Quad(f.Name + "Cell", c.transform).transform.position;
+			}
+			else
+				go = Placeholders.Quad(f.Name, c.transform);
+			if (f.FieldType == typeof(WarpText))
+				go.AddComponent<TextMesh>().font = new Font();
+			Component made = go.AddComponent(f.FieldType);
+			Wire(made, depth - 1);
+			f.SetValue(c, made);
 		}
 		// UIText makes its own text object.
 		if (!(c is UIText))

@@ -91,24 +91,26 @@ public static class Placeholders {
 		return c;
 	}
 
-	static bool IsSerialized(FieldInfo f) {
-		return !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
-			&& (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0);
+	// The fields the scene file would hold for a script: its serialized fields, its base classes' too.
+	public static IEnumerable<FieldInfo> SerializedFields(Component c) {
+		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (!f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
+					&& (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0))
+					yield return f;
+			}
+		}
 	}
 
 	// Gives each null field of an engine type a placeholder; the game's own scripts stay for the builder to wire.
 	public static void Fill(Component c) {
-		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (!IsSerialized(f))
-					continue;
-				object value = f.GetValue(c);
-				if (value is Object && (Object)value != null)
-					continue;
-				Object made = Make(f.FieldType, f.Name, c.transform);
-				if (made != null)
-					f.SetValue(c, made);
-			}
+		foreach (FieldInfo f in SerializedFields(c)) {
+			object value = f.GetValue(c);
+			if (value is Object && (Object)value != null)
+				continue;
+			Object made = Make(f.FieldType, f.Name, c.transform);
+			if (made != null)
+				f.SetValue(c, made);
 		}
 	}
 
