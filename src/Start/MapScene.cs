@@ -53,6 +53,9 @@ public static partial class SceneBuilders {
 		manager.m_nextMapPosition = new Vector3(0, 1, 0);
 		manager.m_nextNextMapPosition = new Vector3(0, 2, 0);
 		manager.m_previousMapPosition = new Vector3(0, -1, 0);
+		// The map's camera is 0.9 units high on a portrait screen (MapManager.SetOrientation): the screen's grid,
+		// the level buttons and the characters shrink to it.
+		float fit = 0.9f / Placeholders.orthographicSize;
 		manager.m_unlockedLevelPrefab = LevelButtonPrefab("UnlockedLevel", true);
 		manager.m_finishedLevelPrefab = LevelButtonPrefab("FinishedLevel", true);
 		manager.m_aheadLevelPrefab = LevelButtonPrefab("AheadLevel", false);
@@ -81,12 +84,14 @@ public static partial class SceneBuilders {
 			item.m_background.meshSeed = layerSeed;
 			item.m_background.textAsset = MapBackgroundAnimation("Background" + (i + 1));
 			item.m_background.transform.localPosition = Vector3.zero;
+			item.m_background.renderer.enabled = false; // its layers draw it
 			item.m_levelFiles = new Object[0];
 			item.m_levelFilesStr = new string[PlayerProfile.LEVELS_PER_MAP];
 			for (int l = 0; l < PlayerProfile.LEVELS_PER_MAP; l++)
 				item.m_levelFilesStr[l] = "level" + (i * PlayerProfile.LEVELS_PER_MAP + l + 1);
 			item.m_sidekickPos = Placeholders.Quad("SidekickPos", chapter.transform);
 			item.m_sidekickPos.AddComponent<MapScreenItem>();
+			item.m_sidekickPos.transform.localScale = new Vector3(fit, fit, 1);
 			AnimationManager character = Character("Character", chapter.transform);
 			Placeholders.Add<AnimClips>(character.gameObject);
 			item.m_character = character;
@@ -126,9 +131,12 @@ public static partial class SceneBuilders {
 			if (f.FieldType == typeof(GameObject) && !f.Name.Contains("_") && panel != buttons.titleScreen && panel != buttons.map && panel != buttons.blackOverlay)
 				panel.SetActive(false);
 		}
-		// The map's camera is 0.9 units high on a portrait screen (MapManager.SetOrientation): the screen's grid shrinks to it.
-		float fit = 0.9f / Placeholders.orthographicSize;
 		ui.transform.localScale = new Vector3(fit, fit, 1);
+		foreach (GameObject shrunk in new GameObject[] { manager.m_unlockedLevelPrefab, manager.m_finishedLevelPrefab, manager.m_aheadLevelPrefab,
+				manager.m_snoopy.gameObject, manager.m_spike.gameObject, manager.m_woodstock.gameObject })
+			shrunk.transform.localScale = new Vector3(fit, fit, 1);
+		foreach (Transform character in buttons.mapCharacters)
+			character.localScale = new Vector3(fit, fit, 1);
 	}
 
 	// The map's own AnimationManager objects (characters, chapter backgrounds): blank quads, no animation data.
@@ -234,6 +242,8 @@ public static partial class SceneBuilders {
 			select.m_bitmapText = number;
 			select.m_stars = Quads("Star", 5, go.transform);
 			go.AddComponent<UIButtonSound>();
+		} else {
+			number.text = "";
 		}
 		return FrameDriver.MakePrefab(go);
 	}

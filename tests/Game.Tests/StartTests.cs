@@ -84,11 +84,13 @@ public class StartTests
 			Start();
 			FrameDriver.Tap("titleScreen_Play");
 			FrameDriver.RunSeconds(30f);
-			var places = new HashSet<Vector2>();
+			var places = new List<Rect>();
 			foreach (Transform t in GameObject.Find("Chapter1").GetComponentsInChildren<Transform>())
 				if (t.name.EndsWith("Level(Clone)"))
-					places.Add(FrameDriver.ScreenRect(t.gameObject).Value.center);
+					places.Add(FrameDriver.ScreenRect(t.gameObject).Value);
 			Assert.Equal(15, places.Count);
+			foreach (Rect a in places)
+				Assert.Single(places, b => a.x < b.xMax && b.x < a.xMax && a.y < b.yMax && b.y < a.yMax);
 			Assert.True(FrameDriver.Tap("UnlockedLevel(Clone)"));
 			FrameDriver.RunSeconds(1f);
 			// The online briefing, or the offline one it turns into without a connection.

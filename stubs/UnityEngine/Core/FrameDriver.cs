@@ -228,13 +228,46 @@ namespace UnityEngine
 		{
 			var sb = new StringBuilder();
 			sb.AppendLine("level " + Application.loadedLevelName + ", frame " + Time.frameCount + ", time " + F(Time.time));
+			var texts = new HashSet<Transform>();
 			foreach (GameObject go in Engine.SceneObjects())
 			{
 				Renderer r = go.renderer;
 				if (!go.activeInHierarchy || r == null || !r.enabled)
 					continue;
-				sb.Append("  ").Append(go.transform.Path());
 				Rect? rect = ScreenRect(go);
+				if (rect != null && (rect.Value.xMax < 0 || rect.Value.yMax < 0 || rect.Value.x > Screen.width || rect.Value.y > Screen.height))
+					continue;
+				// A script's text drawn as one mesh per letter on its children (the game's bitmap texts): one line, the script's public string text.
+				Transform parent = go.transform.parent;
+				string scriptText = null;
+				if (go.GetComponent<TextMesh>() == null && parent != null && parent.renderer == null)
+				{
+					foreach (Component c in parent.GetComponents<Component>())
+					{
+						System.Reflection.FieldInfo f = c.GetType().GetField("text");
+						if (f != null && f.FieldType == typeof(string) && !(c is TextMesh))
+						{
+							scriptText = (string)f.GetValue(c);
+							break;
+						}
+					}
+				}
+				if (scriptText != null)
+				{
+					if (!texts.Add(parent))
+						continue;
+					for (int i = 0; i < parent.childCount; i++)
+					{
+						Transform letter = parent.GetChild(i);
+						Rect? other = letter.gameObject.activeInHierarchy && letter.renderer != null ? ScreenRect(letter.gameObject) : null;
+						if (rect != null && other != null)
+						{
+							float x = Math.Min(rect.Value.x, other.Value.x), y = Math.Min(rect.Value.y, other.Value.y);
+							rect = new Rect(x, y, Math.Max(rect.Value.xMax, other.Value.xMax) - x, Math.Max(rect.Value.yMax, other.Value.yMax) - y);
+						}
+					}
+				}
+				sb.Append("  ").Append((scriptText != null ? parent : go.transform).Path());
 				if (rect != null)
 					sb.Append(" [" + F(rect.Value.x) + " " + F(rect.Value.y) + " " + F(rect.Value.width) + " " + F(rect.Value.height) + "]");
 				Vector3 euler = go.transform.eulerAngles;
@@ -243,19 +276,8 @@ namespace UnityEngine
 				TextMesh text = go.GetComponent<TextMesh>();
 				if (text != null)
 					sb.Append(" \"" + text.text + "\"");
-				else if (go.transform.parent != null && go.transform.parent.renderer == null)
-				{
-					// A script's text drawn as a mesh on a child (the game's HUD texts): the script's public string text.
-					foreach (Component c in go.transform.parent.GetComponents<Component>())
-					{
-						System.Reflection.FieldInfo f = c.GetType().GetField("text");
-						if (f != null && f.FieldType == typeof(string) && !(c is TextMesh))
-						{
-							sb.Append(" \"" + f.GetValue(c) + "\"");
-							break;
-						}
-					}
-				}
+				else if (scriptText != null)
+					sb.Append(" \"" + scriptText + "\"");
 				sb.AppendLine();
 			}
 			foreach (GUIControl c in GUI.drawn)
