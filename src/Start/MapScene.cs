@@ -15,7 +15,7 @@ public static partial class SceneBuilders {
 	const int chapters = 3;
 
 	static ImportFNT mapFont;
-	static GameObject letterSeed;
+	static GameObject letterSeed, layerSeed;
 
 	static partial void RegisterMap() {
 		FrameDriver.RegisterScene("map", BuildMap);
@@ -27,6 +27,7 @@ public static partial class SceneBuilders {
 		GameObject font = new GameObject("Font");
 		mapFont = font.AddComponent<ImportFNT>();
 		letterSeed = Placeholders.Prefab("Letter");
+		layerSeed = FrameDriver.MakePrefab(new GameObject("Layer", typeof(MeshFilter), typeof(MeshRenderer)));
 
 		// MapManager (a Manager) marks its object DontDestroyOnLoad; as in Unity 4 a marked object that is
 		// not a root still goes with its root, so the map's manager dies with the map scene.
@@ -70,9 +71,8 @@ public static partial class SceneBuilders {
 
 		buttons.mapManager = manager;
 		buttons.music = ui.audio;
-		buttons.mapCharacters = new Transform[chapters];
+		buttons.mapCharacters = new Transform[chapters - 1];
 		GameObject mapImage = MapPackedImage(scene.transform);
-		GameObject layerSeed = FrameDriver.MakePrefab(new GameObject("Layer", typeof(MeshFilter), typeof(MeshRenderer)));
 		for (int i = 0; i < chapters; i++) {
 			GameObject chapter = new GameObject("Chapter" + (i + 1));
 			chapter.transform.parent = levels.transform;
@@ -81,7 +81,6 @@ public static partial class SceneBuilders {
 			item.mapButtons = buttons;
 			item.m_background = Character("Background", chapter.transform, PlayerProfile.LEVELS_PER_MAP + 1);
 			item.m_background.packedImage = mapImage;
-			item.m_background.meshSeed = layerSeed;
 			item.m_background.textAsset = MapBackgroundAnimation("Background" + (i + 1));
 			item.m_background.transform.localPosition = Vector3.zero;
 			item.m_background.renderer.enabled = false; // its layers draw it
@@ -92,10 +91,23 @@ public static partial class SceneBuilders {
 			item.m_sidekickPos = Placeholders.Quad("SidekickPos", chapter.transform);
 			item.m_sidekickPos.AddComponent<MapScreenItem>();
 			item.m_sidekickPos.transform.localScale = new Vector3(fit, fit, 1);
+			// The first chapter has no character: chapter n's (its blocker's, at its last level) is mapCharacters[n - 2].
+			if (i == 0)
+				continue;
+			// Its blank quad is the tap box MapButtons checks: 25x50 pixels, 50 pixels above the character's feet.
 			AnimationManager character = Character("Character", chapter.transform);
-			Placeholders.Add<AnimClips>(character.gameObject);
+			Mesh box = Mesh.Quad(0.25f, 0.5f);
+			Vector3[] corners = box.vertices;
+			for (int c = 0; c < corners.Length; c++)
+				corners[c].y += 0.5f;
+			box.vertices = corners;
+			box.RecalculateBounds();
+			character.GetComponent<MeshFilter>().sharedMesh = box;
+			character.transform.localPosition = Vector3.zero;
+			AnimClips clips = Placeholders.Add<AnimClips>(character.gameObject);
+			clips.textAssets = new TextAsset[] { BlankAnimation("CharacterIdle", 1), BlankAnimation("CharacterTap", 1) };
 			item.m_character = character;
-			buttons.mapCharacters[i] = character.transform;
+			buttons.mapCharacters[i - 1] = character.transform;
 		}
 
 		FillScreen(buttons);
@@ -122,7 +134,34 @@ public static partial class SceneBuilders {
 			r.transform.localPosition = Vector3.zero;
 		}
 		buttons.default_NextLifeText.gameObject.AddComponent<AutoWrap>();
+		foreach (BitmapText t in new BitmapText[] { buttons.buyLives_Title, buttons.buyLives2_Title, buttons.buySpecial_Title, buttons.buySpecial_DescRed,
+				buttons.mapBlocker_Title, buttons.mapBlocker2_Title, buttons.watchVideos_Title })
+			t.gameObject.AddComponent<AutoWrap>();
+		buttons.pause_Exit.gameObject.AddComponent<BouncePopAnimation>();
+		foreach (TextMesh t in new TextMesh[] { buttons.mapBlocker_TimerText, buttons.mapBlocker2_TimerText, buttons.nextClue_TimerText })
+			Overlay(t.transform, typeof(TextMesh));
+		// The clue pictures: one per blocker (levels 30, 45...) under each clue slot, each with its icon as first child.
+		foreach (Transform slot in new Transform[] { buttons.mapBlocker_ClueParent1, buttons.mapBlocker_ClueParent2, buttons.mapBlocker_ClueParent3,
+				buttons.mapBlocker2_ClueParent1, buttons.mapBlocker2_ClueParent2, buttons.mapBlocker2_ClueParent3, buttons.allFound_ClueParent1,
+				buttons.allFound_ClueParent2, buttons.allFound_ClueParent3, buttons.clueDiscovered_ClueParent, buttons.helpFriends_Clue1.transform,
+				buttons.helpFriends_Clue2.transform, buttons.helpFriends_Clue3.transform })
+			foreach (GameObject clue in Quads(slot.name + "_", chapters - 1, slot)) {
+				clue.transform.localPosition = new Vector3(0, 0, -0.01f);
+				clue.AddComponent<BouncePopAnimationLossy>();
+				Placeholders.Quad(clue.name + "Icon", clue.transform).transform.localPosition = new Vector3(0, 0, -0.01f);
+				clue.SetActive(false);
+			}
+		foreach (GameObject slot in new GameObject[] { buttons.watchVideos_ClueParent1, buttons.watchVideos_ClueParent2, buttons.watchVideos_ClueParent3 })
+			Placeholders.Quad(slot.name + "_Icon", slot.transform).AddComponent<BouncePopAnimation>().transform.localPosition = new Vector3(0, 0, -0.01f);
+		Anchored(buttons.buyBooster_Title.transform, 331);
 		Overlay(buttons.default_NextLifeText.transform, typeof(TextMesh));
+		// HighlightCurrency moves the currency button's holder and its text in depth through UIElements kept where they stand.
+		GameObject currencyHolder = new GameObject("default_PremiumCurrencyHolder");
+		currencyHolder.transform.parent = buttons.map.transform;
+		currencyHolder.transform.position = buttons.default_PremiumCurrency.transform.position;
+		buttons.default_PremiumCurrency.transform.parent = currencyHolder.transform;
+		Anchored(currencyHolder.transform);
+		Anchored(buttons.default_PremiumCurrencyText.transform);
 		// The support code's text field draws whenever it is enabled: it lives in its panel.
 		buttons.supportCodeClass.transform.parent = buttons.supportCode.transform;
 		// The scene opens on the title screen, the map and the black overlay; every pop-up starts hidden.
@@ -139,10 +178,12 @@ public static partial class SceneBuilders {
 			character.localScale = new Vector3(fit, fit, 1);
 	}
 
-	// The map's own AnimationManager objects (characters, chapter backgrounds): blank quads, no animation data.
+	// The map's own AnimationManager objects (characters, chapter backgrounds): blank quads, blank animations
+	// whose layers are made from one mesh seed.
 	static AnimationManager Character(string name, Transform parent, int layers = 1) {
 		GameObject go = Placeholders.Quad(name, parent);
 		AnimationManager anim = go.AddComponent<AnimationManager>();
+		anim.meshSeed = layerSeed;
 		anim.playOnAwake = false;
 		anim.textAsset = BlankAnimation(name, layers);
 		return anim;
@@ -263,6 +304,16 @@ public static partial class SceneBuilders {
 		text.font = mapFont;
 		text.meshSeed = letterSeed;
 		return text;
+	}
+
+	// A UIElement anchored where the object stands on the screen less its margin (the UI camera before the map shrinks it),
+	// disabled: it places the object only when the code asks.
+	static void Anchored(Transform t, int marginY = 0) {
+		UIElement e = t.gameObject.AddComponent<UIElement>();
+		e.enabled = false;
+		e.marginY = e.landscapeMarginY = marginY;
+		Vector3 p = t.position;
+		e.screenPos = e.landscapeScreenPos = new Vector3(0.5f + p.x * 100 / Screen.width, 0.5f + (p.y * 100 - marginY) / Screen.height, p.z);
 	}
 
 	// A first child on top of the object, with a renderer (or the given component).

@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Issue 9: the jobs of the title screen, the settings and the map, each played from the start as the host plays it.
+public class MapJobsTests : IDisposable
+{
+	readonly List<string> log = new List<string>();
+	string data;
+
+	public void Dispose()
+	{
+		Debug.sink = Console.WriteLine;
+	}
+
+	// A run of the app to the title screen, on a player's saved values (intro watched unless told) and level stars.
+	MapButtons Start(object[] prefs, params int[] stars)
+	{
+		MapButtons.firstLoadedGame = true;
+		MapButtons.lastPlayedMapIndex = -1;
+		PlayerProfile.hasBeenLoaded = false;
+		PlayerProfile.booster1 = PlayerProfile.booster2 = PlayerProfile.booster3 = false;
+		data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		FrameDriver.Reset(data);
+		PlayerPrefs.SetInt("hasWatchedIntro", 1);
+		for (int i = 0; i < prefs.Length; i += 2)
+		{
+			if (prefs[i + 1] is string)
+				PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
+			else
+				PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
+		}
+		if (stars.Length > 0)
+		{
+			// score.txt: header 1, a count, then stars and top score per level
+			Directory.CreateDirectory(data);
+			using (var w = new BinaryWriter(File.Create(Path.Combine(data, "score.txt"))))
+			{
+				w.Write(1);
+				w.Write((ushort)stars.Length);
+				foreach (int s in stars)
+				{
+					w.Write((byte)s);
+					w.Write(s * 1000);
+				}
+			}
+		}
+		return Restart();
+	}
+
+	MapButtons Start(params object[] prefs)
+	{
+		return Start(prefs, new int[0]);
+	}
+
+	// The app started again on the same saves.
+	MapButtons Restart()
+	{
+		MapButtons.firstLoadedGame = true;
+		PlayerProfile.hasBeenLoaded = false;
+		FrameDriver.Reset(data);
+		Debug.sink = log.Add;
+		SceneBuilders.Register();
+		FrameDriver.Start("LandingScene");
+		FrameDriver.RunSeconds(3f);
+		return Map();
+	}
+
+	static MapButtons Map()
+	{
+		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+	}
+
+	static MapButtons.GameState State()
+	{
+		return Map().GetState();
+	}
+
+	static string Text(string name)
+	{
+		GameObject go = FrameDriver.Find(name);
+		if (go.GetComponent<TextMesh>() != null)
+			return go.GetComponent<TextMesh>().text;
+		return go.GetComponent<BitmapText>() != null ? go.GetComponent<BitmapText>().text : go.GetComponent<UIText>().text;
+	}
+
+	static void Tap(string name, float seconds = 1f)
+	{
+		Assert.True(FrameDriver.Tap(name), name + " is not shown");
+		FrameDriver.RunSeconds(seconds);
+	}
+
+	static void TapAt(GameObject go, float seconds = 1f)
+	{
+		Vector2 c = FrameDriver.ScreenRect(go).Value.center;
+		FrameDriver.Click(c.x, c.y);
+		FrameDriver.RunSeconds(seconds);
+	}
+
+	static string LastURL()
+	{
+		return Application.openedURLs.LastOrDefault();
+	}
+
+	// The level buttons the current chapter shows, by level number.
+	static Dictionary<int, GameObject> LevelButtons(int chapter)
+	{
+		var buttons = new Dictionary<int, GameObject>();
+		foreach (Transform t in GameObject.Find("Chapter" + chapter).GetComponentsInChildren<Transform>())
+			if (t.name.EndsWith("Level(Clone)"))
+				buttons[(chapter - 1) * 15 + int.Parse(t.parent.name.Substring(t.parent.name.IndexOf("mapLevel") + 8))] = t.gameObject;
+		return buttons;
+	}
+
+	static int StarsShown(GameObject button)
+	{
+		return button.GetComponent<SelectLevel>().m_stars.Take(3).Count(s => s.activeSelf);
+	}
+
+	static float Alpha(string name)
+	{
+		return FrameDriver.Find(name).GetComponent<MeshFilter>().mesh.colors[0].a;
+	}
+
+	// What the level does when it ends: it records a won level's stars, then goes back to the map through
+	// MemoryCleaningScene (LevelStateMachine's win and ExitLevel).
+	static void LeaveLevel(int stars)
+	{
+		if (stars > 0)
+			PlayerProfile.CompletedLevel(LevelStateMachine.levelIndex, stars, stars * 3000);
+		PlayerProfile.ExitingLevel();
+		MemoryCleaner.targetScene = "Map";
+		Application.LoadLevel("MemoryCleaningScene");
+		FrameDriver.RunSeconds(4f);
+	}
+
+	[Fact]
+	public void TheStartCalibratesTheScreenAndShowsTheTitleInThePlayersLanguage()
+	{
+		Start("languagePrefix", "fr");
+		Assert.Equal(Screen.dpi, PlayerProfile.dpi);
+		Assert.Equal(MapButtons.GameState.TitleScreen, State());
+		Assert.Equal("Jouer", Text("titleScreen_PlayText"));
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
+	}
+
+	[Fact]
+	public void AFirstRunAsksToAcceptTheLicenceAndReadOpensTheTerms()
+	{
+		Start("hasWatchedIntro", 0);
+		Assert.Contains(log, l => l.StartsWith("Dialog: ") && l.Contains("[Read terms] [OK]"));
+		Assert.True(FrameDriver.Answer("Read terms"));
+		FrameDriver.RunSeconds(0.5f);
+		Assert.Contains("terms", LastURL());
+	}
+
+	[Fact]
+	public void PlayOnTheTitleShowsTheMapWithLivesNextLifeTimerAndCurrency()
+	{
+		DateTime now = DateTime.Now.AddMinutes(10);
+		Start("nLives", 3, "premiumCurrency", 42, "nextLife_yyyy", now.Year, "nextLife_mm", now.Month, "nextLife_dd", now.Day,
+			"nextLife_h", now.Hour, "nextLife_m", now.Minute, "nextLife_s", now.Second);
+		Tap("titleScreen_Play", 2f);
+		Assert.Equal(MapButtons.GameState.Default, State());
+		Assert.Equal("3", Text("default_nLives"));
+		Assert.Equal("42", Text("default_PremiumCurrencyText"));
+		Assert.StartsWith("09<size=55>M", Text("default_NextLifeText"));
+	}
+
+	[Fact]
+	public void HelpOpensItsPageInThePlayersLanguageAndMoreGamesItsPage()
+	{
+		Start("languagePrefix", "de");
+		Tap("titleScreen_Help", 0.5f);
+		Assert.EndsWith("/help/de", LastURL());
+		Tap("titleScreen_More", 0.5f);
+		Assert.Contains("games", LastURL());
+	}
+
+	[Fact]
+	public void SettingsToggleMusicAndSoundChangeLanguageOpenInfoAndLegalAndKeepThemAfterARestart()
+	{
+		Start();
+		Tap("titleScreen_Settings");
+		Tap("settings_Music");
+		Tap("settings_Sound");
+		Assert.False(Map().music.enabled);
+		Tap("settings_Info");
+		Assert.Equal(MapButtons.GameState.Info, State());
+		Tap("info_Close");
+		Tap("settings_Legal");
+		Tap("legal_PrivacyPolicy", 0.5f);
+		Assert.Contains("privacy", LastURL());
+		Tap("legal_TermsOfUse", 0.5f);
+		Assert.Contains("terms", LastURL());
+		Tap("legal_Close");
+		Tap("settings_Languages");
+		Tap("language_IT");
+		Tap("language_Close");
+		Tap("settings_Close");
+		Assert.Equal(MapButtons.GameState.TitleScreen, State());
+		Assert.Equal("Gioca", Text("titleScreen_PlayText"));
+
+		Restart();
+		Assert.Equal(0, PlayerProfile.musicVolume);
+		Assert.Equal(0, PlayerProfile.soundVolume);
+		Assert.False(Map().music.enabled);
+		Assert.Equal("Gioca", Text("titleScreen_PlayText"));
+	}
+
+	[Fact]
+	public void EscapeOnTheTitleAsksToQuitAndYesQuits()
+	{
+		Start();
+		FrameDriver.Key("Escape");
+		FrameDriver.RunSeconds(0.5f);
+		Assert.Equal(MapButtons.GameState.ExitGame, State());
+		Tap("exitGame_yes");
+		Assert.True(Application.hasQuit);
+	}
+
+	[Fact]
+	public void TheMapShowsFinishedCurrentAndLockedLevelsAndMovesBetweenChapters()
+	{
+		Start(new object[] { "Progress", 5 }, 3, 2, 1, 3);
+		Tap("titleScreen_Play", 2f);
+		Dictionary<int, GameObject> levels = LevelButtons(1);
+		Assert.Equal(new[] { 3, 2, 1, 3 }, Enumerable.Range(1, 4).Select(l => StarsShown(levels[l])));
+		Assert.All(Enumerable.Range(1, 4), l => Assert.Equal("FinishedLevel(Clone)", levels[l].name));
+		Assert.Equal("UnlockedLevel(Clone)", levels[5].name);
+		Assert.All(Enumerable.Range(6, 10), l => Assert.Equal("AheadLevel(Clone)", levels[l].name));
+		Assert.Equal(0.5f, Alpha("default_Prev"));
+		Assert.Equal(1f, Alpha("default_Next"));
+
+		Tap("default_Next", 2f);
+		Tap("default_Next", 2f);
+		Assert.Equal(2, MapManager.Instance.m_currentMap);
+		Assert.Equal(0.5f, Alpha("default_Next"));
+		Assert.Equal(1f, Alpha("default_Prev"));
+		// dragging up the screen goes back a chapter
+		FrameDriver.Drag(320, 300, 320, 800);
+		FrameDriver.RunSeconds(2f);
+		Assert.Equal(1, MapManager.Instance.m_currentMap);
+		Assert.Equal("31 - 45", Text("default_nextText"));
+	}
+}
