@@ -23,6 +23,7 @@ public class MapJobsTests : IDisposable
 		MapButtons.lastPlayedMapIndex = -1;
 		PlayerProfile.hasBeenLoaded = false;
 		PlayerProfile.booster1 = PlayerProfile.booster2 = PlayerProfile.booster3 = false;
+		PlayerProfile.mapBlockerCleared = false;
 		data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		FrameDriver.Reset(data);
 		PlayerPrefs.SetInt("hasWatchedIntro", 1);
@@ -245,5 +246,191 @@ public class MapJobsTests : IDisposable
 		FrameDriver.RunSeconds(2f);
 		Assert.Equal(1, MapManager.Instance.m_currentMap);
 		Assert.Equal("31 - 45", Text("default_nextText"));
+	}
+
+	[Fact]
+	public void ALevelOrPlayOnTheMapOpensItsBriefingWithNumberTargetStarsAndText()
+	{
+		Start(new object[] { "Progress", 10 }, 3, 3, 3, 3, 3, 3, 3, 2, 3);
+		Tap("titleScreen_Play", 2f);
+		Tap("default_Play");
+		Assert.Equal(MapButtons.GameState.PreGame, State());
+		Assert.Equal("LEVEL 10", Text("preGame_Title"));
+		Assert.Equal("8000", Text("preGame_ScoreTarget"));
+		Assert.Equal("Bring down all the ingredients!", Text("preGame_Description"));
+		Tap("preGame_Close");
+		TapAt(LevelButtons(1)[8]);
+		Assert.Equal("LEVEL 8", Text("preGame_Title"));
+		Assert.True(Map().preGame_star2.enabled);
+		Assert.False(Map().preGame_star3.enabled);
+		Tap("preGame_Close");
+		TapAt(LevelButtons(1)[5]);
+		Assert.Equal("LEVEL 5", Text("preGame_Title"));
+		Assert.Equal("Learn how to make a rainbow swirl!", Text("preGame_Description"));
+	}
+
+	[Fact]
+	public void BoostersInStockToggleAndTheBuyBoosterPanelSellsAPackOrSendsToTheShop()
+	{
+		Start("Progress", 10, "nBooster2", 2, "premiumCurrency", 20);
+		Tap("titleScreen_Play", 2f);
+		Tap("default_Play");
+		Tap("preGame_BoosterStripes");
+		Assert.True(PlayerProfile.booster1);
+		Tap("preGame_BoosterStripes");
+		Assert.False(PlayerProfile.booster1);
+		Tap("preGame_BoosterPopping");
+		Assert.Equal(MapButtons.GameState.BuyBooster, State());
+		Tap("buyBooster_Yes");
+		Assert.Equal(MapButtons.GameState.PreGame, State());
+		Assert.Equal(3, PlayerPrefs.GetInt("nBooster3"));
+		Assert.Equal(5, PlayerPrefs.GetInt("premiumCurrency"));
+		Assert.True(PlayerProfile.booster2);
+		Tap("preGame_BoosterSwirl");
+		Tap("buyBooster_Yes");
+		Assert.Equal(MapButtons.GameState.Currency, State());
+		Assert.Equal(0, PlayerProfile.nBooster1);
+	}
+
+	[Fact]
+	public void PlayOnTheBriefingGoesToTheLevelAndWithoutLivesTheLivesPanelRefillsThem()
+	{
+		DateTime later = DateTime.Now.AddMinutes(10);
+		Start("Progress", 10, "nLives", 0, "premiumCurrency", 20, "nextLife_yyyy", later.Year, "nextLife_mm", later.Month,
+			"nextLife_dd", later.Day, "nextLife_h", later.Hour, "nextLife_m", later.Minute, "nextLife_s", later.Second);
+		Tap("titleScreen_Play", 2f);
+		Tap("default_Play");
+		Tap("preGame_Play");
+		Assert.Equal(MapButtons.GameState.BuyLives2, State());
+		Tap("buyLives2_Yes");
+		Assert.Equal(PlayerProfile.MAX_LIVES, PlayerPrefs.GetInt("nLives"));
+		Assert.Equal(10, PlayerPrefs.GetInt("premiumCurrency"));
+		Assert.Equal(MapButtons.GameState.PreGame, State());
+		Tap("preGame_Play", 0.5f);
+		Assert.Equal("MemoryCleaningScene", Application.loadedLevelName);
+		FrameDriver.RunSeconds(4f);
+		Assert.Null(Map());
+		Assert.Equal(10, LevelStateMachine.levelIndex);
+		Assert.NotNull(GameObject.FindObjectOfType(typeof(Match3)));
+	}
+
+	[Fact]
+	public void PauseOnTheMapReturnsOrExitsToTheTitle()
+	{
+		Start();
+		Tap("titleScreen_Play", 2f);
+		Tap("default_Pause");
+		Assert.Equal(MapButtons.GameState.Pause, State());
+		Tap("pause_Return");
+		Assert.Equal(MapButtons.GameState.Default, State());
+		FrameDriver.Key("Escape");
+		FrameDriver.RunSeconds(1f);
+		Tap("pause_Exit");
+		Assert.Equal(MapButtons.GameState.TitleScreen, State());
+	}
+
+	[Fact]
+	public void TappingTheChapterCharacterPlaysItsAnimation()
+	{
+		Start("Progress", 16);
+		Tap("titleScreen_Play", 2f);
+		Assert.Equal(1, MapManager.Instance.m_currentMap);
+		AnimClips character = Map().mapCharacters[0].GetComponent<AnimClips>();
+		Assert.Equal(0, character.currentClip);
+		Tap("Character", 0.1f);
+		Assert.Equal(1, character.currentClip);
+		FrameDriver.RunSeconds(2f);
+		Assert.Equal(0, character.currentClip);
+	}
+
+	[Fact]
+	public void ReachingAMilestoneLevelTheRatePromptOpensTheStoreOrMovesTheMilestone()
+	{
+		foreach (string answer in new[] { "Rate now", "No, thanks" })
+		{
+			// Level 8 won brings progress to the milestone, level 9.
+			Start("Progress", 8);
+			Tap("titleScreen_Play", 2f);
+			Tap("default_Play");
+			Tap("preGame_Play", 4f);
+			int urls = Application.openedURLs.Count;
+			LeaveLevel(3);
+			Assert.Contains(log, l => l.StartsWith("Dialog: Rate us") && l.Contains("[Rate now] [No, thanks]"));
+			Assert.True(FrameDriver.Answer(answer));
+			FrameDriver.RunSeconds(0.5f);
+			Assert.Equal(answer == "Rate now" ? 32 : 36, PlayerPrefs.GetInt("ratingsNextLevel"));
+			Assert.Equal(answer == "Rate now" ? urls + 1 : urls, Application.openedURLs.Count);
+			if (answer == "Rate now")
+				Assert.Contains("play.google.com", LastURL());
+		}
+	}
+
+	[Fact]
+	public void TheChapterBlockerTellsItsStoryThenSkipForCurrencyUnlocksTheNextChapter()
+	{
+		Start("Progress", 30, "blockerProgress", 0, "premiumCurrency", 20);
+		Tap("titleScreen_Play", 2f);
+		Assert.Equal(MapButtons.GameState.ThoughtBubble, State());
+		FrameDriver.Click(320, 300);
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(MapButtons.GameState.SpeechBubble, State());
+		FrameDriver.Click(320, 300);
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(MapButtons.GameState.MapBlocker2, State());
+		Assert.Equal("15", Text("mapBlocker2_SkipCost"));
+		Tap("mapBlocker2_Skip");
+		Assert.Equal(MapButtons.GameState.AllFound, State());
+		Assert.Equal(5, PlayerPrefs.GetInt("premiumCurrency"));
+		Tap("allFound_Next", 3f);
+		Assert.Equal(MapButtons.GameState.Default, State());
+		Assert.Equal(31, PlayerPrefs.GetInt("Progress"));
+		Assert.Equal(45, PlayerProfile.blockerLevel);
+		Assert.Equal(2, MapManager.Instance.m_currentMap);
+		Assert.Equal("UnlockedLevel(Clone)", LevelButtons(3)[31].name);
+
+		// Short of currency, Skip opens the shop.
+		Start("Progress", 30, "blockerProgress", 0, "premiumCurrency", 5);
+		Tap("titleScreen_Play", 2f);
+		FrameDriver.Click(320, 300);
+		FrameDriver.RunSeconds(1f);
+		FrameDriver.Click(320, 300);
+		FrameDriver.RunSeconds(1f);
+		Tap("mapBlocker2_Skip");
+		Assert.Equal(MapButtons.GameState.Currency, State());
+	}
+
+	[Fact]
+	public void TheNextClueCountdownTogglesNotifyMeAndWhenItRunsOutOffersTheVideo()
+	{
+		DateTime tomorrow = DateTime.Now.AddDays(1);
+		Start("Progress", 30, "blockerProgress", 1, "lastBlockerProgress", 1, "nextClue_yyyy", tomorrow.Year, "nextClue_mm", tomorrow.Month,
+			"nextClue_dd", tomorrow.Day, "nextClue_h", tomorrow.Hour, "nextClue_m", tomorrow.Minute, "nextClue_s", tomorrow.Second);
+		Tap("titleScreen_Play", 2f);
+		Assert.Equal(MapButtons.GameState.MapBlocker2, State());
+		Tap("mapBlocker2_ContinueSearch");
+		Assert.Equal(MapButtons.GameState.NextClue, State());
+		Tap("nextClue_NotifyMe");
+		Assert.Equal(0, PlayerPrefs.GetInt("notify"));
+		Tap("nextClue_NotifyMe");
+		Assert.Equal(1, PlayerPrefs.GetInt("notify"));
+		// the day goes by
+		PlayerProfile.nextClue = DateTime.Now;
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(MapButtons.GameState.WatchVideos, State());
+	}
+
+	[Fact]
+	public void ComingBackFromALevelShowsTheChapterPlayedWithItsNewStars()
+	{
+		Start(new object[] { "Progress", 16 }, 3, 3, 3, 3, 3, 3, 3, 3, 3, 1);
+		Tap("titleScreen_Play", 2f);
+		Tap("default_Prev", 2f);
+		TapAt(LevelButtons(1)[10]);
+		Assert.Equal("LEVEL 10", Text("preGame_Title"));
+		Tap("preGame_Play", 4f);
+		LeaveLevel(3);
+		Assert.Equal(MapButtons.GameState.Default, State());
+		Assert.Equal(0, MapManager.Instance.m_currentMap);
+		Assert.Equal(3, StarsShown(LevelButtons(1)[10]));
 	}
 }
