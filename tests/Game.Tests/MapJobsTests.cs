@@ -368,8 +368,12 @@ public class MapJobsTests : IDisposable
 	[Fact]
 	public void TheChapterBlockerTellsItsStoryThenSkipForCurrencyUnlocksTheNextChapter()
 	{
-		Start("Progress", 30, "blockerProgress", 0, "premiumCurrency", 20);
+		// Level 30 won: the blocker's first clue is set and the map opens on its story.
+		Start("Progress", 30, "premiumCurrency", 20);
 		Tap("titleScreen_Play", 2f);
+		Tap("default_Play");
+		Tap("preGame_Play", 4f);
+		LeaveLevel(3);
 		Assert.Equal(MapButtons.GameState.ThoughtBubble, State());
 		FrameDriver.Click(320, 300);
 		FrameDriver.RunSeconds(1f);
@@ -400,7 +404,7 @@ public class MapJobsTests : IDisposable
 	}
 
 	[Fact]
-	public void TheNextClueCountdownTogglesNotifyMeAndWhenItRunsOutOffersTheVideo()
+	public void TheBlockerTimersNotifyMeAndRunOutToTheNextVideoOrInTheOtherModelClearIt()
 	{
 		DateTime tomorrow = DateTime.Now.AddDays(1);
 		Start("Progress", 30, "blockerProgress", 1, "lastBlockerProgress", 1, "nextClue_yyyy", tomorrow.Year, "nextClue_mm", tomorrow.Month,
@@ -417,6 +421,16 @@ public class MapJobsTests : IDisposable
 		PlayerProfile.nextClue = DateTime.Now;
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal(MapButtons.GameState.WatchVideos, State());
+
+		// In the other model (the QA menu's second AB group) the blocker clears itself once its time has run out.
+		DateTime yesterday = DateTime.Now.AddDays(-1);
+		Start("Progress", 30, "blockerProgress", 1, "lastBlockerProgress", 1, "allClues_yyyy", yesterday.Year, "allClues_mm", yesterday.Month,
+			"allClues_dd", yesterday.Day, "allClues_h", yesterday.Hour, "allClues_m", yesterday.Minute, "allClues_s", yesterday.Second);
+		PlayerProfile.monetizationModel = 1;
+		Tap("titleScreen_Play", 2f);
+		Assert.Equal(MapButtons.GameState.AllFound, State());
+		Tap("allFound_Next", 3f);
+		Assert.Equal(31, PlayerPrefs.GetInt("Progress"));
 	}
 
 	[Fact]
