@@ -171,6 +171,8 @@ public static partial class SceneBuilders {
 				panel.SetActive(false);
 		}
 		ui.transform.localScale = new Vector3(fit, fit, 1);
+		// UIText sizes its letters in the camera's pixels: the shrunk root would shrink them twice.
+		buttons.default_nLives.pixelSize = 1 / fit;
 		foreach (GameObject shrunk in new GameObject[] { manager.m_unlockedLevelPrefab, manager.m_finishedLevelPrefab, manager.m_aheadLevelPrefab,
 				manager.m_snoopy.gameObject, manager.m_spike.gameObject, manager.m_woodstock.gameObject })
 			shrunk.transform.localScale = new Vector3(fit, fit, 1);
@@ -354,6 +356,12 @@ public static partial class SceneBuilders {
 			Object made;
 			if (f.FieldType == typeof(BitmapText)) {
 				made = Text(f.Name, owner);
+			} else if (f.FieldType == typeof(UIText)) {
+				// A UIText draws its own text object.
+				GameObject go = new GameObject(f.Name);
+				go.transform.parent = owner;
+				go.transform.localPosition = new Vector3(0, 0, -0.01f);
+				made = go.AddComponent<UIText>();
 			} else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(MapButtons).Assembly) {
 				made = Placeholders.Add(Placeholders.Quad(f.Name, owner), f.FieldType);
 			} else {
