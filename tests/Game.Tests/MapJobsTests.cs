@@ -14,6 +14,10 @@ public class MapJobsTests : IDisposable
 	public void Dispose()
 	{
 		Debug.sink = Console.WriteLine;
+		// Later tests' saves carry the profile's stars: leave none.
+		for (int i = 0; i < 45; i++)
+			if (PlayerProfile.GetStars(i) > 0)
+				PlayerProfile.SetStarValue(i, 0, 0);
 	}
 
 	// A run of the app to the title screen, on a player's saved values (intro watched unless told) and level stars.
