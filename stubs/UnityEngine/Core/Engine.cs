@@ -509,7 +509,8 @@ namespace UnityEngine
 
 		// ---- levels ----
 
-		// A level loads at the end of the frame that asks for it; an additive load carries an operation.
+		// A level loads at the end of the frame that asks for it; an additive load carries an operation. A load
+		// asked for while a level loads (in an Awake) waits for the next frame's end, after the loaded scripts' Start.
 		internal static void RequestLevel(string name, bool additive, AsyncOperation operation)
 		{
 			pendingLevels.Add(new PendingLevel { name = name, additive = additive, operation = operation });
@@ -517,10 +518,10 @@ namespace UnityEngine
 
 		static void LoadPendingLevels()
 		{
-			while (pendingLevels.Count > 0)
+			List<PendingLevel> now = pendingLevels.ToList();
+			pendingLevels.Clear();
+			foreach (PendingLevel next in now)
 			{
-				PendingLevel next = pendingLevels[0];
-				pendingLevels.RemoveAt(0);
 				LoadLevelNow(next.name, next.additive);
 				if (next.operation != null)
 					next.operation.done = true;
