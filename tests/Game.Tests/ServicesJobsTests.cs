@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The services' jobs as the started game does them: the profile across starts, lives, languages, the social
+// and server paths, purchases, spending, ads, analytics, native dialogs and sound.
+public class ServicesJobsTests : IDisposable
+{
+	readonly List<string> log = new List<string>();
+
+	public void Dispose()
+	{
+		Debug.sink = Console.WriteLine;
+	}
+
+	static string NewData()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	// A run of the app on that data folder, as the host starts it, to the title screen.
+	MapButtons Start(string data)
+	{
+		MapButtons.firstLoadedGame = true;
+		PlayerProfile.hasBeenLoaded = false;
+		FrameDriver.Reset(data);
+		Debug.sink = log.Add;
+		SceneBuilders.Register();
+		FrameDriver.Start("LandingScene");
+		FrameDriver.RunSeconds(3f);
+		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+	}
+
+	static void PlayerPref(string key, int value)
+	{
+		PlayerPrefs.SetInt(key, value);
+	}
+
+	[Fact]
+	public void ProgressCurrencyItemsLivesLanguageVolumesAndStarsSurviveARestart()
+	{
+		string data = NewData();
+		Start(data);
+		PlayerProfile.SetProgress(12);
+		PlayerProfile.AddCurrency(13);
+		PlayerProfile.AddBooster(2, 2);
+		PlayerProfile.AddPowerup(3, 4);
+		PlayerProfile.LifeLost();
+		PlayerProfile.SetLocalization("fr");
+		PlayerProfile.SetMusicVolume(0);
+		PlayerProfile.SetSoundVolume(0);
+		PlayerProfile.CompletedLevel(4, 2, 4321);
+		int coins = PlayerProfile.premiumCurrency;
+		// another run: the statics start over
+		PlayerProfile.progress = 1;
+		PlayerProfile.premiumCurrency = PlayerProfile.nBooster2 = PlayerProfile.nPowerup3 = 0;
+		PlayerProfile.nLives = 5;
+		PlayerProfile.languagePrefix = "en";
+		PlayerProfile.musicVolume = PlayerProfile.soundVolume = 1;
+		foreach (string field in new[] { "stars", "topScore" })
+			Array.Clear((int[])typeof(PlayerProfile).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+		Start(data);
+		Assert.Equal(12, PlayerProfile.progress);
+		Assert.Equal(coins, PlayerProfile.premiumCurrency);
+		Assert.Equal(2, PlayerProfile.nBooster2);
+		Assert.Equal(4, PlayerProfile.nPowerup3);
+		Assert.Equal(4, PlayerProfile.nLives);
+		Assert.Equal("fr", PlayerProfile.languagePrefix);
+		Assert.Equal("Jouer", Localization.Get("play"));
+		Assert.Equal(0, PlayerProfile.musicVolume);
+		Assert.Equal(0, PlayerProfile.soundVolume);
+		Assert.Equal(2, PlayerProfile.GetStars(3));
+		Assert.Equal(4321, PlayerProfile.GetScore(3));
+	}
+
+	static void SetPrefTime(string key, DateTime t)
+	{
+		PlayerPrefs.SetInt(key + "_dd", t.Day);
+		PlayerPrefs.SetInt(key + "_mm", t.Month);
+		PlayerPrefs.SetInt(key + "_yyyy", t.Year);
+		PlayerPrefs.SetInt(key + "_h", t.Hour);
+		PlayerPrefs.SetInt(key + "_m", t.Minute);
+		PlayerPrefs.SetInt(key + "_s", t.Second);
+	}
+
+	[Fact]
+	public void ALostLifeComesBackWithTimeARefillFillsThemAndNoLivesSchedulesTheLivesFullNotice()
+	{
+		string data = NewData();
+		Start(data);
+		PlayerProfile.RestoreLives();
+		PlayerProfile.LifeLost();
+		PlayerProfile.LifeLost();
+		Assert.Equal(3, PlayerProfile.nLives);
+		// the next life was due 45 minutes ago: at three lives the fourth takes 40 of them, the fifth 50 more
+		SetPrefTime("nextLife", DateTime.Now.AddMinutes(-45));
+		Start(data);
+		Assert.Equal(4, PlayerProfile.nLives);
+		for (int i = 0; i < 4; i++)
+			PlayerProfile.LifeLost();
+		// the buy-lives panel closed with no lives left, as MapButtons does
+		PlayerProfile.pesterLives = true;
+		PlayerProfile.ResendPester();
+		Assert.Contains("Notification in 8999 s: Snoopy's Sugar Drop / " + Localization.Get("notify_lives") + " (icon48)", log);
+		PlayerProfile.pesterLives = false;
+		PlayerProfile.RestoreLives();
+		Start(data);
+		Assert.Equal(PlayerProfile.MAX_LIVES, PlayerProfile.nLives);
+	}
+
+	// The visible texts of the screen: the quoted text of each line of the screen dump.
+	static List<string> ShownTexts()
+	{
+		return FrameDriver.Dump().Split('\n').Where(l => l.EndsWith("\"")).Select(l => l.Substring(l.IndexOf('"') + 1).TrimEnd('"')).ToList();
+	}
+
+	[Fact]
+	public void TheTitleScreenShowsTheChosenLanguagesTextsAndAMissingKeyWarns()
+	{
+		string data = NewData();
+		Directory.CreateDirectory(data);
+		File.WriteAllText(Path.Combine(data, "playerprefs.txt"), "languagePrefix\ts\tde\n");
+		Start(data);
+		// the language's file over the universal one, as Localization.Load reads them; level numbers are no words
+		HashSet<string> german = new HashSet<string>(File.ReadAllLines("Resources/de.txt").Concat(File.ReadAllLines("Resources/universal.txt")).Select(l => l.Substring(l.IndexOf("= ") + 2)));
+		List<string> shown = ShownTexts();
+		Assert.Contains("Spielen", shown);
+		Assert.All(shown.Where(text => !text.All(char.IsDigit)), text => Assert.Contains(text, german));
+		Assert.Equal("", Localization.Get("no_such_text"));
+		Assert.Contains("Warning: Localization Error! Key not found: no_such_text", log);
+	}
+}
