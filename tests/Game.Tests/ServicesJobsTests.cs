@@ -132,4 +132,50 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal("", Localization.Get("no_such_text"));
 		Assert.Contains("Warning: Localization Error! Key not found: no_such_text", log);
 	}
+
+	static SocialUserData Me()
+	{
+		return SocialManager.Instance.GetUserData(SocialType.FACEBOOK);
+	}
+
+	static int Friends()
+	{
+		return SocialManager.Instance.GetFriends(SocialType.FACEBOOK).Count;
+	}
+
+	[Fact]
+	public void FacebookSignInFromTheTitleGivesTheGiftAndSignOutFromSettingsClearsTheFriends()
+	{
+		string data = NewData();
+		string player = Environment.GetEnvironmentVariable("FACEBOOK_PLAYER_FILE");
+		Environment.SetEnvironmentVariable("FACEBOOK_PLAYER_FILE", Path.Combine(data, "nobody.json"));
+		try
+		{
+			Start(data);
+			FrameDriver.Answer("OK");
+			Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
+			FrameDriver.RunSeconds(0.5f);
+			Assert.Equal("Facebook / " + Localization.Get("no_connection") + " [OK]", AndroidBridge.OpenDialog);
+			FrameDriver.Answer("OK");
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("FACEBOOK_PLAYER_FILE", player);
+		}
+		int boosters = PlayerProfile.nBooster2, powerups = PlayerProfile.nPowerup3;
+		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(boosters + 1, PlayerProfile.nBooster2);
+		Assert.Equal(powerups + 1, PlayerProfile.nPowerup3);
+		Assert.Equal("Alex Sample", Me().PlayerName);
+		Assert.Equal(2, Friends());
+		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Contains(Localization.Get("log_out"), ShownTexts());
+		Assert.True(FrameDriver.Tap("settings_Facebook"));
+		Assert.True(FrameDriver.Answer("OK"));
+		FrameDriver.RunSeconds(0.5f);
+		Assert.Equal(0, Friends());
+		Assert.Equal("", Me().Id);
+	}
 }
