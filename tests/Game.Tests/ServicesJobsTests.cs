@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using ServerNamespace;
 using Xunit;
+using Debug = UnityEngine.Debug;
 
 // The services' jobs as the started game does them: the profile across starts, lives, languages, the social
 // and server paths, purchases, spending, ads, analytics, native dialogs and sound.
@@ -177,5 +180,73 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(0.5f);
 		Assert.Equal(0, Friends());
 		Assert.Equal("", Me().Id);
+	}
+
+	const string Robin = "100000000000002";
+
+	// Runs frames until done() or 10 s have passed, as the server's replies come over HTTP.
+	static bool Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
+		{
+			FrameDriver.Frame();
+			System.Threading.Thread.Sleep(2);
+		}
+		return done();
+	}
+
+	// A friend's game on the server, saved as the game saves it, with that progress and a score on each level.
+	static void SaveOnServer(string id, int progress, int score)
+	{
+		PlayerProfile.SetProgress(progress);
+		for (int i = 0; i < progress; i++)
+			PlayerProfile.SetStarValue(i, i < progress - 1 ? 2 : 0, i < progress - 1 ? score : 0);
+		bool saved = false;
+		GameManager.Instance.StartCoroutine(Server.Connection.SaveGameData(id, progress, "version:v1.5.0;id:" + id + ";level:" + progress + ";currency:20", PlayerProfile.GetPublicData(), PlayerProfile.Save(), true, ok => saved = ok, (c, t, i) => { }));
+		Assert.True(Until(() => saved));
+	}
+
+	static SelectLevel LevelButton(int level)
+	{
+		return GameObject.FindObjectsOfType(typeof(SelectLevel)).Cast<SelectLevel>().First(b => b.trueLevelIndex == level);
+	}
+
+	[Fact]
+	public void FriendsProgressFromTheServerShowsOnTheMapAndTheLeaderboardAndSurvivesAnOfflineStart()
+	{
+		string data = NewData();
+		Start(data);
+		// Robin has played to level 4: his last level played is the third
+		SaveOnServer(Robin, 4, 900);
+		// the player is at level 4 too, with 500 on each level
+		for (int i = 0; i < 3; i++)
+			PlayerProfile.SetStarValue(i, 2, 500);
+		Start(data);
+		FrameDriver.Answer("OK");
+		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
+		Assert.True(Until(() => LevelButton(3).facebookID == Robin));
+		FrameDriver.RunSeconds(1f);
+		// an earlier test's game of this player on the server is not restored
+		FrameDriver.Answer("Cancel");
+		// the briefing of level 3 lists Robin above the player
+		Assert.True(FrameDriver.Tap("titleScreen_Play"));
+		FrameDriver.RunSeconds(1f);
+		Rect button = FrameDriver.ScreenRect(LevelButton(3).gameObject).Value;
+		FrameDriver.Click(button.center.x, button.center.y);
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal("Robin\n900", FrameDriver.Find("preGame2_FriendText1").GetComponent<TextMesh>().text);
+		Assert.Equal(Localization.Get("you") + "\n500", FrameDriver.Find("preGame2_FriendText2").GetComponent<TextMesh>().text);
+		int port = StandIn.Server.Port;
+		StandIn.Server.Stop();
+		try
+		{
+			Start(data);
+			Assert.Equal(Robin, LevelButton(3).facebookID);
+		}
+		finally
+		{
+			StandIn.Listen(port);
+		}
 	}
 }
