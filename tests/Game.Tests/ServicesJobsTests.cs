@@ -55,7 +55,7 @@ public class ServicesJobsTests : IDisposable
 		PlayerProfile.SetLocalization("fr");
 		PlayerProfile.SetMusicVolume(0);
 		PlayerProfile.SetSoundVolume(0);
-		PlayerProfile.CompletedLevel(4, 2, 4321);
+		PlayerProfile.CompletedLevel(40, 2, 4321);
 		int coins = PlayerProfile.premiumCurrency;
 		// another run: the statics start over
 		PlayerProfile.progress = 1;
@@ -75,8 +75,8 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal("Jouer", Localization.Get("play"));
 		Assert.Equal(0, PlayerProfile.musicVolume);
 		Assert.Equal(0, PlayerProfile.soundVolume);
-		Assert.Equal(2, PlayerProfile.GetStars(3));
-		Assert.Equal(4321, PlayerProfile.GetScore(3));
+		Assert.Equal(2, PlayerProfile.GetStars(39));
+		Assert.Equal(4321, PlayerProfile.GetScore(39));
 	}
 
 	static void SetPrefTime(string key, DateTime t)
