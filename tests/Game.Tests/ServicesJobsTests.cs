@@ -249,4 +249,61 @@ public class ServicesJobsTests : IDisposable
 			StandIn.Listen(port);
 		}
 	}
+
+	static MapButtons Map()
+	{
+		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+	}
+
+	// Signs in from the title screen, past the licence, and leaves an earlier test's game of this player on
+	// the server unrestored.
+	static void SignIn()
+	{
+		FrameDriver.Answer("OK");
+		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
+		Until(() => AndroidBridge.OpenDialog != null);
+		FrameDriver.Answer("Cancel");
+		FrameDriver.RunSeconds(1f);
+	}
+
+	bool Saved()
+	{
+		return log.Contains("SaveGameDataSuccess wasSuccessful:True");
+	}
+
+	[Fact]
+	public void TheGameIsSavedOnTheServerOnTheMapAndAfterAPurchaseAndRestoredOnAFreshInstall()
+	{
+		string data = NewData();
+		Start(data);
+		SignIn();
+		PlayerProfile.SetProgress(9);
+		// the next start, still signed in, enters the map
+		Start(data);
+		Assert.True(Until(Saved));
+		int coins = PlayerProfile.premiumCurrency;
+		log.Clear();
+		IAPManager.paidInTests = true;
+		try
+		{
+			Map().gameObject.SendMessage("PerformIAP", "Bundle");
+			Assert.True(Until(Saved));
+		}
+		finally
+		{
+			IAPManager.paidInTests = false;
+		}
+		// another device: the sign-in offers the server's game, and Yes takes it and reloads the map
+		Start(NewData());
+		Assert.Equal(1, PlayerProfile.progress);
+		FrameDriver.Answer("OK");
+		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
+		Assert.True(Until(() => AndroidBridge.OpenDialog != null));
+		Assert.Equal(Localization.Get("restore_game_confirm_title") + " / Level: 9\nCoins: " + (coins + 50) + "\nVersion: v1.5.0 [OK] [Cancel]", AndroidBridge.OpenDialog);
+		Assert.True(FrameDriver.Answer("OK"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(9, PlayerProfile.progress);
+		Assert.Equal(coins + 50, PlayerProfile.premiumCurrency);
+		Assert.Equal("map", Application.loadedLevelName);
+	}
 }
