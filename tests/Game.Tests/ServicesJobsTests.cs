@@ -255,13 +255,14 @@ public class ServicesJobsTests : IDisposable
 		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
 	}
 
-	// Signs in from the title screen, past the licence, and leaves an earlier test's game of this player on
-	// the server unrestored.
-	static void SignIn()
+	// Signs in from the title screen, past the licence (shown by the map before and after the unsupported-device
+	// detour), and leaves an earlier test's game of this player on the server unrestored.
+	void SignIn()
 	{
-		FrameDriver.Answer("OK");
+		while (FrameDriver.Answer("OK"))
+			;
 		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
-		Until(() => AndroidBridge.OpenDialog != null);
+		Assert.True(Until(() => AndroidBridge.OpenDialog != null || log.Any(l => l.StartsWith("LoadGameOnServerFail"))));
 		FrameDriver.Answer("Cancel");
 		FrameDriver.RunSeconds(1f);
 	}
@@ -296,7 +297,8 @@ public class ServicesJobsTests : IDisposable
 		// another device: the sign-in offers the server's game, and Yes takes it and reloads the map
 		Start(NewData());
 		Assert.Equal(1, PlayerProfile.progress);
-		FrameDriver.Answer("OK");
+		while (FrameDriver.Answer("OK"))
+			;
 		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
 		Assert.True(Until(() => AndroidBridge.OpenDialog != null));
 		Assert.Equal(Localization.Get("restore_game_confirm_title") + " / Level: 9\nCoins: " + (coins + 50) + "\nVersion: v1.5.0 [OK] [Cancel]", AndroidBridge.OpenDialog);
@@ -305,5 +307,36 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal(9, PlayerProfile.progress);
 		Assert.Equal(coins + 50, PlayerProfile.premiumCurrency);
 		Assert.Equal("map", Application.loadedLevelName);
+	}
+
+	const string Alex = "100000000000001";
+
+	[Fact]
+	public void AskingForHelpAtABlockerReachesTheFriendsAndAFriendsHelpBringsAClueOnTheWayToTheMap()
+	{
+		string data = NewData();
+		Start(data);
+		SignIn();
+		// at the first chapter blocker, its first clue under way
+		PlayerProfile.SetProgress(30);
+		PlayerProfile.SetFirstClue();
+		PlayerProfile.AnchorBlockerProgress();
+		// the blocker's ask-friends button
+		GameManager.Instance.ShowHelpRequest(SocialType.FACEBOOK);
+		Assert.True(Until(() => AndroidBridge.OpenDialog != null));
+		Assert.Equal(" / " + Localization.Get("send_help_request_success") + " [OK]", AndroidBridge.OpenDialog);
+		Assert.Contains(log, l => l.StartsWith("Facebook: app request") && l.Contains(Robin));
+		Assert.Contains("SendHelpRequestSuccess #friends:3", log);
+		FrameDriver.Answer("OK");
+		// Robin helps, as his help-friends panel answers the request
+		bool helped = false;
+		GameManager.Instance.StartCoroutine(Server.Connection.SendHelp(Robin, new Dictionary<string, string> { { Alex, "30" } }, n => helped = true, (c, t, i) => { }));
+		Assert.True(Until(() => helped));
+		Start(data);
+		Assert.True(Until(() => GameManager.Instance.HasValidatedRequests()));
+		Assert.True(FrameDriver.Tap("titleScreen_Play"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(1, PlayerProfile.blockerProgress);
+		Assert.Equal(MapButtons.GameState.ClueDiscovered, Map().GetState());
 	}
 }
