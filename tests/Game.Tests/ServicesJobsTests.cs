@@ -339,4 +339,60 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal(1, PlayerProfile.blockerProgress);
 		Assert.Equal(MapButtons.GameState.ClueDiscovered, Map().GetState());
 	}
+
+	static string Text(string name)
+	{
+		return FrameDriver.Find(name).GetComponent<TextMesh>().text;
+	}
+
+	// Clears the support-code panel's field, types a code, submits it and waits for the answer.
+	static void Submit(string code)
+	{
+		Map().supportCodeClass.str = "";
+		FrameDriver.Type(code);
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("supportCode_Submit"));
+		Until(() => Text("supportCode_Message1") != " ");
+	}
+
+	[Fact]
+	public void SupportCodesGrantCurrencyOrUnlockLevelsAndABadCodeOrNoServerFails()
+	{
+		File.AppendAllText(Path.Combine(StandIn.Folder, "codes.txt"), "COINS7 once currency 7\nLEVELS20 once levels 20\n");
+		Start(NewData());
+		while (FrameDriver.Answer("OK"))
+			;
+		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("settings_SupportCode"));
+		FrameDriver.RunSeconds(1f);
+		int coins = PlayerProfile.premiumCurrency;
+		Submit("coins7");
+		Assert.Contains(Localization.Get("code_accepted"), Text("supportCode_Message1"));
+		Assert.Equal(coins + 7, PlayerProfile.premiumCurrency);
+		Submit("nope");
+		Assert.Contains(Localization.Get("code_failed"), Text("supportCode_Message1"));
+		Assert.Equal(" ", Text("supportCode_Message2"));
+		int port = StandIn.Server.Port;
+		StandIn.Server.Stop();
+		try
+		{
+			Submit("levels20");
+		}
+		finally
+		{
+			StandIn.Listen(port);
+		}
+		Assert.Contains(Localization.Get("code_failed"), Text("supportCode_Message1"));
+		Assert.Contains(Localization.Get("no_connection"), Text("supportCode_Message2"));
+		Submit("levels20");
+		Assert.Contains(Localization.Get("unlocked_levels") + "20", Text("supportCode_Message2"));
+		Assert.Equal(20, PlayerProfile.progress);
+		// closing the panel reloads the map with the levels unlocked
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("supportCode_Close"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal("map", Application.loadedLevelName);
+		Assert.Equal(3, PlayerProfile.GetStars(18));
+	}
 }
