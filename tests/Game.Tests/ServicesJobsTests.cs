@@ -395,4 +395,34 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal("map", Application.loadedLevelName);
 		Assert.Equal(3, PlayerProfile.GetStars(18));
 	}
+
+	[Fact]
+	public void ALevelFromTheServersDlcLandsAtStartAndTheNextStartsBriefingReadsIt()
+	{
+		string served = Path.Combine(StandIn.Folder, "dlc", "v1.5.0.7");
+		Directory.CreateDirectory(served);
+		File.WriteAllText(Path.Combine(served, "level1.txt"), File.ReadAllText("Resources/level1.txt").Replace("nScore3=2000", "nScore3=2345"));
+		try
+		{
+			string data = NewData();
+			Start(data);
+			Assert.True(Until(() => File.Exists(Path.Combine(data, "DLC", "v1.5.0.7", "level1.txt"))));
+			PlayerProfile.WatchedIntro();
+			Start(data);
+			while (FrameDriver.Answer("OK"))
+				;
+			Assert.True(FrameDriver.Tap("titleScreen_Play"));
+			FrameDriver.RunSeconds(1f);
+			Rect button = FrameDriver.ScreenRect(LevelButton(1).gameObject).Value;
+			FrameDriver.Click(button.center.x, button.center.y);
+			FrameDriver.RunSeconds(1f);
+			Assert.Contains("2345", ShownTexts());
+		}
+		finally
+		{
+			// the server lives for the whole test run: later games must not download this
+			Directory.Delete(served, true);
+			PlayerProfile.vDLC = string.Empty;
+		}
+	}
 }
