@@ -425,4 +425,56 @@ public class ServicesJobsTests : IDisposable
 			PlayerProfile.vDLC = string.Empty;
 		}
 	}
+
+	// Buys a store item as the map's shop and buy-special panels do, with the store paid or not.
+	static void Buy(string bundle, bool paid)
+	{
+		IAPManager.paidInTests = paid;
+		try
+		{
+			Map().gameObject.SendMessage("PerformIAP", bundle);
+			FrameDriver.RunSeconds(0.2f);
+		}
+		finally
+		{
+			IAPManager.paidInTests = false;
+		}
+	}
+
+	[Fact]
+	public void UnpaidSpecialItemsFailRestoreFindsNothingAndPaidOnesGiveEightLivesAndAFreeContinue()
+	{
+		Start(NewData());
+		while (FrameDriver.Answer("OK"))
+			;
+		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("settings_ResetGame"));
+		FrameDriver.RunSeconds(0.5f);
+		Assert.Equal(" / " + Localization.Get("no_items_to_restore") + " [OK]", AndroidBridge.OpenDialog);
+		FrameDriver.Answer("OK");
+		try
+		{
+			foreach (string item in new[] { "Sidekick Spike", "Dr. Woodstock" })
+			{
+				Buy(item, false);
+				Assert.Equal(Localization.Get("transaction_failed") + " / " + Localization.Get("unable_to_connect") + " [OK]", AndroidBridge.OpenDialog);
+				FrameDriver.Answer("OK");
+			}
+			Assert.Equal(0, PlayerProfile.itemSpike + PlayerProfile.itemWoodstock);
+			Assert.Equal(5, PlayerProfile.MAX_LIVES);
+			GameManager.Instance.lastItemName = Localization.Get("sidekick_spike");
+			Buy("Sidekick Spike", true);
+			Assert.Equal(Localization.Get("purchase_complete") + " / " + Localization.Get("got_item") + " " + Localization.Get("sidekick_spike") + " [OK]", AndroidBridge.OpenDialog);
+			FrameDriver.Answer("OK");
+			Assert.Equal(8, PlayerProfile.nLives);
+			Assert.Equal(8, PlayerProfile.MAX_LIVES);
+			Buy("Dr. Woodstock", true);
+			Assert.Equal(1, PlayerProfile.itemWoodstock);
+		}
+		finally
+		{
+			PlayerProfile.MAX_LIVES = 5;
+		}
+	}
 }
