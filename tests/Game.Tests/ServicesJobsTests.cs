@@ -477,4 +477,47 @@ public class ServicesJobsTests : IDisposable
 			PlayerProfile.MAX_LIVES = 5;
 		}
 	}
+
+	// Whether the analytics receiver has had that event with those properties (as it prints them).
+	static bool Received(string name, string properties)
+	{
+		return Until(() => StandIn.Server.Events().Any(e => e.Contains(" " + name + " {") && e.Contains(properties)));
+	}
+
+	// Each purchase with the game's currency, as the map's and the level's panels make their calls (the panels
+	// themselves are the map's and the level's): the price paid, then its analytics event.
+	[Fact]
+	public void SpendingOnLivesBoostersPowerUpsContinuesAndCluesDeductsTheCurrencyAndSendsItsEvent()
+	{
+		Start(NewData());
+		PlayerProfile.AddCurrency(100);
+		int coins = PlayerProfile.premiumCurrency;
+		GALDETROAnalytics analytics = GALDETROAnalytics.Instance;
+		PlayerProfile.RestoreLives();
+		PlayerProfile.LifeLost();
+		PlayerProfile.LifeLost();
+		int cost = PlayerProfile.GetLivesCost();
+		PlayerProfile.AddCurrency(-cost);
+		analytics.SendLivesRefilledEvent(PlayerProfile.MAX_LIVES - PlayerProfile.nLives, cost);
+		PlayerProfile.RestoreLives();
+		Assert.True(Received("LivesRefilled", "NumLives=2, BBSpent=4"));
+		PlayerProfile.AddBooster(3, 3);
+		PlayerProfile.AddCurrency(-15);
+		analytics.SendBoosterPurchased(GALDETROAnalytics.PowerUp.Popping, 15);
+		Assert.True(Received("BoosterPurchased", "BoosterID=popping, BBSpent=15"));
+		PlayerProfile.AddPowerup(3, 3);
+		PlayerProfile.AddCurrency(-20);
+		analytics.SendBoosterPurchased(GALDETROAnalytics.PowerUp.Charlie, 20);
+		Assert.True(Received("BoosterPurchased", "BoosterID=fastball, BBSpent=20"));
+		PlayerProfile.AddCurrency(-5);
+		analytics.SendContinuePurchasedEvent(GALDETROAnalytics.PowerUp.Moves, 5);
+		Assert.True(Received("ContinuePurchased", "Type=moves, BBSpent=5"));
+		PlayerProfile.SetProgress(30);
+		PlayerProfile.SetFirstClue();
+		PlayerProfile.SetBlockerProgress(3);
+		PlayerProfile.AddCurrency(-15);
+		analytics.SendCluesBoughtEvent(15);
+		Assert.True(Received("CluesBought", "BBSpent=15"));
+		Assert.Equal(coins - 59, PlayerProfile.premiumCurrency);
+	}
 }
