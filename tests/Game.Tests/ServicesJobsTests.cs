@@ -520,4 +520,26 @@ public class ServicesJobsTests : IDisposable
 		Assert.True(Received("CluesBought", "BBSpent=15"));
 		Assert.Equal(coins - 59, PlayerProfile.premiumCurrency);
 	}
+
+	[Fact]
+	public void TheSessionALevelPlayedAndAPurchaseReachTheAnalyticsReceiverAndFiksuPrints()
+	{
+		Start(NewData());
+		Assert.True(Received("Session", "CurrentPuzzle=1, JailBroken=no"));
+		Assert.Contains("Fiksu: registration event, username \"\"", log);
+		Assert.DoesNotContain(log, l => l.StartsWith("Warning: GALDETROAnalytics ERROR!"));
+		// a level played, as the level button and the level's end report it
+		LevelData level = new LevelData();
+		level.nScore1 = 800;
+		level.nScore3 = 2000;
+		level.nMoves = 12;
+		GALDETROAnalytics.Instance.SetCurrentPuzzleNumber(1);
+		GALDETROAnalytics.Instance.SetCurrentPuzzleData(ref level);
+		GALDETROAnalytics.Instance.SendPuzzleResult("win");
+		Assert.True(Received("PuzzlePlayed", "ScoreBronze=800, ScoreGold=2000, Moves=12"));
+		Assert.True(Received("PuzzlePlayed", "Result=win"));
+		Buy("Bundle", true);
+		Assert.True(Received("IAP", "ID=Bundle"));
+		Assert.Contains(log, l => l.StartsWith("Fiksu: purchase event"));
+	}
 }
