@@ -542,4 +542,21 @@ public class ServicesJobsTests : IDisposable
 		Assert.True(Received("IAP", "ID=Bundle"));
 		Assert.Contains(log, l => l.StartsWith("Fiksu: purchase event"));
 	}
+
+	[Fact]
+	public void EnteringTheMapShowsAnInterstitialAndARewardedVideoAtABlockerAdvancesTheClueSearch()
+	{
+		Start(NewData());
+		Assert.Contains("Chartboost: showing an interstitial at Default", log);
+		Assert.Contains("ChartboostAdManager::didCloseInterstitialEvent: Default", log);
+		Assert.True(GUI.enabled);
+		PlayerProfile.SetProgress(30);
+		PlayerProfile.SetFirstClue();
+		int videos = PlayerProfile.nVideosPerClue;
+		// the blocker's watch-video button, as MapButtons.DelayPlayV4VC calls it
+		Map().PlayV4VCAd(Map().adcolonyZoneID, false, false);
+		FrameDriver.RunSeconds(1.5f);
+		Assert.Equal(videos + 1, PlayerProfile.nVideosPerClue);
+		Assert.Equal(MapButtons.GameState.Searching1, Map().GetState());
+	}
 }
