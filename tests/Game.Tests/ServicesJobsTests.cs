@@ -559,4 +559,15 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal(videos + 1, PlayerProfile.nVideosPerClue);
 		Assert.Equal(MapButtons.GameState.Searching1, Map().GetState());
 	}
+
+	[Fact]
+	public void TheStartsLicenceDialogCallsBackTheMapAndTheComeBackNotificationsAreScheduled()
+	{
+		Start(NewData());
+		Assert.Equal(3, log.Count(l => l.StartsWith("Notification in ") && l.EndsWith(" s: Snoopy's Sugar Drop / " + Localization.Get("notify3") + " (icon48)")));
+		Assert.Equal(" / " + Localization.Get("eula") + " [" + Localization.Get("read_agreement2") + "] [" + Localization.Get("ok") + "]", AndroidBridge.OpenDialog);
+		Assert.True(FrameDriver.Answer(Localization.Get("read_agreement2")));
+		FrameDriver.RunSeconds(0.5f);
+		Assert.Contains("http://studio.example/terms/?page=terms", Application.openedURLs);
+	}
 }
