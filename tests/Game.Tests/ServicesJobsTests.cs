@@ -570,4 +570,34 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(0.5f);
 		Assert.Contains("http://studio.example/terms/?page=terms", Application.openedURLs);
 	}
+
+	// The clips that a sound manager's channels are playing.
+	static List<string> Playing(string manager)
+	{
+		return FrameDriver.Find(manager).GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).ToList();
+	}
+
+	[Fact]
+	public void ButtonsAndEffectsPlayTheirClipsTheSoundSettingMutesAndTheMusicSettingStopsTheMusic()
+	{
+		Start(NewData());
+		while (FrameDriver.Answer("OK"))
+			;
+		// the map's music source (the scene gives it no clip yet): the setting switches it off
+		Assert.True(Map().music.enabled);
+		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
+		FrameDriver.RunSeconds(0.2f);
+		Assert.Contains("ui_button_down", Playing("UISoundManager"));
+		GameManager.Instance.PlayFXSound("pu_match3");
+		Assert.Contains("pu_match3", Playing("FXSoundManager"));
+		FrameDriver.RunSeconds(1.5f);
+		Assert.True(FrameDriver.Tap("settings_SoundOn"));
+		Assert.Equal(0, PlayerProfile.soundVolume);
+		FrameDriver.RunSeconds(1.5f);
+		Assert.True(FrameDriver.Tap("settings_MusicOn"));
+		FrameDriver.RunSeconds(0.2f);
+		Assert.Empty(Playing("UISoundManager"));
+		Assert.Equal(0, PlayerProfile.musicVolume);
+		Assert.False(Map().music.enabled);
+	}
 }
