@@ -147,7 +147,7 @@ public class ServicesJobsTests : IDisposable
 	}
 
 	[Fact]
-	public void FacebookSignInFromTheTitleGivesTheGiftAndSignOutFromSettingsClearsTheFriends()
+	public void FacebookSignInFromTheTitleGivesTheGiftSignOutFromSettingsClearsTheFriendsAndSettingsSignsInAgain()
 	{
 		string data = NewData();
 		string player = Environment.GetEnvironmentVariable("FACEBOOK_PLAYER_FILE");
@@ -180,6 +180,14 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(0.5f);
 		Assert.Equal(0, Friends());
 		Assert.Equal("", Me().Id);
+		// signing in again from settings: the friends come back, the gift does not
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("settings_Facebook"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(2, Friends());
+		Assert.Equal(boosters + 1, PlayerProfile.nBooster2);
 	}
 
 	const string Robin = "100000000000002";
@@ -599,5 +607,25 @@ public class ServicesJobsTests : IDisposable
 		Assert.Empty(Playing("UISoundManager"));
 		Assert.Equal(0, PlayerProfile.musicVolume);
 		Assert.False(Map().music.enabled);
+	}
+
+	[Fact]
+	public void AFriendsRequestShowsOnTheWayToTheMapAndHelpingValidatesIt()
+	{
+		string data = NewData();
+		Start(data);
+		SignIn();
+		PlayerProfile.SetProgress(2);
+		bool asked = false;
+		GameManager.Instance.StartCoroutine(Server.Connection.SendHelpRequest(Robin, new[] { Alex }, "30", n => asked = true, (c, t, i) => { }));
+		Assert.True(Until(() => asked));
+		Start(data);
+		Assert.True(Until(() => GameManager.Instance.HasFriendsRequests()));
+		Assert.True(FrameDriver.Tap("titleScreen_Play"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(MapButtons.GameState.HelpFriends, Map().GetState());
+		Assert.Equal("Robin", Text("helpFriends_Name1"));
+		Assert.True(FrameDriver.Tap("helpFriends_Help"));
+		Assert.True(Until(() => log.Contains("ValidateHelpRequestsSuccess #friends: 1")));
 	}
 }
