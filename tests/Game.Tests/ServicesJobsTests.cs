@@ -37,11 +37,6 @@ public class ServicesJobsTests : IDisposable
 		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
 	}
 
-	static void PlayerPref(string key, int value)
-	{
-		PlayerPrefs.SetInt(key, value);
-	}
-
 	[Fact]
 	public void ProgressCurrencyItemsLivesLanguageVolumesAndStarsSurviveARestart()
 	{
