@@ -67,6 +67,7 @@ public static partial class SceneBuilders {
 		editorGo.SetActive(levelEditorWanted);
 
 		levelParts = new Dictionary<Type, Component>();
+		hiddenPanels = new List<GameObject>();
 		levelParts[typeof(LevelStateMachine)] = level;
 		levelParts[typeof(Match3)] = board;
 		levelParts[typeof(Tutorial)] = tutorial;
@@ -75,6 +76,7 @@ public static partial class SceneBuilders {
 
 		board.isBot = false;
 		board.levelEditor = editorGo;
+		buttons.levelEditor = editorGo.transform;
 		board.levelObjects = new GameObject("LevelObjects").transform;
 		board.levelObjects.parent = boardGo.transform.GetChild(0);
 		BuildBoardModels(board);
@@ -94,6 +96,20 @@ public static partial class SceneBuilders {
 			Part(text.gameObject, typeof(AutoWrap));
 			Part(text.gameObject, typeof(UIElement));
 		}
+		// The tutorial's message pop-ups hold its texts, its Next button and its three faces.
+		tutorial.instructions.transform.parent = tutorial.popup.transform;
+		tutorial.buttonNext.transform.parent = tutorial.popup.transform;
+		tutorial.faces.transform.parent = tutorial.popup.transform;
+		for (int i = 0; i < 3; i++)
+			ChildQuad("face" + i, tutorial.faces);
+		tutorial.instructions2.transform.parent = tutorial.popup2.transform;
+		hiddenPanels.Add(tutorial.popup.gameObject);
+		hiddenPanels.Add(tutorial.popup2.gameObject);
+		hiddenPanels.Add(buttons.fortuneCookiePopup2.gameObject);
+		foreach (GameObject panel in hiddenPanels)
+			panel.SetActive(false);
+		level.rats.renderer.enabled = false;
+		LayOutHud(level, buttons);
 		// The level's music (LevelStateMachine.SetupMusic): MusicNode1 timed, 2 other, 3 ingredient levels.
 		for (int i = 1; i <= 3; i++) {
 			GameObject node = new GameObject("MusicNode" + i, typeof(AudioSource));
@@ -101,6 +117,32 @@ public static partial class SceneBuilders {
 			node.audio.loop = true;
 			Resources.Add("MusicNode" + i, FrameDriver.MakePrefab(node));
 		}
+	}
+
+	// The HUD above and below the board: objectives, moves, score and the score bar's stars at the top (the
+	// game sets their x); the four power-ups, the costume power and pause at the bottom.
+	static void LayOutHud(LevelStateMachine level, InGameButtons buttons) {
+		foreach (Component c in new Component[] { level.objective1, level.objective2, level.objective3 })
+			Anchor(c, 0, 1, 0, -50);
+		foreach (Component c in new Component[] { level.objectiveScore1, level.objectiveScore2, level.objectiveScore3 })
+			Anchor(c, 0, 1, 0, -95);
+		foreach (Component c in new Component[] { level.star1, level.star2, level.star3, level.starBkg1, level.starBkg2, level.bar1, level.bar2 })
+			Anchor(c, 1, 1, 0, -140);
+		Renderer[] bottom = { buttons.buttonPowerup1, buttons.buttonPowerup2, buttons.buttonPowerup3, buttons.buttonPowerup4 };
+		for (int i = 0; i < bottom.Length; i++)
+			Anchor(bottom[i].transform.parent, 0, 0, 70 + 120 * i, 60);
+		Anchor(buttons.costumePowerUpButton, 1, 0, -70, 60);
+		Anchor(buttons.pauseButton, 1, 0, -70, 150);
+		level.movesText.transform.position = level.movesText2.transform.position = new Vector3(1.0f, 5.1f, 0);
+		level.scoreText.transform.position = level.scoreText2.transform.position = new Vector3(2.2f, 5.1f, 0);
+		level.objectiveScoreOnly.transform.position = new Vector3(-0.2f, 4.3f, 0);
+	}
+
+	static void Anchor(Component c, float x, float y, int marginX, int marginY) {
+		UIElement ui = c.GetComponent<UIElement>();
+		ui.screenPos = ui.landscapeScreenPos = new Vector3(x, y, ui.screenPos.z);
+		ui.marginX = ui.landscapeMarginX = marginX;
+		ui.marginY = ui.landscapeMarginY = marginY;
 	}
 
 	// One of the game's scripts on an object, with its fields wired.
@@ -311,13 +353,27 @@ public static partial class SceneBuilders {
 		for (int i = 0; i < 3; i++)
 			level.clueModels[i] = Flyer("Clue" + i);
 		level.objectiveIcons = new Transform[0];
+		// The win and lose popup: the win's score and stars, the lose's buttons for moves and for time.
 		GameObject popup = Placeholders.Quad("winLosePopup", t);
 		Part(popup, typeof(BouncePopAnimationLossy));
 		level.winLosePopup = new Transform[] { popup.transform };
+		hiddenPanels.Add(popup);
+		Hold(level, popup.transform, "winLose", "winPopupObjects", "losePopup", "extraMovesButton", "extraTimeIcon");
+		foreach (string s in new[] { "winPopupStar1", "winPopupStar2", "winPopupStar3" }) {
+			GameObject star = Placeholders.Quad(s, level.winPopupObjects);
+			star.AddComponent<BouncePopAnimation>();
+			typeof(LevelStateMachine).GetField(s).SetValue(level, star.renderer);
+		}
+		Hold(level, level.winPopupObjects, "winPopup");
+		Hold(level, level.losePopupMovesObjects, "loseMoves", "loseDefaultImage", "loseEggImage");
+		Hold(level, level.losePopupTimeObjects, "loseTime");
 		GameObject instructions = Placeholders.Quad("instructions", t);
 		Part(instructions, typeof(BouncePopAnimationLossy));
+		hiddenPanels.Add(instructions);
 		level.levelInstructions = TextChild("levelInstructions", instructions.transform);
+		Hold(level, instructions.transform, "instructionsIcon");
 		GameObject shuffle = Placeholders.Quad("shufflePopup", t);
+		hiddenPanels.Add(shuffle);
 		level.shufflePopup = (BouncePopAnimationLossy)Part(shuffle, typeof(BouncePopAnimationLossy));
 		Part(ChildQuad("Twist", shuffle), typeof(ShufflePopupTwist));
 		level.scoreBar = (ScoreBarBackground)Part(Placeholders.Quad("scoreBar", t), typeof(ScoreBarBackground));
@@ -337,13 +393,9 @@ public static partial class SceneBuilders {
 		}
 		foreach (string s in new[] { "n1", "n2", "n3" }) {
 			GameObject n = Placeholders.Quad(s, t);
+			n.renderer.enabled = false;
 			n.AddComponent<VertexColorFade>();
 			typeof(LevelStateMachine).GetField(s).SetValue(level, Part(n, typeof(BouncePopAnimation)));
-		}
-		foreach (string s in new[] { "winPopupStar1", "winPopupStar2", "winPopupStar3" }) {
-			GameObject star = Placeholders.Quad(s, t);
-			star.AddComponent<BouncePopAnimation>();
-			typeof(LevelStateMachine).GetField(s).SetValue(level, star.renderer);
 		}
 		foreach (string s in new[] { "lose", "timeUp" }) {
 			GameObject p = Placeholders.Quad(s, t);
@@ -353,6 +405,9 @@ public static partial class SceneBuilders {
 		GameObject loseTitle = Placeholders.Quad("lose_title", level.lose);
 		loseTitle.AddComponent<AutoWrap>();
 		level.lose_title = (BitmapText)Part(loseTitle, typeof(BitmapText));
+		Panel(level, "lose");
+		Panel(level, "timeUp");
+		Panel(level, "noLivesPopup", "noLives");
 	}
 
 	static TextMesh TextChild(string name, Transform parent) {
@@ -375,17 +430,41 @@ public static partial class SceneBuilders {
 
 	static void BuildInGameButtons(InGameButtons buttons) {
 		Transform t = buttons.transform;
+		// The signpost's pieces lie on one another.
 		buttons.costumesPieces = Renderers("costumePiece", t, 15);
-		buttons.fortuneCookieCharacters = Renderers("fortuneCookieCharacter", t, 7);
+		foreach (Renderer piece in buttons.costumesPieces)
+			piece.transform.position = buttons.costumesPieces[0].transform.position;
 		buttons.inGameText = new Transform[0];
+		// The pop-ups, their buttons and texts under them.
+		foreach (string panel in new[] { "buySpecial2", "buySpecial", "buyLives2", "buyLives", "preGame", "currency", "VpopupMenu", "exitGame" })
+			Panel(buttons, panel, panel == "VpopupMenu" ? "Vpopup_" : panel + "_");
+		Panel(buttons, "pauseMenu", "pause_exit", "pause_back", "pauseBanner", "pauseMenuText");
+		// The balance shown over the top HUD while a store pop-up is open (HighlightCurrency).
+		GameObject balance = Placeholders.Quad("popup_premiumCurrency", t);
+		hiddenPanels.Add(balance);
+		Hold(buttons, balance.transform, "popup_premiumCurrencyButton", "popup_snoopyDollars", "popup_currentSnoopyDollars");
+		Panel(buttons, "popupMenu", "popup_", "x3", "preGameText");
+		Panel(buttons, "fortuneCookiePopup", "fortuneCookieText");
+		buttons.fortuneCookieCharacters = Renderers("fortuneCookieCharacter", buttons.fortuneCookiePopup, 7);
+		Panel(buttons, "preGamePopup", "preGamePlay", "preGameBooster", "booster");
 		buttons.currency_abGroup0 = new GameObject[0];
 		buttons.currency_abGroup1 = new GameObject[0];
 		buttons.currency_abGroup2 = new GameObject[0];
 		buttons.currency_Bundles = new BitmapText[6];
 		for (int i = 0; i < 6; i++)
-			buttons.currency_Bundles[i] = (BitmapText)Part(Placeholders.Quad("currency_Bundle" + i, t), typeof(BitmapText));
+			buttons.currency_Bundles[i] = (BitmapText)Part(Placeholders.Quad("currency_Bundle" + i, buttons.currency.transform), typeof(BitmapText));
+		buttons.buySpecial2_Icon2 = WithChildren("buySpecial2_Icon2", buttons.buySpecial2.transform, 2);
+		// SetupBoosters pulses each pre-game booster's parent.
+		foreach (Renderer r in new Renderer[] { buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl }) {
+			GameObject holder = new GameObject(r.name + "Holder");
+			holder.transform.parent = buttons.preGame.transform;
+			holder.transform.position = r.transform.position;
+			Part(holder, typeof(SineScaleCandyLossy));
+			r.transform.parent = holder.transform;
+		}
 		for (int i = 1; i <= 4; i++) {
-			GameObject frame = Placeholders.Quad("buttonPowerupFrame" + i, t);
+			GameObject frame = new GameObject("buttonPowerupHolder" + i);
+			frame.transform.parent = t;
 			Part(frame, typeof(UIElement));
 			GameObject b = ChildQuad("buttonPowerup" + i, frame);
 			Part(b, typeof(ButtonWobble));
@@ -395,13 +474,17 @@ public static partial class SceneBuilders {
 		Part(costume, typeof(SineScaleCandyLossy));
 		Part(costume, typeof(UIElement));
 		ChildQuad("Glow", costume);
-		Part(ChildQuad("Spinner", ChildQuad("Icon", costume)), typeof(SmoothDampRotate));
+		SmoothDampRotate spinner = (SmoothDampRotate)Part(ChildQuad("Spinner", ChildQuad("Icon", costume)), typeof(SmoothDampRotate));
+		spinner.uiMesh.transform.localPosition = Vector3.zero;
 		buttons.costumePowerUpButton = costume.renderer;
 		foreach (string s in new[] { "pause_musicButton", "pause_soundButton" }) {
-			GameObject b = Placeholders.Quad(s, t);
-			ChildQuad("Off", b);
+			GameObject b = Placeholders.Quad(s, buttons.pauseMenu);
+			b.AddComponent<BouncePopAnimation>();
+			ChildQuad("Off", b).AddComponent<BouncePopAnimation>();
 			typeof(InGameButtons).GetField(s).SetValue(buttons, b.renderer);
 		}
+		buttons.pause_exitButton.gameObject.AddComponent<BouncePopAnimation>();
+		buttons.pause_backButton.gameObject.AddComponent<BouncePopAnimation>();
 		GameObject pause = Placeholders.Quad("pauseButton", t);
 		Part(pause, typeof(UIElement));
 		buttons.pauseButton = pause.renderer;
@@ -439,22 +522,8 @@ public static partial class SceneBuilders {
 				f.SetValue(c, known);
 				continue;
 			}
-			if (depth <= 0)
-				continue;
-			GameObject go;
-			if (f.FieldType == typeof(UIText) || f.FieldType == typeof(BitmapText)) {
-				// A text shows its own meshes.
-				go = new GameObject(f.Name);
-				go.transform.parent = c.transform;
-				go.transform.position = Placeholders.Quad(f.Name + "Cell", c.transform).transform.position;
-			}
-			else
-				go = Placeholders.Quad(f.Name, c.transform);
-			if (f.FieldType == typeof(WarpText))
-				go.AddComponent<TextMesh>().font = new Font();
-			Component made = go.AddComponent(f.FieldType);
-			Wire(made, depth - 1);
-			f.SetValue(c, made);
+			if (depth > 0)
+				f.SetValue(c, Made(f, c.transform, depth));
 		}
 		// UIText makes its own text object.
 		if (!(c is UIText))
@@ -473,6 +542,68 @@ public static partial class SceneBuilders {
 			// The characters' animation files and packed images are missing art: none, as the manager allows.
 			anim.resourceFile = null;
 			anim.packedImage = null;
+			// Its layers draw it.
+			anim.renderer.enabled = false;
+		}
+		// A pop-up shows and hides itself; a darkening plane starts off.
+		if (c is BouncePopAnimationLossy)
+			((BouncePopAnimationLossy)c).target = null;
+		if (c is VertexColorFade && c.renderer != null)
+			c.renderer.enabled = false;
+	}
+
+	// A placeholder for a field: engine types blank, the game's scripts on a quad of their own (a text on an
+	// empty object at a cell), wired depth levels down.
+	static Object Made(FieldInfo f, Transform owner, int depth) {
+		if (!typeof(MonoBehaviour).IsAssignableFrom(f.FieldType))
+			return Placeholders.Make(f.FieldType, f.Name, owner);
+		GameObject go;
+		if (f.FieldType == typeof(UIText) || f.FieldType == typeof(BitmapText)) {
+			// A text shows its own meshes.
+			go = new GameObject(f.Name);
+			go.transform.parent = owner;
+			GameObject cell = Placeholders.Quad(f.Name + "Cell", owner);
+			cell.renderer.enabled = false;
+			go.transform.position = cell.transform.position;
+		}
+		else
+			go = Placeholders.Quad(f.Name, owner);
+		if (f.FieldType == typeof(WarpText))
+			go.AddComponent<TextMesh>().font = new Font();
+		Component made = go.AddComponent(f.FieldType);
+		Wire(made, depth - 1);
+		return made;
+	}
+
+	// The pop-ups start hidden, as the scene file held them (the game shows each when it needs it).
+	static List<GameObject> hiddenPanels;
+
+	// A pop-up: the script's field of that name (a blank quad that pops, made if unset), holding the script's
+	// unset fields whose names begin with one of the prefixes (by default the name and '_').
+	static Transform Panel(Component script, string name, params string[] prefixes) {
+		FieldInfo pf = script.GetType().GetField(name);
+		Object have = pf == null ? null : pf.GetValue(script) as Object;
+		GameObject go = have is Component ? ((Component)have).gameObject : (GameObject)have;
+		if (go == null) {
+			go = Placeholders.Quad(name, script.transform);
+			pf.SetValue(script, pf.FieldType == typeof(Transform) ? (object)go.transform : go);
+		}
+		if (go.GetComponent<BouncePopAnimationLossy>() == null)
+			Part(go, typeof(BouncePopAnimationLossy));
+		Hold(script, go.transform, prefixes.Length == 0 ? new[] { name + "_" } : prefixes);
+		hiddenPanels.Add(go);
+		return go.transform;
+	}
+
+	// Makes the script's unset fields whose names begin with one of the prefixes under the holder.
+	static void Hold(Component script, Transform holder, params string[] prefixes) {
+		foreach (FieldInfo f in Placeholders.SerializedFields(script)) {
+			if (f.FieldType.IsArray || !typeof(Object).IsAssignableFrom(f.FieldType) || (Object)f.GetValue(script) != null
+				|| f.Name == holder.name || !Array.Exists(prefixes, p => f.Name.StartsWith(p)))
+				continue;
+			Object made = Made(f, holder, 1);
+			if (made != null)
+				f.SetValue(script, made);
 		}
 	}
 }

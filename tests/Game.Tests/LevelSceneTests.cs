@@ -45,7 +45,8 @@ public class LevelSceneTests
 			Assert.Equal(top[x], (int)Board().GetCandy(new Match3.Int2(x, 8)).type);
 		Assert.NotNull(FrameDriver.ScreenRect(Board().GetCandy(new Match3.Int2(4, 4)).obj.transform.GetChild(0).gameObject));
 		Assert.Equal("12", Hud("movesText"));
-		Assert.Equal("Score 800 points in 12 moves!", FrameDriver.Find("levelInstructions").GetComponent<TextMesh>().text);
+		// A tutorial level keeps its banner hidden (the tutorial talks instead); its text is set all the same.
+		Assert.Equal("Score 800 points in 12 moves!", FrameDriver.Find("Level").GetComponent<LevelStateMachine>().levelInstructions.text);
 	}
 
 	[Fact]
