@@ -546,8 +546,10 @@ public static partial class SceneBuilders {
 			anim.renderer.enabled = false;
 		}
 		// A pop-up shows and hides itself; a darkening plane starts off.
-		if (c is BouncePopAnimationLossy)
+		if (c is BouncePopAnimationLossy) {
+			Object.DestroyImmediate(((BouncePopAnimationLossy)c).target);
 			((BouncePopAnimationLossy)c).target = null;
+		}
 		if (c is VertexColorFade && c.renderer != null)
 			c.renderer.enabled = false;
 	}

@@ -162,6 +162,8 @@ namespace UnityEngine
 				bool active = go.activeInHierarchy;
 				foreach (Component c in go.components.ToList())
 				{
+					if (active && c is AudioSource && !wasActive.Contains((Behaviour)c))
+						PlayOnAwake((AudioSource)c);
 					var mb = c as MonoBehaviour;
 					if (mb == null || mb.destroyed)
 						continue;
@@ -178,6 +180,13 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// A source set to play on awake starts when it comes to an active object enabled.
+		static void PlayOnAwake(AudioSource a)
+		{
+			if (a.playOnAwake && a.enabled && a.gameObject.activeInHierarchy && !a.destroyed && !a.isPlaying)
+				a.Play();
 		}
 
 		static void Awaken(MonoBehaviour mb)
@@ -200,6 +209,8 @@ namespace UnityEngine
 
 		internal static void EnabledChanged(Behaviour b, bool wasActive)
 		{
+			if (b is AudioSource && loading == 0 && !wasActive)
+				PlayOnAwake((AudioSource)b);
 			var mb = b as MonoBehaviour;
 			if (mb == null || loading > 0 || !b.gameObject.activeInHierarchy)
 				return;
@@ -214,6 +225,9 @@ namespace UnityEngine
 		// Runs Awake and OnEnable for what a scene build or a clone created, in hierarchy order.
 		internal static void AwakenAll(IEnumerable<GameObject> objects)
 		{
+			foreach (GameObject go in objects.ToList())
+				foreach (AudioSource a in go.components.OfType<AudioSource>().ToList())
+					PlayOnAwake(a);
 			foreach (GameObject go in objects.ToList())
 				foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
 					if (!mb.awoken && !mb.destroyed && go.activeInHierarchy)

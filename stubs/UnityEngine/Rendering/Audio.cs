@@ -63,7 +63,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop;
 		public bool mute;
-		// Stored only: nothing starts a source when its object wakes.
+		// Starts the source when it comes to an active object enabled (a scene's, a clone's, or on activation).
 		public bool playOnAwake = true;
 		public int priority = 128;
 
