@@ -467,6 +467,8 @@ public static partial class SceneBuilders {
 			frame.transform.parent = t;
 			Part(frame, typeof(UIElement));
 			GameObject b = ChildQuad("buttonPowerup" + i, frame);
+			// ButtonWobble's glow layer is the button's first child.
+			Part(ChildQuad("Glow", b), typeof(VertexColour2));
 			Part(b, typeof(ButtonWobble));
 			typeof(InGameButtons).GetField("buttonPowerup" + i).SetValue(buttons, b.renderer);
 		}

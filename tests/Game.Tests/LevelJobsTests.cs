@@ -38,7 +38,7 @@ public class LevelJobsTests
 	}
 
 	// Enters a level as the map does (not a tutorial), after the profile's own load.
-	static void Play(string level, int index, Action profile = null)
+	static void Play(string level, int index, Action profile = null, float seconds = 4f)
 	{
 		SceneBuilders.Register();
 		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
@@ -56,7 +56,7 @@ public class LevelJobsTests
 		if (profile != null)
 			profile();
 		FrameDriver.Start("BasicScene");
-		FrameDriver.RunSeconds(4f);
+		FrameDriver.RunSeconds(seconds);
 	}
 
 	static Match3 Board()
@@ -142,5 +142,98 @@ public class LevelJobsTests
 		Assert.Equal(b, Cell(7, 6).type);
 		Assert.Equal("19", Hud("movesText"));
 		Assert.Equal(score, Score());
+	}
+
+	static int Count(Func<Match3.Candy, bool> which)
+	{
+		int n = 0;
+		for (int x = 0; x < 9; x++)
+			for (int y = 0; y < 9; y++)
+				n += which(Cell(x, y)) ? 1 : 0;
+		return n;
+	}
+
+	static string Objectives()
+	{
+		return string.Join(" ", new[] { "objectiveScore1", "objectiveScore2", "objectiveScore3" }.Select(Hud).Where(t => t != ""));
+	}
+
+	[Fact]
+	public void FourLAndFiveMakeStripedWrappedAndColourBombsAndSpecialsClearWhatTheRulesSay()
+	{
+		// Row 0: R R B R (R), an R above the B: swapping it down makes four (five) in a row.
+		AddLevel("jobsFour", "", (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (2, 1, "R"));
+		Play("jobsFour", 7);
+		Swap(2, 1, 2, 0);
+		Assert.NotEqual(0, Count(c => c.modifier == Match3.CandyModifier.HStriped || c.modifier == Match3.CandyModifier.VStriped));
+		AddLevel("jobsFive", "", (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (4, 0, "R"), (5, 0, "G"), (2, 1, "R"));
+		Play("jobsFive", 7);
+		Swap(2, 1, 2, 0);
+		Assert.NotEqual(0, Count(c => c.modifier == Match3.CandyModifier.ColourBomb));
+		// An L: R R B with R R above the B's column.
+		AddLevel("jobsL", "", (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (2, 1, "R"), (2, 2, "R"), (3, 0, "R"));
+		Play("jobsL", 7);
+		Swap(3, 0, 2, 0);
+		Assert.NotEqual(0, Count(c => c.modifier == Match3.CandyModifier.Wrapped || c.modifier == Match3.CandyModifier.SmallBomb));
+		// A colour bomb swapped with a candy clears every candy of that colour.
+		AddLevel("jobsBomb", "", (4, 4, "R7.0.L"));
+		Play("jobsBomb", 7);
+		Match3.CandyType colour = Cell(5, 4).type;
+		int n = Count(c => c.type == colour && c.modifier == Match3.CandyModifier.None);
+		Swap(4, 4, 5, 4, 5f);
+		Assert.True(Score() >= 20 * (n + 1), "score " + Score() + " for " + n);
+		Assert.Equal("19", Hud("movesText"));
+		// Two striped candies swapped clear a row and a column.
+		AddLevel("jobsStripes", "", (4, 4, "R1.0.L"), (5, 4, "O2.0.L"));
+		Play("jobsStripes", 7);
+		Swap(4, 4, 5, 4, 5f);
+		Assert.True(Score() >= 20 * 17, "score " + Score());
+	}
+
+	[Fact]
+	public void ClearingJellyCollectingColoursAndDroppingIngredientsCountOnTheObjectives()
+	{
+		// The R R R match lies on a jelly and under an ingredient that falls to the exit below.
+		AddLevel("jobsJelly", "nJelly=3", (0, 0, "R0.1.L"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (8, 8, "B0.1.L"), (8, 7, "B0.1.L"));
+		Play("jobsJelly", 7);
+		Assert.Equal("0/1 0/1 0/1", Objectives());
+		Swap(2, 0, 3, 0, 4f);
+		Assert.Equal("0/1 1/1 0/1", Objectives());
+		AddLevel("jobsIngredient", "nRed=10 nIngredient1=1", (0, 0, "R0.0.LX"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (0, 1, "R11.0.L"));
+		Play("jobsIngredient", 7);
+		Assert.Equal("0/1 0/10", Objectives());
+		Swap(2, 0, 3, 0, 4f);
+		string[] done = Objectives().Split(' ');
+		Assert.Equal("1/1", done[0]);
+		Assert.True(int.Parse(done[1].Split('/')[0]) >= 3, done[1]);
+	}
+
+	[Fact]
+	public void ATimedLevelCountsDownFromThreeAndLosesOnTimeOut()
+	{
+		AddLevel("jobsTimed", "nMoves=0 nTime=5", (0, 0, "R"), (1, 0, "R"));
+		SceneBuilders.Register();
+		Play("jobsTimed", 7);
+		Assert.True(FrameDriver.Find("n1").renderer.enabled || FrameDriver.Find("n2").renderer.enabled || FrameDriver.Find("n3").renderer.enabled);
+		FrameDriver.RunSeconds(9f);
+		Assert.True(Shown("lose"));
+	}
+
+	[Fact]
+	public void AfterIdlingAHintGlowsAndABoardWithNoMoveShuffles()
+	{
+		AddLevel("jobsHint", "", (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"));
+		Play("jobsHint", 7);
+		FrameDriver.RunSeconds(3f);
+		Assert.Contains(Board().glowCandies, g => g != null && g.activeInHierarchy);
+		AddLevel("jobsStuck", "");
+		// Before the first move the board shuffles at once: its locked colours move and a hint comes.
+		Play("jobsStuck", 7);
+		int moved = 0;
+		for (int x = 0; x < 9; x++)
+			for (int y = 0; y < 9; y++)
+				moved += (int)Cell(x, y).type != (x + 2 * y) % 5 + 1 ? 1 : 0;
+		Assert.True(moved > 0);
+		Assert.Contains(Board().glowCandies, g => g != null);
 	}
 }
