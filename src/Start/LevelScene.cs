@@ -165,6 +165,10 @@ public static partial class SceneBuilders {
 		art.leftText2 = WarpedText("leftText2", art.left);
 		art.rightText = WarpedText("rightText", art.right);
 		art.rightText2 = WarpedText("rightText2", art.right);
+		art.particles1 = new GameObject("particles1", typeof(ParticleSystem)).particleSystem;
+		art.particles1.transform.parent = go.transform;
+		art.particles2 = new GameObject("particles2", typeof(ParticleSystem)).particleSystem;
+		art.particles2.transform.parent = go.transform;
 		return art;
 	}
 
@@ -271,7 +275,15 @@ public static partial class SceneBuilders {
 	}
 
 	static GameObject Flyer(string name) {
-		return Placeholders.Prefab(name, typeof(PolyTrailMoveTo), typeof(BouncePopAnimation), typeof(AutoDestruct));
+		return Trail(Placeholders.Prefab(name, typeof(PolyTrailMoveTo), typeof(BouncePopAnimation), typeof(AutoDestruct)));
+	}
+
+	// PolyTrailMoveTo draws its path with the object's renderer, a TrailRenderer; the model is a child.
+	static GameObject Trail(GameObject prefab) {
+		Object.DestroyImmediate(prefab.GetComponent<MeshRenderer>());
+		prefab.AddComponent<TrailRenderer>();
+		ChildQuad("Model", prefab);
+		return prefab;
 	}
 
 	static Object[] Models(string name, int count) {
@@ -318,9 +330,9 @@ public static partial class SceneBuilders {
 		Placeholders.Quad("Cookie", cookie.transform).AddComponent<BouncePopAnimationLossy>();
 		new GameObject("Crumbs", typeof(ParticleSystem)).transform.parent = cookie.transform;
 		board.fortuneCookieFX = FrameDriver.MakePrefab(cookie);
-		board.flameJet = Placeholders.Prefab("FlameJet", typeof(PolyTrailMoveTo), typeof(SineTranslate), typeof(AutoDestruct));
-		board.flameJet2 = Placeholders.Prefab("FlameJet2", typeof(PolyTrailMoveTo), typeof(SineTranslate), typeof(AutoDestruct));
-		board.trailFX = Placeholders.Prefab("TrailFX", typeof(PolyTrailMoveTo), typeof(AutoDestruct));
+		board.flameJet = Trail(Placeholders.Prefab("FlameJet", typeof(PolyTrailMoveTo), typeof(SineTranslate), typeof(AutoDestruct)));
+		board.flameJet2 = Trail(Placeholders.Prefab("FlameJet2", typeof(PolyTrailMoveTo), typeof(SineTranslate), typeof(AutoDestruct)));
+		board.trailFX = Trail(Placeholders.Prefab("TrailFX", typeof(PolyTrailMoveTo), typeof(AutoDestruct)));
 	}
 
 	// A transform with children named by the given prefix, each a blank quad.
@@ -454,6 +466,8 @@ public static partial class SceneBuilders {
 		for (int i = 0; i < 6; i++)
 			buttons.currency_Bundles[i] = (BitmapText)Part(Placeholders.Quad("currency_Bundle" + i, buttons.currency.transform), typeof(BitmapText));
 		buttons.buySpecial2_Icon2 = WithChildren("buySpecial2_Icon2", buttons.buySpecial2.transform, 2);
+		foreach (BitmapText text in new[] { buttons.buyLives_Title, buttons.buyLives_Cost, buttons.buyLives2_Title, buttons.buySpecial_DescRed, buttons.buySpecial2_DescRed })
+			Part(text.gameObject, typeof(AutoWrap));
 		// SetupBoosters pulses each pre-game booster's parent.
 		foreach (Renderer r in new Renderer[] { buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl }) {
 			GameObject holder = new GameObject(r.name + "Holder");

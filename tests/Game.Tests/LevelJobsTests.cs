@@ -37,7 +37,8 @@ public class LevelJobsTests
 		Resources.Add(name, new TextAsset(name, Encoding.UTF8.GetBytes(sb.ToString())));
 	}
 
-	// Enters a level as the map does (not a tutorial), after the profile's own load.
+	// Enters a level as the map does (not a tutorial) on a fresh install: the level loads the profile, then the
+	// test sets what it needs of it.
 	static void Play(string level, int index, Action profile = null, float seconds = 4f)
 	{
 		SceneBuilders.Register();
@@ -48,6 +49,8 @@ public class LevelJobsTests
 		Tutorial.tutorialIndex = 0;
 		PlayerProfile.isTutorial = false;
 		PlayerProfile.vDLC = string.Empty;
+		PlayerProfile.hasBeenLoaded = false;
+		FrameDriver.Start("BasicScene");
 		PlayerProfile.hasSavedGame = -1;
 		PlayerProfile.booster1 = PlayerProfile.booster2 = PlayerProfile.booster3 = false;
 		PlayerProfile.itemWoodstock = 0;
@@ -55,7 +58,6 @@ public class LevelJobsTests
 		PlayerProfile.movesUntilNextCostume = 200;
 		if (profile != null)
 			profile();
-		FrameDriver.Start("BasicScene");
 		FrameDriver.RunSeconds(seconds);
 	}
 
@@ -90,6 +92,15 @@ public class LevelJobsTests
 		Vector2 to = FrameDriver.ScreenRect(Cell(x2, y2).obj.transform.GetChild(0).gameObject).Value.center;
 		FrameDriver.Drag(from.x, from.y, to.x, to.y);
 		FrameDriver.RunSeconds(seconds);
+	}
+
+
+	// Runs the game until the named object shows (the sugar drop's bonus and refills take their time), at most 30 s.
+	static bool ShownWithin(string name)
+	{
+		for (int i = 0; i < 60 && !Shown(name); i++)
+			FrameDriver.RunSeconds(0.5f);
+		return Shown(name);
 	}
 
 	static bool Shown(string name)
@@ -235,5 +246,76 @@ public class LevelJobsTests
 				moved += (int)Cell(x, y).type != (x + 2 * y) % 5 + 1 ? 1 : 0;
 		Assert.True(moved > 0);
 		Assert.Contains(Board().glowCandies, g => g != null);
+	}
+
+	// Row 0: R R B R: swapping B and R matches three reds.
+	static readonly (int, int, string)[] threeReds = { (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R") };
+
+	[Fact]
+	public void WinningTurnsLeftoverMovesIntoBonusShowsStarsAndScoreAndUnlocksTheNextLevel()
+	{
+		// Clearing the one jelly under the reds wins.
+		AddLevel("jobsWin", "nJelly=1 nMoves=10 nScore1=50 nScore2=100 nScore3=100000", (0, 0, "R0.1.L"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"));
+		Play("jobsWin", 7);
+		PlayerProfile.progress = 7;
+		PlayerProfile.isPlayingLastLevel = true;
+		Swap(2, 0, 3, 0, 1f);
+		Assert.True(ShownWithin("winLosePopup"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Score() > 60 + 20, "score " + Score());
+		Assert.Equal("" + Score(), FrameDriver.Find("winPopupScoreText").GetComponent<BitmapText>().text);
+		// One star: the second needs half way from the first to the third (50025).
+		Assert.True(FrameDriver.Find("winPopupStar1").renderer.enabled && !FrameDriver.Find("winPopupStar2").renderer.enabled);
+		Assert.Equal(8, PlayerProfile.progress);
+		Assert.Equal(8, PlayerPrefs.GetInt("Progress"));
+		Assert.Equal(1, PlayerProfile.GetStars(6));
+		// Retry reloads the level through the pre-game panel.
+		Assert.True(FrameDriver.Tap("winLoseButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Shown("preGame"));
+		Assert.True(FrameDriver.Tap("preGame_Play"));
+		FrameDriver.RunSeconds(4f);
+		Assert.Equal("10", Hud("movesText"));
+		Assert.Equal(Match3.CandyType.Blue, Cell(2, 0).type);
+	}
+
+	[Fact]
+	public void OutOfMovesALifeGoesAndAContinueBoughtGivesFiveMovesOrOpensTheShop()
+	{
+		AddLevel("jobsLose", "nRed=30 nMoves=1", threeReds);
+		Play("jobsLose", 7);
+		PlayerProfile.premiumCurrency = 20;
+		PlayerProfile.nLives = 5;
+		Swap(2, 0, 3, 0, 6f);
+		Assert.True(Shown("lose"));
+		Assert.Equal(4, PlayerProfile.nLives);
+		Assert.True(FrameDriver.Tap("lose_yes"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Shown("buyLives2"));
+		Assert.True(FrameDriver.Tap("buyLives2_Yes"));
+		FrameDriver.RunSeconds(2f);
+		Assert.Equal("5", Hud("movesText"));
+		Assert.Equal(15, PlayerProfile.premiumCurrency);
+		Assert.False(Shown("lose") || Shown("buyLives2"));
+		// Short of currency, the shop.
+		Play("jobsLose", 7);
+		PlayerProfile.premiumCurrency = 0;
+		Swap(2, 0, 3, 0, 6f);
+		FrameDriver.Tap("lose_yes");
+		FrameDriver.RunSeconds(1f);
+		FrameDriver.Tap("buyLives2_Yes");
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Shown("currency"));
+	}
+
+	[Fact]
+	public void WithDrWoodstockOwnedRunningOutOfMovesContinuesFreeOnce()
+	{
+		AddLevel("jobsWoodstock", "nRed=30 nMoves=1", threeReds);
+		Play("jobsWoodstock", 7, () => PlayerProfile.itemWoodstock = 1);
+		PlayerProfile.itemWoodstock = 1;
+		Swap(2, 0, 3, 0, 10f);
+		Assert.False(Shown("lose"));
+		Assert.Equal("5", Hud("movesText"));
 	}
 }
