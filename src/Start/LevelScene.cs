@@ -129,8 +129,18 @@ public static partial class SceneBuilders {
 		foreach (Component c in new Component[] { level.star1, level.star2, level.star3, level.starBkg1, level.starBkg2, level.bar1, level.bar2 })
 			Anchor(c, 1, 1, 0, -140);
 		Renderer[] bottom = { buttons.buttonPowerup1, buttons.buttonPowerup2, buttons.buttonPowerup3, buttons.buttonPowerup4 };
-		for (int i = 0; i < bottom.Length; i++)
+		Renderer[] frames = { buttons.buttonFrame1, buttons.buttonFrame2, buttons.buttonFrame3, buttons.buttonFrame4 };
+		Renderer[] highlights = { buttons.buttonHighlight1, buttons.buttonHighlight2, buttons.buttonHighlight3, buttons.buttonHighlight4 };
+		UIText[] counts = { buttons.button1Text, buttons.button2Text, buttons.button3Text, buttons.button4Text };
+		for (int i = 0; i < bottom.Length; i++) {
 			Anchor(bottom[i].transform.parent, 0, 0, 70 + 120 * i, 60);
+			// Each power-up's frame, highlight (lit while it is armed) and count sit on it.
+			foreach (Component c in new Component[] { frames[i], highlights[i], counts[i] }) {
+				c.transform.parent = bottom[i].transform.parent;
+				c.transform.localPosition = new Vector3(0, 0, 0.01f);
+			}
+			highlights[i].enabled = false;
+		}
 		Anchor(buttons.costumePowerUpButton, 1, 0, -70, 60);
 		Anchor(buttons.pauseButton, 1, 0, -70, 150);
 		level.movesText.transform.position = level.movesText2.transform.position = new Vector3(1.0f, 5.1f, 0);

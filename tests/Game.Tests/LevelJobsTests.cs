@@ -318,4 +318,104 @@ public class LevelJobsTests
 		Assert.False(Shown("lose"));
 		Assert.Equal("5", Hud("movesText"));
 	}
+
+	[Fact]
+	public void PreLevelBoostersChosenOnTheMapArePlacedAtTheStartAndCountedDown()
+	{
+		Play("level7", 7, () =>
+		{
+			PlayerProfile.booster1 = PlayerProfile.booster3 = true;
+			PlayerProfile.nBooster1 = PlayerProfile.nBooster2 = 1;
+		}, 6f);
+		Assert.True(Count(c => c.modifier == Match3.CandyModifier.HStriped || c.modifier == Match3.CandyModifier.VStriped) >= 2);
+		Assert.NotEqual(0, Count(c => c.modifier == Match3.CandyModifier.ColourBomb));
+		Assert.Equal(0, PlayerProfile.nBooster1);
+		Assert.Equal(0, PlayerProfile.nBooster2);
+	}
+
+	[Fact]
+	public void APowerUpInStockClearsTheTappedCandyAndOneOutOfStockIsBoughtForCurrency()
+	{
+		AddLevel("jobsPowerUps", "");
+		Play("jobsPowerUps", 7, () => { PlayerProfile.nPowerup1 = 1; PlayerProfile.nPowerup2 = 0; PlayerProfile.premiumCurrency = 20; });
+		Assert.True(FrameDriver.Tap("buttonPowerup1"));
+		FrameDriver.RunSeconds(1f);
+		Vector2 cell = FrameDriver.ScreenRect(Cell(4, 4).obj.transform.GetChild(0).gameObject).Value.center;
+		FrameDriver.Click(cell.x, cell.y);
+		FrameDriver.RunSeconds(5f);
+		Assert.Equal(0, PlayerProfile.nPowerup1);
+		Assert.True(Score() >= 20, "score " + Score());
+		Assert.Equal("20", Hud("movesText"));
+		// None in stock: the store pop-up sells a pack of three (once the board has settled).
+		InGameButtons buttons = FrameDriver.Find("InGameButtons").GetComponent<InGameButtons>();
+		for (int i = 0; i < 20 && Time.time < buttons.nextPowerUp; i++)
+			FrameDriver.RunSeconds(0.5f);
+		Assert.True(FrameDriver.Tap("buttonPowerup2"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Shown("popupMenu"));
+		Assert.True(FrameDriver.Tap("popup_yesButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(0, PlayerProfile.premiumCurrency);
+		Assert.Equal(3, PlayerProfile.nPowerup2);
+	}
+
+	[Fact]
+	public void PauseTogglesPersistAndQuittingAfterAMoveCostsALifeAndReturnsToTheMap()
+	{
+		AddLevel("jobsPause", "", threeReds);
+		Play("jobsPause", 7, () => PlayerProfile.nLives = 5);
+		Swap(2, 0, 3, 0);
+		Assert.True(FrameDriver.Tap("pauseButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Shown("pauseMenu"));
+		Assert.True(FrameDriver.Tap("pause_soundButton"));
+		FrameDriver.RunSeconds(0.5f);
+		Assert.True(FrameDriver.Tap("pause_musicButton"));
+		FrameDriver.RunSeconds(0.5f);
+		Assert.Equal(0, PlayerPrefs.GetInt("soundVolume", 1));
+		Assert.Equal(0, PlayerPrefs.GetInt("musicVolume", 1));
+		Assert.True(FrameDriver.Tap("pause_exitButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(Shown("exitGame"));
+		Assert.True(FrameDriver.Tap("exitGame_yesButton"));
+		FrameDriver.RunSeconds(3f);
+		Assert.Equal(4, PlayerProfile.nLives);
+		Assert.Equal("Map", MemoryCleaner.targetScene);
+		Assert.Null(FrameDriver.Find("Level"));
+	}
+
+	[Fact]
+	public void AFortuneCookieShowsItsProverbAndGivesCurrencyAndACostumeBoxAddsASignpostPiece()
+	{
+		AddLevel("jobsGifts", "", (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (1, 1, "R18.0.L"), (0, 1, "R19.0.L"));
+		Play("jobsGifts", 7, () => { PlayerProfile.premiumCurrency = 0; PlayerProfile.costumeProgress = 0; });
+		Swap(2, 0, 3, 0, 5f);
+		Assert.True(Shown("fortuneCookiePopup"));
+		Assert.NotEqual("", FrameDriver.Find("fortuneCookieText").GetComponent<TextMesh>().text);
+		Assert.Equal(1, PlayerProfile.premiumCurrency);
+		Assert.Equal(1, PlayerProfile.costumeProgress);
+		Assert.True(FrameDriver.Find("costumePiece1").renderer.enabled);
+	}
+
+	[Fact]
+	public void ATutorialDarkensTheBoardLightsTheSwapToMakeAndAllowsOnlyThatSwap()
+	{
+		SceneBuilders.Register();
+		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		LevelStateMachine.levelIndex = 1;
+		LevelStateMachine.levelID = "1";
+		LevelStateMachine.levelFileName = "level1";
+		Tutorial.tutorialIndex = 0;
+		PlayerProfile.isTutorial = true;
+		FrameDriver.Start("BasicScene");
+		FrameDriver.RunSeconds(4f);
+		Assert.True(FrameDriver.Find("Match3").transform.Find("darkenBackground").renderer.enabled);
+		string first = FrameDriver.Find("instructions").GetComponent<TextMesh>().text;
+		Assert.True(Shown("instructions") && first != "");
+		Swap(0, 0, 1, 0);
+		Assert.Equal("12", Hud("movesText"));
+		Swap(5, 5, 6, 5, 5f);
+		Assert.Equal("11", Hud("movesText"));
+		Assert.NotEqual(first, FrameDriver.Find("Match3").GetComponent<Tutorial>().instructions.text);
+	}
 }
