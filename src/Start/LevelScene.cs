@@ -41,6 +41,8 @@ public static partial class SceneBuilders {
 
 	static void BuildLevelScene() {
 		BuildPersistent();
+		// The level's screen shows 100 pixels a unit (the map leaves the shared camera at its own size).
+		Camera.main.orthographicSize = Placeholders.orthographicSize;
 		if (LevelStateMachine.levelFileName == string.Empty && !levelEditorWanted) {
 			// What the map sets for level 1 (SelectLevel.LaunchLevel and MapButtons.LoadLevel).
 			LevelStateMachine.levelIndex = 1;
@@ -109,6 +111,8 @@ public static partial class SceneBuilders {
 		foreach (GameObject panel in hiddenPanels)
 			panel.SetActive(false);
 		level.rats.renderer.enabled = false;
+		// The tutorial's message lies below the board.
+		Anchor(tutorial.popup, 0.5f, 0, 0, 120);
 		LayOutHud(level, buttons);
 		// The level's music (LevelStateMachine.SetupMusic): MusicNode1 timed, 2 other, 3 ingredient levels.
 		for (int i = 1; i <= 3; i++) {
