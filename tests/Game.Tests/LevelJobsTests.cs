@@ -215,6 +215,12 @@ public class LevelJobsTests
 		Assert.Equal("0/1 0/10", Objectives());
 		Swap(2, 0, 3, 0, 4f);
 		string[] done = Objectives().Split(' ');
+		// A basin of two stripes swapped together.
+		AddLevel("jobsBasin", "basin1=0,0,1", (4, 4, "R1.0.L"), (5, 4, "O2.0.L"));
+		Play("jobsBasin", 7);
+		Assert.Equal("0/1", Objectives());
+		Swap(4, 4, 5, 4, 4f);
+		Assert.Equal("1/1", Objectives());
 		Assert.Equal("1/1", done[0]);
 		Assert.True(int.Parse(done[1].Split('/')[0]) >= 3, done[1]);
 	}
@@ -223,11 +229,29 @@ public class LevelJobsTests
 	public void ATimedLevelCountsDownFromThreeAndLosesOnTimeOut()
 	{
 		AddLevel("jobsTimed", "nMoves=0 nTime=5", (0, 0, "R"), (1, 0, "R"));
-		SceneBuilders.Register();
-		Play("jobsTimed", 7);
-		Assert.True(FrameDriver.Find("n1").renderer.enabled || FrameDriver.Find("n2").renderer.enabled || FrameDriver.Find("n3").renderer.enabled);
-		FrameDriver.RunSeconds(9f);
-		Assert.True(Shown("lose"));
+		Play("jobsTimed", 7, () => PlayerProfile.premiumCurrency = 20, 0.5f);
+		// The countdown's digits come in turn.
+		string shown = "";
+		for (int i = 0; i < 240; i++)
+		{
+			FrameDriver.RunFrames(1);
+			foreach (string n in new[] { "n3", "n2", "n1" })
+				if (FrameDriver.Find(n).renderer.enabled && !shown.Contains(n))
+					shown += n;
+		}
+		Assert.Equal("n3n2n1", shown);
+		Assert.True(ShownWithin("lose"));
+		Assert.Equal("Out of time!", FrameDriver.Find("lose_title").GetComponent<BitmapText>().text);
+		// A continue bought gives 15 seconds more and play goes on.
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("lose_yes"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("buyLives2_Yes"));
+		FrameDriver.RunSeconds(2f);
+		Assert.Equal(15, PlayerProfile.premiumCurrency);
+		Assert.False(Shown("lose"));
+		FrameDriver.RunSeconds(8f);
+		Assert.False(Shown("lose"));
 	}
 
 	[Fact]
@@ -306,6 +330,12 @@ public class LevelJobsTests
 		FrameDriver.Tap("buyLives2_Yes");
 		FrameDriver.RunSeconds(1f);
 		Assert.True(Shown("currency"));
+		// An egg falling out of the exit breaks: the level is lost.
+		AddLevel("jobsEgg", "nRed=30", (0, 0, "R0.0.LX"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (0, 1, "R22.0.L"));
+		Play("jobsEgg", 7);
+		Swap(2, 0, 3, 0, 1f);
+		Assert.True(ShownWithin("lose"));
+		Assert.Equal("An egg broke!", FrameDriver.Find("lose_title").GetComponent<BitmapText>().text);
 	}
 
 	[Fact]
