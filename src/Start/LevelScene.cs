@@ -150,6 +150,34 @@ public static partial class SceneBuilders {
 		level.movesText.transform.position = level.movesText2.transform.position = new Vector3(1.0f, 5.1f, 0);
 		level.scoreText.transform.position = level.scoreText2.transform.position = new Vector3(2.2f, 5.1f, 0);
 		level.objectiveScoreOnly.transform.position = new Vector3(-0.2f, 4.3f, 0);
+		// The bars, titles and score bar of the HUD (world units, 100 pixels each, from the screen's centre).
+		Place(level.topHUD, 0, 5.2f);
+		Place(buttons.topHUD.transform, 0, 5.2f);
+		Place(level.bottomHUD, 0, -5.2f);
+		Place(level.movesTitle, 1.0f, 5.45f);
+		Place(level.movesTitle2, 1.0f, 5.45f);
+		Place(level.scoreTitle, 2.2f, 5.45f);
+		Place(level.scoreBar, 0.5f, 4.3f);
+		Place(buttons.targetBarPortrait, -2.2f, 4.3f);
+		Place(buttons.targetBarLandscape, -2.2f, 4.3f);
+		// Snoopy peeks out by the power-ups (SnoopySOS slides him about his parent), each power-up shaking in turn.
+		GameObject sos = new GameObject("snoopySOSHolder");
+		sos.transform.parent = buttons.transform;
+		sos.transform.position = new Vector3(2.2f, -4.6f, 0);
+		buttons.snoopySOS.transform.parent = sos.transform;
+		buttons.snoopySOS.transform.localPosition = Vector3.zero;
+		Component[] shaken = { buttons.snoopySOS_1, buttons.snoopySOS_2, buttons.snoopySOS_3 };
+		for (int i = 0; i < shaken.Length; i++) {
+			shaken[i].transform.parent = bottom[i].transform.parent;
+			shaken[i].transform.localPosition = new Vector3(0, 0.5f, 0);
+		}
+		// Placeholders of fields the level never shows.
+		level.mapButton.enabled = false;
+		level.musicNodes.renderer.enabled = false;
+	}
+
+	static void Place(Component c, float x, float y) {
+		c.transform.position = new Vector3(x, y, c.transform.position.z);
 	}
 
 	static void Anchor(Component c, float x, float y, int marginX, int marginY) {
