@@ -387,6 +387,13 @@ public class LevelJobsTests
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal(0, PlayerProfile.premiumCurrency);
 		Assert.Equal(3, PlayerProfile.nPowerup2);
+		// Bought, it is armed: the tapped candy's column goes.
+		int score = Score();
+		cell = FrameDriver.ScreenRect(Cell(2, 4).obj.transform.GetChild(0).gameObject).Value.center;
+		FrameDriver.Click(cell.x, cell.y);
+		FrameDriver.RunSeconds(5f);
+		Assert.Equal(2, PlayerProfile.nPowerup2);
+		Assert.True(Score() >= score + 9 * 20, "score " + Score());
 	}
 
 	[Fact]
