@@ -139,7 +139,16 @@ public class LevelJobsTests
 		// Row 0: R R B R; row 1: . B B : swapping B and R clears R R R, and the B B falling meet the B.
 		AddLevel("jobsCascade", "", (0, 0, "R"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (1, 1, "B"), (2, 1, "B"));
 		Play("jobsCascade", 7);
-		Swap(2, 0, 3, 0);
+		Swap(2, 0, 3, 0, 0.1f);
+		// The popped candies' scores float up.
+		string floating = "";
+		for (int i = 0; i < 60 && floating == ""; i++)
+		{
+			FrameDriver.RunFrames(1);
+			floating = string.Join(",", UnityEngine.Object.FindObjectsOfType<FloatingScore>().Select(f => f.score));
+		}
+		Assert.StartsWith("20", floating);
+		FrameDriver.RunSeconds(3f);
 		Assert.Equal("19", Hud("movesText"));
 		Assert.True(Score() >= 120, "score " + Score());
 		for (int x = 0; x < 9; x++)
