@@ -20,6 +20,11 @@ public class LevelJobsTests
 	// Writes a level (Resources, as the shipped ones): a header's keys, then the board, top row spawning.
 	static void AddLevel(string name, string header, params (int x, int y, string cell)[] cells)
 	{
+		AddLevel(name, header, true, cells);
+	}
+
+	static void AddLevel(string name, string header, bool spawn, params (int x, int y, string cell)[] cells)
+	{
 		string[,] board = new string[9, 9];
 		for (int y = 0; y < 9; y++)
 			for (int x = 0; x < 9; x++)
@@ -31,7 +36,7 @@ public class LevelJobsTests
 		for (int y = 8; y >= 0; y--)
 		{
 			for (int x = 0; x < 9; x++)
-				sb.Append(x > 0 ? " " : "").Append(board[x, y]).Append(y == 8 && !board[x, y].Contains('S') ? (board[x, y].Split('.').Length > 3 ? "S" : ".S") : "");
+				sb.Append(x > 0 ? " " : "").Append(board[x, y]).Append(y == 8 && spawn && !board[x, y].Contains('S') ? (board[x, y].Split('.').Length > 3 ? "S" : ".S") : "");
 			sb.Append('\n');
 		}
 		Resources.Add(name, new TextAsset(name, Encoding.UTF8.GetBytes(sb.ToString())));
@@ -271,6 +276,11 @@ public class LevelJobsTests
 		FrameDriver.RunSeconds(3f);
 		Assert.Contains(Board().glowCandies, g => g != null && g.activeInHierarchy);
 		AddLevel("jobsStuck", "");
+		// A move that leaves no move (nothing refills) brings the shuffle prompt.
+		AddLevel("jobsLastMove", "", false, threeReds);
+		Play("jobsLastMove", 7);
+		Swap(2, 0, 3, 0, 0.1f);
+		Assert.True(ShownWithin("shufflePopup"));
 		// Before the first move the board shuffles at once: its locked colours move and a hint comes.
 		Play("jobsStuck", 7);
 		int moved = 0;
