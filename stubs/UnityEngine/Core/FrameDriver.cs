@@ -124,11 +124,13 @@ namespace UnityEngine
 				Frame();
 		}
 
-		// Press and release at a screen pixel (origin at the bottom left), one frame each.
+		// Press and release at a screen pixel (origin at the bottom left), one frame each; the release also clicks the OnGUI control there.
 		public static void Click(float x, float y)
 		{
 			var at = new Vector3(x, y, 0f);
-			Run(new[] { new InputFrame { mouse = at, pressed = true }, new InputFrame { mouse = at } });
+			Run(new[] { new InputFrame { mouse = at, pressed = true } });
+			GUI.QueueClickAt(new Vector2(x, Screen.height - y));
+			Run(new[] { new InputFrame { mouse = at } });
 		}
 
 		public static void Drag(float x1, float y1, float x2, float y2)
