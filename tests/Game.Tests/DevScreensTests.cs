@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The developer screens, the legacy screens, the level editor and its bot, started by name and driven as the host drives them.
+public class DevScreensTests : IDisposable
+{
+	readonly List<string> log = new List<string>();
+	string data;
+
+	public DevScreensTests()
+	{
+		Debug.sink = log.Add;
+	}
+
+	public void Dispose()
+	{
+		Debug.sink = Console.WriteLine;
+	}
+
+	// A scratch data folder; `before` prepares it (a saved sign-in, a level file) before the scene starts.
+	void Start(string scene, Action before = null)
+	{
+		MapButtons.firstLoadedGame = true;
+		PlayerProfile.hasBeenLoaded = false;
+		data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		FrameDriver.Reset(data);
+		if (before != null)
+			before();
+		SceneBuilders.Register();
+		FrameDriver.Start(scene);
+	}
+
+	// A Facebook sign-in kept from an earlier run, as the Facebook stand-in keeps it.
+	void SignedIn()
+	{
+		Directory.CreateDirectory(Path.Combine(data, "Facebook"));
+		File.WriteAllText(Path.Combine(data, "Facebook", "session.json"), "{\"user_id\":\"100000000000001\",\"access_token\":\"standin\"}");
+	}
+
+	static GUIControl Control(string label, int nth = 0)
+	{
+		return GUI.drawn.Where(c => c.label == label).ElementAt(nth);
+	}
+
+	static bool Shown(string label)
+	{
+		return GUI.drawn.Any(c => c.label == label);
+	}
+
+	// What the control drawn just after the nth one so labelled says (the value beside a button).
+	static string Beside(string label, int nth = 0)
+	{
+		return GUI.drawn[GUI.drawn.IndexOf(Control(label, nth)) + 1].label;
+	}
+
+	// Touches the nth OnGUI control so labelled, where it is on screen.
+	static void Press(string label, int nth)
+	{
+		Vector2 c = Control(label, nth).rect.center;
+		FrameDriver.Click(c.x, Screen.height - c.y);
+		FrameDriver.Frame();
+	}
+
+	// Clicks the OnGUI control so labelled and runs one more frame, so every label drawn shows what the click did.
+	static void Gui(string label)
+	{
+		Assert.True(FrameDriver.Gui(label), label);
+		FrameDriver.Frame();
+	}
+
+	// Runs frames until done() or 10 s have passed, for replies that come over HTTP.
+	static bool Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
+		{
+			FrameDriver.Frame();
+			Thread.Sleep(2);
+		}
+		return done();
+	}
+
+	[Fact]
+	public void TheQALockOpensOnItsPasswordOnly()
+	{
+		PlayerProfile.wasLocked = false;
+		Start("QAMenu");
+		FrameDriver.RunSeconds(2f);
+		FrameDriver.Type("wrong");
+		Assert.True(FrameDriver.Gui("SUBMIT"));
+		FrameDriver.Frame();
+		Assert.True(Shown("SUBMIT"));
+		Assert.False(Shown("QA"));
+		FrameDriver.Type("QA_PASSWORD_PLACEHOLDER");
+		Assert.True(FrameDriver.Gui("SUBMIT"));
+		FrameDriver.Frame();
+		Assert.False(Shown("SUBMIT"));
+		Assert.True(Shown("QA"));
+	}
+
+	[Fact]
+	public void EachQAMenuButtonChangesWhatItsLabelSaysAndClosingReloadsTheMap()
+	{
+		PlayerProfile.wasLocked = false;
+		Start("QAMenu", SignedIn);
+		FrameDriver.RunSeconds(2f);
+		FrameDriver.Type("QA_PASSWORD_PLACEHOLDER");
+		FrameDriver.Gui("SUBMIT");
+		Assert.True(FrameDriver.Gui("QA"));
+		Assert.True(Until(() => Shown("[ Alex Sample ]")));
+		string dlc = Path.Combine(StandIn.Folder, "dlc", "v1.5.0.3");
+		try
+		{
+			// progress: the value beside the first "-"; currency beside the second, cookies the third, AB groups the fourth and fifth
+			Gui("Reset Game");
+			Assert.Equal("0", Beside("-"));
+			Gui("Unlock All");
+			Assert.Equal("" + PlayerProfile.MAX_LEVEL, Beside("-"));
+			Press("-", 0);
+			Assert.Equal("" + (PlayerProfile.MAX_LEVEL - 1), Beside("-"));
+			Gui("Lock All");
+			Press("+", 0);
+			Assert.Equal("2", Beside("-"));
+			int currency = PlayerProfile.premiumCurrency;
+			Press("+", 1);
+			Assert.Equal("" + (currency + 100), Beside("-", 1));
+			Press("-", 1);
+			Assert.Equal("" + currency, Beside("-", 1));
+			Gui("Auto Win");
+			Assert.Equal("<b>ON</b>", Beside("Auto Win"));
+			Gui("Auto Lose");
+			Assert.Equal("<b>OFF</b>", Beside("Auto Win"));
+			Assert.Equal("<b>ON</b>", Beside("Auto Lose"));
+			Gui("Lose Lives");
+			Assert.Equal(1, PlayerProfile.nLives);
+			Gui("Max Out");
+			Assert.Contains("<b>" + PlayerProfile.MAX_COOKIES + "</b>", Beside("-", 2));
+			Press("-", 2);
+			Assert.Equal("" + (PlayerProfile.MAX_COOKIES - 1), Beside("-", 2));
+			Gui("Spawn Cookie");
+			Assert.Equal(0, PlayerPrefs.GetInt("movesUntilNextCookie"));
+			Gui("To Blocker");
+			Assert.Equal("" + PlayerProfile.blockerLevel, Beside("-"));
+			Gui("Localization");
+			Assert.Equal("<b>OFF</b>", Beside("Localization"));
+			int group = PlayerProfile.abTestingGroup;
+			Press("-", 3);
+			Assert.Equal("" + (group - 1), Beside("-", 3));
+			Gui("Get All");
+			Assert.True(Shown("Discard"));
+			Assert.Equal(8, PlayerProfile.MAX_LIVES);
+			Gui("Discard");
+			Assert.True(Shown("Get All"));
+			Gui("Fake Friends");
+			Assert.Equal("<b>ON</b>", Beside("Fake Friends"));
+			Gui("Get Help");
+			Assert.True(GameManager.Instance.HasValidatedRequests());
+			Gui("Send Help");
+			Assert.True(GameManager.Instance.HasFriendsRequests());
+			Directory.CreateDirectory(dlc);
+			File.WriteAllText(Path.Combine(dlc, "level181.txt"), "a new level");
+			Gui("Get DLC");
+			Assert.True(Until(() => Shown("v" + PlayerProfile.CURRENT_VERSION + " (v1.5.0.3) Development")));
+
+			MapButtons map = (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+			Assert.True(FrameDriver.Gui("X"));
+			FrameDriver.RunSeconds(2f);
+			Assert.NotSame(map, GameObject.FindObjectOfType(typeof(MapButtons)));
+			Assert.Equal(PlayerProfile.blockerLevel, PlayerPrefs.GetInt("Progress"));
+			Assert.True(Shown("QA"));
+		}
+		finally
+		{
+			PlayerProfile.autoWin = PlayerProfile.autoLose = PlayerProfile.useFakeFriends = false;
+			PlayerProfile.isLocalizationEnabled = true;
+			PlayerProfile.vDLC = "";
+			if (Directory.Exists(dlc))
+				Directory.Delete(dlc, true);
+		}
+	}
+}
