@@ -97,8 +97,16 @@ namespace UnityEngine
 			return go;
 		}
 
+		static readonly System.Diagnostics.Stopwatch frameClock = System.Diagnostics.Stopwatch.StartNew();
+
+		// A frame runs at once, unless an HTTP request is in flight: then it lasts its real 1/60 s, as on a device,
+		// so a reply comes after as many frames as it would there.
 		public static void Frame()
 		{
+			double left = Time.step * 1000.0 - frameClock.Elapsed.TotalMilliseconds;
+			if (WWW.inFlight > 0 && left > 0)
+				System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(left));
+			frameClock.Restart();
 			Time.Advance();
 			InputFrame input = inputs.Count > 0 ? inputs.Dequeue() : new InputFrame { mouse = Input.mouse };
 			Input.SetFrame(input.mouse, input.pressed, input.keys, 0f);

@@ -22,6 +22,9 @@ namespace UnityEngine
 
 		static readonly HttpClient client = NewClient();
 
+		// Requests not ended yet: while there are some, the frame driver gives each frame its real 1/60 s.
+		internal static int inFlight;
+
 		// Hosts answered by a stand-in in this process (url in, body out; null for 404), so no
 		// request to them leaves the machine.
 		public static readonly Dictionary<string, Func<string, byte[]>> standInHosts = new Dictionary<string, Func<string, byte[]>>(StringComparer.OrdinalIgnoreCase);
@@ -53,6 +56,7 @@ namespace UnityEngine
 
 		WWW(string url, byte[] body, Dictionary<string, string> headers, bool post)
 		{
+			Interlocked.Increment(ref inFlight);
 			requestUrl = url;
 			Uri uri;
 			if (url == null || !Uri.TryCreate(url, UriKind.Absolute, out uri))
@@ -280,6 +284,8 @@ namespace UnityEngine
 
 		void Finish(string failure)
 		{
+			if (!done)
+				Interlocked.Decrement(ref inFlight);
 			errorText = failure;
 			done = true;
 			cancel.Dispose();
