@@ -184,4 +184,37 @@ public class DevScreensTests : IDisposable
 				Directory.Delete(dlc, true);
 		}
 	}
+
+	// Each button's call, against the stand-in server: the reply shows in the results box (the right one),
+	// or, when the server refuses, in the connection box (the left one).
+	[Fact]
+	public void EachServerTestButtonShowsItsReply()
+	{
+		Start("TestServer");
+		FrameDriver.Frame();
+		var replies = new[]
+		{
+			new[] { "Save Game Data", "SaveGameDataSuccess:\nwasSuccessful: True" },
+			new[] { "Get Header Data", "GetGameDataSuccess:\ngameData: Header Data" },
+			new[] { "Get Public Data", "GetGameDataSuccess:\ngameData: Public Data" },
+			new[] { "Get Private Data", "GetGameDataSuccess:\ngameData: Private Data" },
+			new[] { "Get Friends' Public Data", "GetFriendsSuccess:" },
+			new[] { "Send Help Request as", "SendHelpRequestSuccess:\nnumOfFriends: 2" },
+			new[] { "Get Help Requests as", "GetHelpRequestsSuccess:\nnumOfHelpRequests: 1" },
+			new[] { "Send Help as", "SendHelpSuccess:\nnumOfFriends: 1" },
+			new[] { "Get Help as", "GetHelpSuccess:\nnumOfHelpReceived: 1" },
+			new[] { "Delete Help as", "DeleteHelpSuccess:\nsuccess: True" },
+			new[] { "Request Refund Code", "RequestRefund connectionInfo:" },
+			new[] { "Get DLC", "GetDLC connectionInfo:" },
+		};
+		foreach (string[] reply in replies)
+		{
+			Assert.True(FrameDriver.Gui(reply[0]), reply[0]);
+			Assert.True(Until(() => GUI.drawn.Any(c => c.kind == "TextArea" && c.label.StartsWith(reply[1]))), reply[0]);
+		}
+		Assert.True(FrameDriver.Gui("Change servers environment"));
+		FrameDriver.Frame();
+		Assert.True(Shown("Change servers environment\n(Current: Production)"));
+		FrameDriver.Gui("Change servers environment");
+	}
 }
