@@ -79,9 +79,10 @@ namespace UnityEngine
 					f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
 				else if (t.IsGenericType)
 					f.SetValue(target, Activator.CreateInstance(t));
-				else if (IsSerializableClass(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				else if (IsSerializableClass(t))
 				{
-					object value = Activator.CreateInstance(t);
+					// Unity makes one without a constructor call when the class has no parameterless constructor.
+					object value = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 					FillNullFields(value, depth + 1);
 					f.SetValue(target, value);
 				}
