@@ -217,4 +217,98 @@ public class DevScreensTests : IDisposable
 		Assert.True(Shown("Change servers environment\n(Current: Production)"));
 		FrameDriver.Gui("Change servers environment");
 	}
+
+	bool Logged(string start)
+	{
+		return log.Any(l => l.StartsWith(start));
+	}
+
+	// Answers the open dialog with its first button, named as the log printed it.
+	void AnswerFirst()
+	{
+		string dialog = log.Last(l => l.StartsWith("Dialog: "));
+		int open = dialog.IndexOf(" [") + 2;
+		Assert.True(FrameDriver.Answer(dialog.Substring(open, dialog.IndexOf(']', open) - open)));
+	}
+
+	[Fact]
+	public void TheSocialTestScreenDrivesTheSignedInPlayersSavesRequestsAndHelp()
+	{
+		Start("SSDSocialTestUI", SignedIn);
+		Assert.True(Until(() => Shown("Disconnect") && Logged("GetFriendsRequest Success FACEBOOK")));
+		FrameDriver.Gui("Save Data");
+		Assert.True(Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
+		FrameDriver.Gui("Load Data");
+		Assert.True(Until(() => Shown("Restore with Retrieved Data")));
+		FrameDriver.Gui("Send Request TO Friends");
+		Assert.True(Until(() => Logged("SendHelpRequests playerID:100000000000001 #friends:3")));
+		FrameDriver.Gui("Fake 2 Validated Request");
+		Assert.Contains("GetValidatedHelpSuccess 2", log);
+		FrameDriver.Gui("Delete Validated Requests");
+		Assert.False(GameManager.Instance.HasValidatedRequests());
+		FrameDriver.Gui("Fake 3 Help Request");
+		Assert.True(GameManager.Instance.HasFriendsRequests());
+		FrameDriver.Gui("Disconnect");
+		Assert.True(Until(() => !Shown("Disconnect")));
+	}
+
+	// FakeUI's native dialogs, FakeSoundUI's sounds, BAGUI's analytics, JailBreakTest's clean device, SupportCode's field.
+	[Fact]
+	public void TheOtherDeveloperScreensButtonsDoWhatTheirHandlersSay()
+	{
+		Start("FakeUI");
+		FrameDriver.RunSeconds(1f);
+		FrameDriver.Gui("IsrotationLocked?");
+		Assert.Contains("Rotation Locked? False", log);
+		FrameDriver.Gui("Show ShowAlertView");
+		AnswerFirst();
+		Assert.Contains("FakeUI::AlertViewOKCallback", log);
+		FrameDriver.Gui("Show YNPopup");
+		AnswerFirst();
+		Assert.Contains("FakeUI::YesNoPopupOKCallback", log);
+		FrameDriver.Gui("Show YNPopup");
+		FrameDriver.Gui("Dismiss last Popup");
+		Assert.Contains("Dialog dismissed: title", log);
+
+		Start("FakeSoundUI");
+		FrameDriver.RunSeconds(1f);
+		foreach (string[] sound in new[] { new[] { "Play Chili", "pu_chili" }, new[] { "Play Choco Layour", "pu_choco_layour" }, new[] { "Play Egg Fall", "pu_egg_fall" } })
+		{
+			FrameDriver.Gui(sound[0]);
+			Assert.Contains(FXSoundManager.Instance.m_audioSources, a => a.isPlaying && a.clip.name == sound[1]);
+		}
+
+		Start("BAGUI");
+		FrameDriver.RunSeconds(1f);
+		FrameDriver.Gui("GetOpenUDID");
+		Assert.Contains(MirerelAnalytics.Instance.GetOpenUDID(), log);
+		Assert.True(FrameDriver.Gui("SendEvent"));
+		Assert.Contains(log, l => l.Contains("{\"event\":\"\",") && l.Contains("\"eventString\":\"\"") && l.Contains("\"eventInt\":0"));
+
+		Start("JailBreakTest");
+		FrameDriver.Frame();
+		Assert.Equal(5, GUI.drawn.Count(c => c.label.EndsWith("? False")));
+
+		Start("SupportCode");
+		FrameDriver.Frame();
+		FrameDriver.Type("gift25");
+		FrameDriver.Frame();
+		Assert.True(Shown("GIFT25"));
+	}
+
+	// The map's drag Forward and Backward are left out: the map's characters build no meshes on the stand-in yet.
+	[Fact]
+	public void TheFakeMapScreensPlayOpensTheLastLevelsBriefing()
+	{
+		Start("FakeMapUI");
+		FrameDriver.RunSeconds(2f);
+		foreach (string anim in new[] { "Idle", "1st", "2nd" })
+			Assert.True(FrameDriver.Gui(anim));
+		Assert.True(FrameDriver.Gui("Play"));
+		FrameDriver.RunSeconds(1f);
+		BitmapText title = ((MapButtons)GameObject.FindObjectOfType(typeof(MapButtons))).preGame_Title;
+		Assert.True(title.gameObject.activeInHierarchy);
+		Assert.Equal("LEVEL 1", title.text);
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
+	}
 }
