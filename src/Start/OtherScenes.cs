@@ -103,6 +103,8 @@ public static partial class SceneBuilders {
 			panel.gameObject.AddComponent<BouncePopAnimationLossy>();
 			panel.gameObject.SetActive(false);
 		}
+		// The menu's cells go below the level buttons' eight rows, so no button lies on another.
+		uiGo.transform.position += new Vector3(0, -8, 0);
 	}
 
 	// A blank quad on its parent's place, in front of it.

@@ -311,4 +311,27 @@ public class DevScreensTests : IDisposable
 		Assert.Equal("LEVEL 1", title.text);
 		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
+
+	// A first run: levels 1 and 2 are open (progress 1), level 3 is locked.
+	[Fact]
+	public void TheLegacyLevelListStartsAnOpenLevelAndItsPauseGoesToTheMainMenu()
+	{
+		Start("DummyMap");
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("Level3"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal("DummyMap", Application.loadedLevelName);
+		Assert.True(FrameDriver.Tap("pauseButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("pause_exitButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+
+		Start("MapUI");
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Tap("Level2"));
+		FrameDriver.RunSeconds(4f);
+		Assert.NotNull(GameObject.FindObjectOfType(typeof(Match3)));
+		Assert.Equal(2, LevelStateMachine.levelIndex);
+	}
 }
