@@ -31,6 +31,7 @@ public static partial class SceneBuilders {
 		FrameDriver.RegisterScene("QAMenu", delegate { BuildOnMap(AddQAMenu); });
 		FrameDriver.RegisterScene("FakeMapUI", delegate { BuildOnMap(AddFakeMapUI); });
 		FrameDriver.RegisterScene("map", BuildMapWithOverlay);
+		FrameDriver.RegisterScene("LevelEditor", BuildLevelEditorScene);
 		FrameDriver.reset += delegate { mapOverlay = null; };
 		foreach (Type type in devScreens) {
 			Type screen = type;
@@ -142,5 +143,52 @@ public static partial class SceneBuilders {
 	static void BuildDevScreen(Type type) {
 		BuildPersistent();
 		Placeholders.Add(new GameObject(type.Name), type);
+	}
+
+	// The level scene with the level editor active and no level file set.
+	static void BuildLevelEditorScene() {
+		LevelStateMachine.levelFileName = string.Empty;
+		levelEditorWanted = true;
+		try {
+			BuildLevelScene();
+		} finally {
+			levelEditorWanted = false;
+		}
+		LayOutLevelEditor((LevelEditor)Object.FindObjectOfType(typeof(LevelEditor)));
+	}
+
+	// Where the editor looks for its buttons: the 49 brushes in seven rows in the bottom sixth of the screen
+	// (on its brush riser), the objective buttons in the top quarter, above the counts OnGUI draws for them
+	// (on its objective riser, which rises with the objectives bar while a level is played).
+	static void LayOutLevelEditor(LevelEditor editor) {
+		editor.brushes.position = Vector3.zero;
+		editor.rows.parent = editor.brushes;
+		editor.rows.localPosition = Vector3.zero;
+		for (int i = 0; i < editor.buttons.Length; i++) {
+			editor.buttons[i].parent = editor.rows;
+			editor.buttons[i].position = AtPixel(45 + i % 7 * 91, 15 + i / 7 * 25);
+			editor.buttons[i].localScale = new Vector3(0.5f, 0.5f, 1);
+		}
+		editor.objectives.position = Vector3.zero;
+		editor.objectiveRows.parent = editor.objectives;
+		editor.objectiveRows.localPosition = Vector3.zero;
+		// Counts at these fractions of the width: ingredients 2, 1, 3, then colours red to purple; eggs (18) after ingredient 3.
+		float[] counts = { 0.19f, 0.275f, 0.375f, 0.53f, 0.62f, 0.71f, 0.80f, 0.89f, 0.99f };
+		for (int i = 0; i < editor.objectiveButtons.Length; i++) {
+			Transform button = editor.objectiveButtons[i];
+			button.parent = editor.objectiveRows;
+			if (i < counts.Length)
+				button.position = AtPixel(counts[i] * Screen.width - 20, Screen.height - 140);
+			else if (i == 18)
+				button.position = AtPixel(0.45f * Screen.width - 10, Screen.height - 200);
+			else
+				button.position = AtPixel(40 + (i - 9) * 65, Screen.height - 260);
+			button.localScale = new Vector3(0.5f, 0.5f, 1);
+		}
+	}
+
+	static Vector3 AtPixel(float x, float y) {
+		Vector3 p = Camera.main.ScreenToWorldPoint(new Vector3(x, y, 0));
+		return new Vector3(p.x, p.y, -1);
 	}
 }

@@ -334,4 +334,49 @@ public class DevScreensTests : IDisposable
 		Assert.NotNull(GameObject.FindObjectOfType(typeof(Match3)));
 		Assert.Equal(2, LevelStateMachine.levelIndex);
 	}
+
+	static Match3 Board()
+	{
+		return (Match3)GameObject.FindObjectOfType(typeof(Match3));
+	}
+
+	// Picks a brush in the editor's bar and presses it on a board cell.
+	static void Paint(string brush, int x, int y)
+	{
+		Assert.True(FrameDriver.Tap(brush));
+		Vector3 at = Camera.main.WorldToScreenPoint(Board().IndexToWorld(new Match3.Int2(x, y)));
+		FrameDriver.Click(at.x, at.y);
+	}
+
+	[Fact]
+	public void TheLevelEditorPaintsSetsTargetsSavesLoadsAndPlaysItsLevel()
+	{
+		Start("LevelEditor");
+		FrameDriver.RunSeconds(1f);
+		Paint("brush19", 2, 2);
+		Paint("brush2", 3, 3);
+		Paint("brush6", 4, 4);
+		Assert.Equal(Match3.CandyType.Red, Board().GetCandy(new Match3.Int2(2, 2)).type);
+		Assert.Equal(Match3.CandyModifier.Liquorice, Board().GetCandy(new Match3.Int2(3, 3)).modifier);
+		Assert.Equal(Match3.MaskType.Jelly1, Board().GetMask(new Match3.Int2(4, 4)).type);
+		Assert.True(FrameDriver.Tap("objectiveButton3"));
+		FrameDriver.Frame();
+		Assert.True(Shown("x10"));
+
+		Assert.True(FrameDriver.Gui("iconSave"));
+		string levels = Path.Combine(data, "Levels");
+		DateTime today = DateTime.Today;
+		Assert.True(File.Exists(Path.Combine(levels, "currentLevel.txt")));
+		Assert.Equal(File.ReadAllText(Path.Combine(levels, "currentLevel.txt")), File.ReadAllText(Path.Combine(levels, "level" + today.Day + "_" + today.Month + "_" + today.Year + ".txt")));
+		Paint("brush4", 4, 4);
+		Assert.Equal(Match3.MaskType.Boundary, Board().GetMask(new Match3.Int2(4, 4)).type);
+		Assert.True(FrameDriver.Gui("iconOpen"));
+		Assert.Equal(Match3.MaskType.Jelly1, Board().GetMask(new Match3.Int2(4, 4)).type);
+
+		Assert.True(FrameDriver.Gui("iconGreenPlay"));
+		FrameDriver.RunSeconds(3f);
+		Assert.Equal(Match3.CandyType.Red, Board().GetCandy(new Match3.Int2(2, 2)).type);
+		Assert.True(Board().IsInputEnabled());
+	}
 }
+

@@ -110,8 +110,9 @@ namespace UnityEngine
 			switch (axisName)
 			{
 				case "Mouse ScrollWheel": return scroll;
-				case "Mouse X": return buttons[0] ? (mouse.x - lastMouse.x) * 0.1f : 0f;
-				case "Mouse Y": return buttons[0] ? (mouse.y - lastMouse.y) * 0.1f : 0f;
+				// A touch's movement: none on the frame it begins, as a new touch's deltaPosition is zero.
+				case "Mouse X": return buttons[0] && !buttonsDown[0] ? (mouse.x - lastMouse.x) * 0.1f : 0f;
+				case "Mouse Y": return buttons[0] && !buttonsDown[0] ? (mouse.y - lastMouse.y) * 0.1f : 0f;
 				default: return 0f;
 			}
 		}
