@@ -378,5 +378,50 @@ public class DevScreensTests : IDisposable
 		Assert.Equal(Match3.CandyType.Red, Board().GetCandy(new Match3.Int2(2, 2)).type);
 		Assert.True(Board().IsInputEnabled());
 	}
-}
 
+	// Runs frames until done() or that many game seconds have passed.
+	static bool Within(float seconds, Func<bool> done)
+	{
+		for (int frame = 0; frame < seconds * 60 && !done(); frame++)
+			FrameDriver.Frame();
+		return done();
+	}
+
+	// An earlier session's level (level 1) and bot settings: 3 games of at least 20 moves.
+	[Fact]
+	public void TheBotRunsItsGamesShowsTheSummaryAndReplaysTheBestSlowly()
+	{
+		Start("LevelEditor", () =>
+		{
+			Directory.CreateDirectory(Path.Combine(data, "Levels"));
+			File.WriteAllText(Path.Combine(data, "Levels", "_dat"), "currentLevel\n3\n20\n0");
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "level1.txt"), Path.Combine(data, "Levels", "currentLevel.txt"));
+		});
+		FrameDriver.RunSeconds(1f);
+		Assert.True(FrameDriver.Gui("iconBot"));
+		Assert.True(Within(120f, () => Shown("Watch Game")));
+		Assert.True(Shown("SUMMARY OF BOT GAMES"));
+		Assert.True(Shown("3/3"));
+		Assert.True(FrameDriver.Gui("Watch Game"));
+		Func<string> moves = () => FrameDriver.Find("movesText").GetComponent<UIText>().text;
+		string m0 = moves();
+		FrameDriver.RunSeconds(3f);
+		string m1 = moves();
+		Assert.True(FrameDriver.Gui("iconPlay"));
+		FrameDriver.RunSeconds(3f);
+		string m2 = moves();
+		Assert.True(FrameDriver.Gui("iconPause"));
+		FrameDriver.RunSeconds(1f);
+		string m3 = moves();
+		FrameDriver.RunSeconds(3f);
+		string m4 = moves();
+		Assert.True(FrameDriver.Gui("iconIncrement"));
+		FrameDriver.RunSeconds(2f);
+		string m5 = moves();
+		// The replay waits, plays, pauses and steps one move at a time.
+		Assert.Equal(m0, m1);
+		Assert.True(int.Parse(m2) < int.Parse(m1));
+		Assert.Equal(m3, m4);
+		Assert.Equal(int.Parse(m4) - 1, int.Parse(m5));
+	}
+}
