@@ -97,8 +97,16 @@ namespace UnityEngine
 			return go;
 		}
 
+		static readonly System.Diagnostics.Stopwatch frameClock = System.Diagnostics.Stopwatch.StartNew();
+
+		// A frame runs at once, unless an HTTP request is in flight: then it lasts its real 1/60 s, as on a device,
+		// so a reply comes after as many frames as it would there.
 		public static void Frame()
 		{
+			double left = Time.step * 1000.0 - frameClock.Elapsed.TotalMilliseconds;
+			if (WWW.inFlight > 0 && left > 0)
+				System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(left));
+			frameClock.Restart();
 			Time.Advance();
 			InputFrame input = inputs.Count > 0 ? inputs.Dequeue() : new InputFrame { mouse = Input.mouse };
 			Input.SetFrame(input.mouse, input.pressed, input.keys, 0f);
@@ -124,11 +132,13 @@ namespace UnityEngine
 				Frame();
 		}
 
-		// Press and release at a screen pixel (origin at the bottom left), one frame each.
+		// Press and release at a screen pixel (origin at the bottom left), one frame each; the release also clicks the OnGUI control there.
 		public static void Click(float x, float y)
 		{
 			var at = new Vector3(x, y, 0f);
-			Run(new[] { new InputFrame { mouse = at, pressed = true }, new InputFrame { mouse = at } });
+			Run(new[] { new InputFrame { mouse = at, pressed = true } });
+			GUI.QueueClickAt(new Vector2(x, Screen.height - y));
+			Run(new[] { new InputFrame { mouse = at } });
 		}
 
 		public static void Drag(float x1, float y1, float x2, float y2)
