@@ -71,6 +71,10 @@ public static partial class SceneBuilders {
 
 		buttons.mapManager = manager;
 		buttons.music = ui.audio;
+		// The map's music: a blank looping clip that plays from the start.
+		ui.audio.clip = (AudioClip)Placeholders.Make(typeof(AudioClip), "mapMusic", null);
+		ui.audio.loop = true;
+		ui.audio.playOnAwake = true;
 		buttons.mapCharacters = new Transform[chapters - 1];
 		GameObject mapImage = MapPackedImage(scene.transform);
 		for (int i = 0; i < chapters; i++) {

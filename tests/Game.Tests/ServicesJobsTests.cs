@@ -586,8 +586,7 @@ public class ServicesJobsTests : IDisposable
 		Start(NewData());
 		while (FrameDriver.Answer("OK"))
 			;
-		// the map's music source (the scene gives it no clip yet): the setting switches it off
-		Assert.True(Map().music.enabled);
+		Assert.True(Map().music.isPlaying);
 		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
 		FrameDriver.RunSeconds(0.2f);
 		Assert.Contains("ui_button_down", Playing("UISoundManager"));
@@ -601,7 +600,7 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(0.2f);
 		Assert.Empty(Playing("UISoundManager"));
 		Assert.Equal(0, PlayerProfile.musicVolume);
-		Assert.False(Map().music.enabled);
+		Assert.False(Map().music.isPlaying);
 	}
 
 	[Fact]
