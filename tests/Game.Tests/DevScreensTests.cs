@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -28,7 +26,7 @@ public class DevScreensTests : IDisposable
 	{
 		MapButtons.firstLoadedGame = true;
 		PlayerProfile.hasBeenLoaded = false;
-		data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		data = Scenes.NewData();
 		FrameDriver.Reset(data);
 		if (before != null)
 			before();
@@ -74,18 +72,6 @@ public class DevScreensTests : IDisposable
 		FrameDriver.Frame();
 	}
 
-	// Runs frames until done() or 10 s have passed, for replies that come over HTTP.
-	static bool Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
-		{
-			FrameDriver.Frame();
-			Thread.Sleep(2);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void TheQALockOpensOnItsPasswordOnly()
 	{
@@ -113,7 +99,7 @@ public class DevScreensTests : IDisposable
 		FrameDriver.Type("QA_PASSWORD_PLACEHOLDER");
 		FrameDriver.Gui("SUBMIT");
 		Assert.True(FrameDriver.Gui("QA"));
-		Assert.True(Until(() => Shown("[ Alex Sample ]")));
+		Assert.True(Scenes.Until(() => Shown("[ Alex Sample ]")));
 		string dlc = Path.Combine(StandIn.Folder, "dlc", "v1.5.0.3");
 		try
 		{
@@ -166,7 +152,7 @@ public class DevScreensTests : IDisposable
 			Directory.CreateDirectory(dlc);
 			File.WriteAllText(Path.Combine(dlc, "level181.txt"), "a new level");
 			Gui("Get DLC");
-			Assert.True(Until(() => Shown("v" + PlayerProfile.CURRENT_VERSION + " (v1.5.0.3) Development")));
+			Assert.True(Scenes.Until(() => Shown("v" + PlayerProfile.CURRENT_VERSION + " (v1.5.0.3) Development")));
 
 			MapButtons map = (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
 			Assert.True(FrameDriver.Gui("X"));
@@ -210,7 +196,7 @@ public class DevScreensTests : IDisposable
 		foreach (string[] reply in replies)
 		{
 			Assert.True(FrameDriver.Gui(reply[0]), reply[0]);
-			Assert.True(Until(() => GUI.drawn.Any(c => c.kind == "TextArea" && c.label.StartsWith(reply[1]))), reply[0]);
+			Assert.True(Scenes.Until(() => GUI.drawn.Any(c => c.kind == "TextArea" && c.label.StartsWith(reply[1]))), reply[0]);
 		}
 		Assert.True(FrameDriver.Gui("Change servers environment"));
 		FrameDriver.Frame();
@@ -235,13 +221,13 @@ public class DevScreensTests : IDisposable
 	public void TheSocialTestScreenDrivesTheSignedInPlayersSavesRequestsAndHelp()
 	{
 		Start("SSDSocialTestUI", SignedIn);
-		Assert.True(Until(() => Shown("Disconnect") && Logged("GetFriendsRequest Success FACEBOOK")));
+		Assert.True(Scenes.Until(() => Shown("Disconnect") && Logged("GetFriendsRequest Success FACEBOOK")));
 		FrameDriver.Gui("Save Data");
-		Assert.True(Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
+		Assert.True(Scenes.Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
 		FrameDriver.Gui("Load Data");
-		Assert.True(Until(() => Shown("Restore with Retrieved Data")));
+		Assert.True(Scenes.Until(() => Shown("Restore with Retrieved Data")));
 		FrameDriver.Gui("Send Request TO Friends");
-		Assert.True(Until(() => Logged("SendHelpRequests playerID:100000000000001 #friends:3")));
+		Assert.True(Scenes.Until(() => Logged("SendHelpRequests playerID:100000000000001 #friends:3")));
 		FrameDriver.Gui("Fake 2 Validated Request");
 		Assert.Contains("GetValidatedHelpSuccess 2", log);
 		FrameDriver.Gui("Delete Validated Requests");
@@ -249,7 +235,7 @@ public class DevScreensTests : IDisposable
 		FrameDriver.Gui("Fake 3 Help Request");
 		Assert.True(GameManager.Instance.HasFriendsRequests());
 		FrameDriver.Gui("Disconnect");
-		Assert.True(Until(() => !Shown("Disconnect")));
+		Assert.True(Scenes.Until(() => !Shown("Disconnect")));
 	}
 
 	// FakeUI's native dialogs, FakeSoundUI's sounds, BAGUI's analytics, JailBreakTest's clean device, SupportCode's field.

@@ -11,19 +11,14 @@ public class LevelFileTests
 {
 	static void Enter(string scene, string level, int index, Action beforeStart = null)
 	{
-		SceneBuilders.Register();
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		LevelStateMachine.levelIndex = index;
-		LevelStateMachine.levelID = "" + index;
-		LevelStateMachine.levelFileName = level;
 		// Tutorial levels are not autosaved: play level 1 as a replay.
-		Tutorial.tutorialIndex = 0;
-		PlayerProfile.isTutorial = false;
-		PlayerProfile.vDLC = string.Empty;
-		PlayerProfile.hasSavedGame = -1;
-		if (beforeStart != null)
-			beforeStart();
-		FrameDriver.Start(scene);
+		Scenes.EnterLevel(scene, level, index, false, () =>
+		{
+			PlayerProfile.vDLC = string.Empty;
+			PlayerProfile.hasSavedGame = -1;
+			if (beforeStart != null)
+				beforeStart();
+		});
 		FrameDriver.RunSeconds(4f);
 	}
 

@@ -46,16 +46,11 @@ public class LevelJobsTests
 	// test sets what it needs of it.
 	static void Play(string level, int index, Action profile = null, float seconds = 4f)
 	{
-		SceneBuilders.Register();
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		LevelStateMachine.levelIndex = index;
-		LevelStateMachine.levelID = "" + index;
-		LevelStateMachine.levelFileName = level;
-		Tutorial.tutorialIndex = 0;
-		PlayerProfile.isTutorial = false;
-		PlayerProfile.vDLC = string.Empty;
-		PlayerProfile.hasBeenLoaded = false;
-		FrameDriver.Start("BasicScene");
+		Scenes.EnterLevel("BasicScene", level, index, false, () =>
+		{
+			PlayerProfile.vDLC = string.Empty;
+			PlayerProfile.hasBeenLoaded = false;
+		});
 		PlayerProfile.hasSavedGame = -1;
 		PlayerProfile.booster1 = PlayerProfile.booster2 = PlayerProfile.booster3 = false;
 		PlayerProfile.itemWoodstock = 0;
@@ -116,14 +111,7 @@ public class LevelJobsTests
 	[Fact]
 	public void EnteringALevelShowsItsBoardObjectiveBannerHudAndPlaysMusic()
 	{
-		SceneBuilders.Register();
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		LevelStateMachine.levelIndex = 7;
-		LevelStateMachine.levelID = "7";
-		LevelStateMachine.levelFileName = "level7";
-		PlayerProfile.isTutorial = false;
-		PlayerProfile.hasSavedGame = -1;
-		FrameDriver.Start("BasicScene");
+		Scenes.EnterLevel("BasicScene", "level7", 7, false, () => PlayerProfile.hasSavedGame = -1);
 		FrameDriver.RunSeconds(1.5f);
 		Assert.Equal("Score 3000 points in 20 moves!", FrameDriver.Find("levelInstructions").GetComponent<TextMesh>().text);
 		Assert.True(Shown("levelInstructions"));
@@ -456,14 +444,7 @@ public class LevelJobsTests
 	[Fact]
 	public void ATutorialDarkensTheBoardLightsTheSwapToMakeAndAllowsOnlyThatSwap()
 	{
-		SceneBuilders.Register();
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		LevelStateMachine.levelIndex = 1;
-		LevelStateMachine.levelID = "1";
-		LevelStateMachine.levelFileName = "level1";
-		Tutorial.tutorialIndex = 0;
-		PlayerProfile.isTutorial = true;
-		FrameDriver.Start("BasicScene");
+		Scenes.EnterLevel("BasicScene", "level1", 1, true);
 		FrameDriver.RunSeconds(4f);
 		Assert.True(FrameDriver.Find("Match3").transform.Find("darkenBackground").renderer.enabled);
 		string first = FrameDriver.Find("instructions").GetComponent<TextMesh>().text;

@@ -8,14 +8,7 @@ public class LevelSceneTests
 {
 	static void Enter(string scene)
 	{
-		SceneBuilders.Register();
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		LevelStateMachine.levelIndex = 1;
-		LevelStateMachine.levelID = "1";
-		LevelStateMachine.levelFileName = "level1";
-		Tutorial.tutorialIndex = 0;
-		PlayerProfile.isTutorial = true;
-		FrameDriver.Start(scene);
+		Scenes.EnterLevel(scene, "level1", 1, true);
 		FrameDriver.RunSeconds(4f);
 	}
 

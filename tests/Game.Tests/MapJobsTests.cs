@@ -28,7 +28,7 @@ public class MapJobsTests : IDisposable
 		PlayerProfile.hasBeenLoaded = false;
 		PlayerProfile.booster1 = PlayerProfile.booster2 = PlayerProfile.booster3 = false;
 		PlayerProfile.mapBlockerCleared = false;
-		data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		data = Scenes.NewData();
 		FrameDriver.Reset(data);
 		PlayerPrefs.SetInt("hasWatchedIntro", 1);
 		for (int i = 0; i < prefs.Length; i += 2)
@@ -64,14 +64,7 @@ public class MapJobsTests : IDisposable
 	// The app started again on the same saves.
 	MapButtons Restart()
 	{
-		MapButtons.firstLoadedGame = true;
-		PlayerProfile.hasBeenLoaded = false;
-		FrameDriver.Reset(data);
-		Debug.sink = log.Add;
-		SceneBuilders.Register();
-		FrameDriver.Start("LandingScene");
-		FrameDriver.RunSeconds(3f);
-		return Map();
+		return Scenes.StartApp(data, log.Add);
 	}
 
 	static MapButtons Map()

@@ -12,7 +12,7 @@ public class OtherScenesTests
 		var log = new List<string>();
 		MapButtons.firstLoadedGame = true;
 		PlayerProfile.hasBeenLoaded = false;
-		FrameDriver.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
+		FrameDriver.Reset(Scenes.NewData());
 		Debug.sink = log.Add;
 		SceneBuilders.Register();
 		Assert.True(FrameDriver.HasScene(scene));

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -10,10 +12,56 @@ static class Scenes
 {
 	public static void Load(Action build)
 	{
-		string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		FrameDriver.Reset(data);
+		FrameDriver.Reset(NewData());
 		FrameDriver.RegisterScene("TestScene", build);
 		FrameDriver.Start("TestScene");
+	}
+
+	// A scratch data folder (the game's persistentDataPath).
+	public static string NewData()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	// A run of the app on that data folder, as the host starts it, to the title screen; the game's log goes to sink.
+	public static MapButtons StartApp(string data, Action<string> sink)
+	{
+		MapButtons.firstLoadedGame = true;
+		PlayerProfile.hasBeenLoaded = false;
+		FrameDriver.Reset(data);
+		UnityEngine.Debug.sink = sink;
+		SceneBuilders.Register();
+		FrameDriver.Start("LandingScene");
+		FrameDriver.RunSeconds(3f);
+		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+	}
+
+	// Starts the scene on a scratch data folder with the statics the map sets for that level;
+	// beforeStart sets what else the test needs before the scene starts.
+	public static void EnterLevel(string scene, string level, int index, bool tutorial, Action beforeStart = null)
+	{
+		SceneBuilders.Register();
+		FrameDriver.Reset(NewData());
+		LevelStateMachine.levelIndex = index;
+		LevelStateMachine.levelID = "" + index;
+		LevelStateMachine.levelFileName = level;
+		Tutorial.tutorialIndex = 0;
+		PlayerProfile.isTutorial = tutorial;
+		if (beforeStart != null)
+			beforeStart();
+		FrameDriver.Start(scene);
+	}
+
+	// Runs frames until done() or 10 s have passed, for replies that come over HTTP.
+	public static bool Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
+		{
+			FrameDriver.Frame();
+			Thread.Sleep(2);
+		}
+		return done();
 	}
 
 	public static GameObject Camera()

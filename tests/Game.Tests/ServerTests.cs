@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using GameServer;
 using ServerNamespace;
 using UnityEngine;
@@ -54,18 +52,6 @@ public class ServerTests : IDisposable
 		return log.Contains(line);
 	}
 
-	// Runs frames until done() or 10 s have passed, as the replies come over HTTP.
-	static bool Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
-		{
-			FrameDriver.Frame();
-			Thread.Sleep(2);
-		}
-		return done();
-	}
-
 	// The game's managers, signed in as that player with those friends. The Facebook item is the
 	// game's plain SocialItem, not SocialFacebook, which fetches friends' pictures from
 	// graph.facebook.com.
@@ -93,10 +79,10 @@ public class ServerTests : IDisposable
 		PlayerProfile.SetProgress(7);
 		PlayerProfile.premiumCurrency = 42;
 		game.SaveGameOnServer();
-		Assert.True(Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
+		Assert.True(Scenes.Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
 		int level = 0, currency = 0;
 		game.LoadGameFromServer(SocialType.FACEBOOK, (version, l, c) => { level = l; currency = c; });
-		Assert.True(Until(() => level != 0));
+		Assert.True(Scenes.Until(() => level != 0));
 		Assert.Equal(7, level);
 		Assert.Equal(42, currency);
 	}
@@ -108,10 +94,10 @@ public class ServerTests : IDisposable
 		GameManager game = Play("robin");
 		PlayerProfile.SetProgress(4);
 		game.SaveGameOnServer();
-		Assert.True(Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
+		Assert.True(Scenes.Until(() => Logged("SaveGameDataSuccess wasSuccessful:True")));
 		game = Play("sam", "robin");
 		game.GetFriendsData();
-		Assert.True(Until(() => game.GetFriendIDWithLevelMaxAt(2) == "robin"));
+		Assert.True(Scenes.Until(() => game.GetFriendIDWithLevelMaxAt(2) == "robin"));
 	}
 
 	[Fact]
@@ -120,15 +106,15 @@ public class ServerTests : IDisposable
 		PlayerProfile.SetProgress(30);
 		GameManager asker = Play("kim", "lee");
 		asker.SendHelpRequests(false, new List<string> { "lee" });
-		Assert.True(Until(() => Logged("SendHelpRequestSuccess #friends:1")));
+		Assert.True(Scenes.Until(() => Logged("SendHelpRequestSuccess #friends:1")));
 		GameManager helper = Play("lee", "kim");
 		helper.GetHelpRequests();
-		Assert.True(Until(() => helper.HasFriendsRequests()));
+		Assert.True(Scenes.Until(() => helper.HasFriendsRequests()));
 		helper.ValidateHelpRequests();
-		Assert.True(Until(() => Logged("ValidateHelpRequestsSuccess #friends: 1")));
+		Assert.True(Scenes.Until(() => Logged("ValidateHelpRequestsSuccess #friends: 1")));
 		asker = Play("kim", "lee");
 		asker.GetValidatedHelpRequests();
-		Assert.True(Until(() => asker.HasValidatedRequests()));
+		Assert.True(Scenes.Until(() => asker.HasValidatedRequests()));
 		string[] ids = new string[3];
 		Assert.Equal(1, asker.CountValidatedRequests(ref ids));
 		Assert.Equal("lee", ids[0]);
@@ -151,10 +137,10 @@ public class ServerTests : IDisposable
 		Action<string, string, bool, byte, string> requested = (player, code, infinite, type, value) =>
 			game.StartCoroutine(Server.Connection.ValidateRefund(player, code, type, value, validated, info));
 		game.StartCoroutine(Server.Connection.RequestRefund("dana", "GIFT25", requested, info));
-		Assert.True(Until(() => PlayerProfile.premiumCurrency == before + 25));
+		Assert.True(Scenes.Until(() => PlayerProfile.premiumCurrency == before + 25));
 		last = Server.TransactionStatus.MissingParameters;
 		game.StartCoroutine(Server.Connection.RequestRefund("dana", "GIFT25", requested, info));
-		Assert.True(Until(() => last != Server.TransactionStatus.MissingParameters));
+		Assert.True(Scenes.Until(() => last != Server.TransactionStatus.MissingParameters));
 		Assert.Equal(Server.TransactionStatus.Rejected, last);
 		Assert.Equal(before + 25, PlayerProfile.premiumCurrency);
 	}
@@ -170,7 +156,7 @@ public class ServerTests : IDisposable
 			GameManager game = Play("erin");
 			game.GetDLC();
 			string landed = Path.Combine(Application.persistentDataPath, "DLC", "v1.5.0.2", "level181.txt");
-			Assert.True(Until(() => File.Exists(landed)));
+			Assert.True(Scenes.Until(() => File.Exists(landed)));
 			Assert.Equal("a new level", File.ReadAllText(landed));
 		}
 		finally
@@ -191,7 +177,7 @@ public class ServerTests : IDisposable
 			bool saved = false;
 			Server.ConnectionStatus? status = null;
 			game.StartCoroutine(Server.Connection.SaveGameData("fay", 1, "header", "public", "private", false, ok => saved = true, (connection, transaction, text) => status = connection));
-			Assert.True(Until(() => status != null));
+			Assert.True(Scenes.Until(() => status != null));
 			Assert.Equal(Server.ConnectionStatus.Fail, status);
 			Assert.False(saved);
 		}
@@ -207,7 +193,7 @@ public class ServerTests : IDisposable
 		Scenes.Load(() => Scenes.Quad("TestServer", typeof(TestServer)));
 		FrameDriver.Frame();
 		Assert.True(FrameDriver.Gui("Test CRC32 and MD5"));
-		Assert.True(Until(() => GUI.drawn.Any(c => c.label.StartsWith("Server side:"))));
+		Assert.True(Scenes.Until(() => GUI.drawn.Any(c => c.label.StartsWith("Server side:"))));
 		// Server side, then client side: the same CRC32 and MD5 of the same text.
 		string[] lines = GUI.drawn.First(c => c.label.StartsWith("Server side:")).label.Split('\n');
 		Assert.Equal(lines[1], lines[3]);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -19,28 +18,15 @@ public class ServicesJobsTests : IDisposable
 		Debug.sink = Console.WriteLine;
 	}
 
-	static string NewData()
-	{
-		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-	}
-
-	// A run of the app on that data folder, as the host starts it, to the title screen.
 	MapButtons Start(string data)
 	{
-		MapButtons.firstLoadedGame = true;
-		PlayerProfile.hasBeenLoaded = false;
-		FrameDriver.Reset(data);
-		Debug.sink = log.Add;
-		SceneBuilders.Register();
-		FrameDriver.Start("LandingScene");
-		FrameDriver.RunSeconds(3f);
-		return (MapButtons)GameObject.FindObjectOfType(typeof(MapButtons));
+		return Scenes.StartApp(data, log.Add);
 	}
 
 	[Fact]
 	public void ProgressCurrencyItemsLivesLanguageVolumesAndStarsSurviveARestart()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Start(data);
 		PlayerProfile.SetProgress(12);
 		PlayerProfile.AddCurrency(13);
@@ -87,7 +73,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void ALostLifeComesBackWithTimeARefillFillsThemAndNoLivesSchedulesTheLivesFullNotice()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Start(data);
 		PlayerProfile.RestoreLives();
 		PlayerProfile.LifeLost();
@@ -118,7 +104,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void TheTitleScreenShowsTheChosenLanguagesTextsAndAMissingKeyWarns()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Directory.CreateDirectory(data);
 		File.WriteAllText(Path.Combine(data, "playerprefs.txt"), "languagePrefix\ts\tde\n");
 		Start(data);
@@ -144,7 +130,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void FacebookSignInFromTheTitleGivesTheGiftSignOutFromSettingsClearsTheFriendsAndSettingsSignsInAgain()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		string player = Environment.GetEnvironmentVariable("FACEBOOK_PLAYER_FILE");
 		Environment.SetEnvironmentVariable("FACEBOOK_PLAYER_FILE", Path.Combine(data, "nobody.json"));
 		try
@@ -187,18 +173,6 @@ public class ServicesJobsTests : IDisposable
 
 	const string Robin = "100000000000002";
 
-	// Runs frames until done() or 10 s have passed, as the server's replies come over HTTP.
-	static bool Until(Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.Elapsed < TimeSpan.FromSeconds(10))
-		{
-			FrameDriver.Frame();
-			System.Threading.Thread.Sleep(2);
-		}
-		return done();
-	}
-
 	// A friend's game on the server, saved as the game saves it, with that progress and a score on each level.
 	static void SaveOnServer(string id, int progress, int score)
 	{
@@ -207,7 +181,7 @@ public class ServicesJobsTests : IDisposable
 			PlayerProfile.SetStarValue(i, i < progress - 1 ? 2 : 0, i < progress - 1 ? score : 0);
 		bool saved = false;
 		GameManager.Instance.StartCoroutine(Server.Connection.SaveGameData(id, progress, "version:v1.5.0;id:" + id + ";level:" + progress + ";currency:20", PlayerProfile.GetPublicData(), PlayerProfile.Save(), true, ok => saved = ok, (c, t, i) => { }));
-		Assert.True(Until(() => saved));
+		Assert.True(Scenes.Until(() => saved));
 	}
 
 	static SelectLevel LevelButton(int level)
@@ -218,7 +192,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void FriendsProgressFromTheServerShowsOnTheMapAndTheLeaderboardAndSurvivesAnOfflineStart()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Start(data);
 		// Robin has played to level 4: his last level played is the third
 		SaveOnServer(Robin, 4, 900);
@@ -228,7 +202,7 @@ public class ServicesJobsTests : IDisposable
 		Start(data);
 		FrameDriver.Answer("OK");
 		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
-		Assert.True(Until(() => LevelButton(3).facebookID == Robin));
+		Assert.True(Scenes.Until(() => LevelButton(3).facebookID == Robin));
 		FrameDriver.RunSeconds(1f);
 		// an earlier test's game of this player on the server is not restored
 		FrameDriver.Answer("Cancel");
@@ -265,7 +239,7 @@ public class ServicesJobsTests : IDisposable
 		while (FrameDriver.Answer("OK"))
 			;
 		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
-		Assert.True(Until(() => AndroidBridge.OpenDialog != null || log.Any(l => l.StartsWith("LoadGameOnServerFail"))));
+		Assert.True(Scenes.Until(() => AndroidBridge.OpenDialog != null || log.Any(l => l.StartsWith("LoadGameOnServerFail"))));
 		FrameDriver.Answer("Cancel");
 		FrameDriver.RunSeconds(1f);
 	}
@@ -278,32 +252,32 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void TheGameIsSavedOnTheServerOnTheMapAndAfterAPurchaseAndRestoredOnAFreshInstall()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Start(data);
 		SignIn();
 		PlayerProfile.SetProgress(9);
 		// the next start, still signed in, enters the map
 		Start(data);
-		Assert.True(Until(Saved));
+		Assert.True(Scenes.Until(Saved));
 		int coins = PlayerProfile.premiumCurrency;
 		log.Clear();
 		IAPManager.paidInTests = true;
 		try
 		{
 			Map().gameObject.SendMessage("PerformIAP", "Bundle");
-			Assert.True(Until(Saved));
+			Assert.True(Scenes.Until(Saved));
 		}
 		finally
 		{
 			IAPManager.paidInTests = false;
 		}
 		// another device: the sign-in offers the server's game, and Yes takes it and reloads the map
-		Start(NewData());
+		Start(Scenes.NewData());
 		Assert.Equal(1, PlayerProfile.progress);
 		while (FrameDriver.Answer("OK"))
 			;
 		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
-		Assert.True(Until(() => AndroidBridge.OpenDialog != null));
+		Assert.True(Scenes.Until(() => AndroidBridge.OpenDialog != null));
 		Assert.Equal(Localization.Get("restore_game_confirm_title") + " / Level: 9\nCoins: " + (coins + 50) + "\nVersion: v1.5.0 [OK] [Cancel]", AndroidBridge.OpenDialog);
 		Assert.True(FrameDriver.Answer("OK"));
 		FrameDriver.RunSeconds(1f);
@@ -317,7 +291,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void AskingForHelpAtABlockerReachesTheFriendsAndAFriendsHelpBringsAClueOnTheWayToTheMap()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Start(data);
 		SignIn();
 		// at the first chapter blocker, its first clue under way
@@ -326,7 +300,7 @@ public class ServicesJobsTests : IDisposable
 		PlayerProfile.AnchorBlockerProgress();
 		// the blocker's ask-friends button
 		GameManager.Instance.ShowHelpRequest(SocialType.FACEBOOK);
-		Assert.True(Until(() => AndroidBridge.OpenDialog != null));
+		Assert.True(Scenes.Until(() => AndroidBridge.OpenDialog != null));
 		Assert.Equal(" / " + Localization.Get("send_help_request_success") + " [OK]", AndroidBridge.OpenDialog);
 		Assert.Contains(log, l => l.StartsWith("Facebook: app request") && l.Contains(Robin));
 		Assert.Contains("SendHelpRequestSuccess #friends:3", log);
@@ -334,9 +308,9 @@ public class ServicesJobsTests : IDisposable
 		// Robin helps, as his help-friends panel answers the request
 		bool helped = false;
 		GameManager.Instance.StartCoroutine(Server.Connection.SendHelp(Robin, new Dictionary<string, string> { { Alex, "30" } }, n => helped = true, (c, t, i) => { }));
-		Assert.True(Until(() => helped));
+		Assert.True(Scenes.Until(() => helped));
 		Start(data);
-		Assert.True(Until(() => GameManager.Instance.HasValidatedRequests()));
+		Assert.True(Scenes.Until(() => GameManager.Instance.HasValidatedRequests()));
 		Assert.True(FrameDriver.Tap("titleScreen_Play"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal(1, PlayerProfile.blockerProgress);
@@ -355,14 +329,14 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.Type(code);
 		FrameDriver.RunSeconds(1f);
 		Assert.True(FrameDriver.Tap("supportCode_Submit"));
-		Until(() => Text("supportCode_Message1") != " ");
+		Scenes.Until(() => Text("supportCode_Message1") != " ");
 	}
 
 	[Fact]
 	public void SupportCodesGrantCurrencyOrUnlockLevelsAndABadCodeOrNoServerFails()
 	{
 		File.AppendAllText(Path.Combine(StandIn.Folder, "codes.txt"), "COINS7 once currency 7\nLEVELS20 once levels 20\n");
-		Start(NewData());
+		Start(Scenes.NewData());
 		while (FrameDriver.Answer("OK"))
 			;
 		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
@@ -407,9 +381,9 @@ public class ServicesJobsTests : IDisposable
 		File.WriteAllText(Path.Combine(served, "level1.txt"), File.ReadAllText("Resources/level1.txt").Replace("nScore3=2000", "nScore3=2345"));
 		try
 		{
-			string data = NewData();
+			string data = Scenes.NewData();
 			Start(data);
-			Assert.True(Until(() => File.Exists(Path.Combine(data, "DLC", "v1.5.0.7", "level1.txt"))));
+			Assert.True(Scenes.Until(() => File.Exists(Path.Combine(data, "DLC", "v1.5.0.7", "level1.txt"))));
 			PlayerProfile.WatchedIntro();
 			Start(data);
 			while (FrameDriver.Answer("OK"))
@@ -447,7 +421,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void UnpaidSpecialItemsFailRestoreFindsNothingAndPaidOnesGiveEightLivesAndAFreeContinue()
 	{
-		Start(NewData());
+		Start(Scenes.NewData());
 		while (FrameDriver.Answer("OK"))
 			;
 		Assert.True(FrameDriver.Tap("titleScreen_Settings"));
@@ -484,7 +458,7 @@ public class ServicesJobsTests : IDisposable
 	// Whether the analytics receiver has had that event with those properties (as it prints them).
 	static bool Received(string name, string properties)
 	{
-		return Until(() => StandIn.Server.Events().Any(e => e.Contains(" " + name + " {") && e.Contains(properties)));
+		return Scenes.Until(() => StandIn.Server.Events().Any(e => e.Contains(" " + name + " {") && e.Contains(properties)));
 	}
 
 	// Each purchase with the game's currency, as the map's and the level's panels make their calls (the panels
@@ -492,7 +466,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void SpendingOnLivesBoostersPowerUpsContinuesAndCluesDeductsTheCurrencyAndSendsItsEvent()
 	{
-		Start(NewData());
+		Start(Scenes.NewData());
 		PlayerProfile.AddCurrency(100);
 		int coins = PlayerProfile.premiumCurrency;
 		GALDETROAnalytics analytics = GALDETROAnalytics.Instance;
@@ -527,7 +501,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void TheSessionALevelPlayedAndAPurchaseReachTheAnalyticsReceiverAndFiksuPrints()
 	{
-		Start(NewData());
+		Start(Scenes.NewData());
 		Assert.True(Received("Session", "CurrentPuzzle=1, JailBroken=no"));
 		Assert.Contains("Fiksu: registration event, username \"\"", log);
 		Assert.DoesNotContain(log, l => l.StartsWith("Warning: GALDETROAnalytics ERROR!"));
@@ -549,7 +523,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void EnteringTheMapShowsAnInterstitialAndARewardedVideoAtABlockerAdvancesTheClueSearch()
 	{
-		Start(NewData());
+		Start(Scenes.NewData());
 		Assert.Contains("Chartboost: showing an interstitial at Default", log);
 		Assert.Contains("ChartboostAdManager::didCloseInterstitialEvent: Default", log);
 		Assert.True(GUI.enabled);
@@ -566,7 +540,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void TheStartsLicenceDialogCallsBackTheMapAndTheComeBackNotificationsAreScheduled()
 	{
-		Start(NewData());
+		Start(Scenes.NewData());
 		Assert.Equal(3, log.Count(l => l.StartsWith("Notification in ") && l.EndsWith(" s: Snoopy's Sugar Drop / " + Localization.Get("notify3") + " (icon48)")));
 		Assert.Equal(" / " + Localization.Get("eula") + " [" + Localization.Get("read_agreement2") + "] [" + Localization.Get("ok") + "]", AndroidBridge.OpenDialog);
 		Assert.True(FrameDriver.Answer(Localization.Get("read_agreement2")));
@@ -583,7 +557,7 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void ButtonsAndEffectsPlayTheirClipsTheSoundSettingMutesAndTheMusicSettingStopsTheMusic()
 	{
-		Start(NewData());
+		Start(Scenes.NewData());
 		while (FrameDriver.Answer("OK"))
 			;
 		Assert.True(Map().music.isPlaying);
@@ -606,20 +580,20 @@ public class ServicesJobsTests : IDisposable
 	[Fact]
 	public void AFriendsRequestShowsOnTheWayToTheMapAndHelpingValidatesIt()
 	{
-		string data = NewData();
+		string data = Scenes.NewData();
 		Start(data);
 		SignIn();
 		PlayerProfile.SetProgress(2);
 		bool asked = false;
 		GameManager.Instance.StartCoroutine(Server.Connection.SendHelpRequest(Robin, new[] { Alex }, "30", n => asked = true, (c, t, i) => { }));
-		Assert.True(Until(() => asked));
+		Assert.True(Scenes.Until(() => asked));
 		Start(data);
-		Assert.True(Until(() => GameManager.Instance.HasFriendsRequests()));
+		Assert.True(Scenes.Until(() => GameManager.Instance.HasFriendsRequests()));
 		Assert.True(FrameDriver.Tap("titleScreen_Play"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal(MapButtons.GameState.HelpFriends, Map().GetState());
 		Assert.Equal("Robin", Text("helpFriends_Name1"));
 		Assert.True(FrameDriver.Tap("helpFriends_Help"));
-		Assert.True(Until(() => log.Contains("ValidateHelpRequestsSuccess #friends: 1")));
+		Assert.True(Scenes.Until(() => log.Contains("ValidateHelpRequestsSuccess #friends: 1")));
 	}
 }

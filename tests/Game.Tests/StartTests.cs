@@ -10,14 +10,7 @@ public class StartTests
 	static List<string> Start(string data = null)
 	{
 		var log = new List<string>();
-		// A fresh run of the app: the statics that a run starts with.
-		MapButtons.firstLoadedGame = true;
-		PlayerProfile.hasBeenLoaded = false;
-		FrameDriver.Reset(data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		Debug.sink = log.Add;
-		SceneBuilders.Register();
-		FrameDriver.Start("LandingScene");
-		FrameDriver.RunSeconds(3f);
+		Scenes.StartApp(data ?? Scenes.NewData(), log.Add);
 		return log;
 	}
 
@@ -58,7 +51,7 @@ public class StartTests
 	{
 		try
 		{
-			string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			string data = Scenes.NewData();
 			Start(data);
 			FrameDriver.Tap("titleScreen_Play");
 			FrameDriver.RunSeconds(32f);
