@@ -10,7 +10,7 @@ using UnityEngine;
 public class IAPAndroid : ManagedItem
 {
 	readonly HashSet<string> owned = new HashSet<string>();
-	readonly List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
+	readonly NextFrameCallbacks pending = new NextFrameCallbacks();
 	int orders;
 
 	public IEnumerable<string> OwnedProducts()
@@ -21,7 +21,7 @@ public class IAPAndroid : ManagedItem
 	// Answers on a later frame: paid(receipt, unix time) or declined(error).
 	public void Purchase(IAPProduct product, Action<byte[], int> paid, Action<string> declined)
 	{
-		pending.Add(new KeyValuePair<int, Action>(Time.frameCount, () =>
+		pending.Add(() =>
 		{
 			if (!IAPManager.paidInTests)
 			{
@@ -36,23 +36,11 @@ public class IAPAndroid : ManagedItem
 			string receipt = "{\"orderId\":\"" + order + "\",\"productId\":\"" + product.productId + "\",\"purchaseTime\":" + time + "000,\"purchaseState\":0}";
 			Debug.Log("Google Play: paid " + product.productId + ", order " + order);
 			paid(Encoding.UTF8.GetBytes(receipt), time);
-		}));
+		});
 	}
 
 	void Update()
 	{
-		List<KeyValuePair<int, Action>> due = pending.FindAll(p => p.Key < Time.frameCount);
-		pending.RemoveAll(p => p.Key < Time.frameCount);
-		foreach (KeyValuePair<int, Action> p in due)
-		{
-			try
-			{
-				p.Value();
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-			}
-		}
+		pending.RunDue();
 	}
 }

@@ -40,7 +40,7 @@ namespace Chartboost
 		// the location on screen (moreApps for the More Apps page), or null
 		internal string visible;
 		float closeAt;
-		readonly List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
+		readonly NextFrameCallbacks pending = new NextFrameCallbacks();
 
 		// The running service; with create, started when there is none (the service dies with the scene on a reset).
 		internal static CBManager Service(bool create)
@@ -58,7 +58,7 @@ namespace Chartboost
 
 		void Later(Action action)
 		{
-			pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
+			pending.Add(action);
 		}
 
 		internal void Stop()
@@ -156,19 +156,7 @@ namespace Chartboost
 		{
 			if (visible != null && !paused && Time.time >= closeAt)
 				Close();
-			List<KeyValuePair<int, Action>> due = pending.FindAll(p => p.Key < Time.frameCount);
-			pending.RemoveAll(p => p.Key < Time.frameCount);
-			foreach (KeyValuePair<int, Action> p in due)
-			{
-				try
-				{
-					p.Value();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
-			}
+			pending.RunDue();
 		}
 
 		static void Raise(Action e)

@@ -10,7 +10,7 @@ namespace Facebook
 	{
 		static FacebookCallbacks runner;
 
-		readonly List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
+		readonly NextFrameCallbacks pending = new NextFrameCallbacks();
 
 		internal static void Later(Action answer)
 		{
@@ -20,24 +20,12 @@ namespace Facebook
 				DontDestroyOnLoad(go);
 				runner = go.AddComponent<FacebookCallbacks>();
 			}
-			runner.pending.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
+			runner.pending.Add(answer);
 		}
 
 		void Update()
 		{
-			List<KeyValuePair<int, Action>> due = pending.FindAll(p => p.Key < Time.frameCount);
-			pending.RemoveAll(p => p.Key < Time.frameCount);
-			foreach (KeyValuePair<int, Action> p in due)
-			{
-				try
-				{
-					p.Value();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
-			}
+			pending.RunDue();
 		}
 	}
 }
