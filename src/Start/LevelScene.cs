@@ -510,14 +510,7 @@ public static partial class SceneBuilders {
 		buttons.buySpecial2_Icon2 = WithChildren("buySpecial2_Icon2", buttons.buySpecial2.transform, 2);
 		foreach (BitmapText text in new[] { buttons.buyLives_Title, buttons.buyLives_Cost, buttons.buyLives2_Title, buttons.buySpecial_DescRed, buttons.buySpecial2_DescRed })
 			Part(text.gameObject, typeof(AutoWrap));
-		// SetupBoosters pulses each pre-game booster's parent.
-		foreach (Renderer r in new Renderer[] { buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl }) {
-			GameObject holder = new GameObject(r.name + "Holder");
-			holder.transform.parent = buttons.preGame.transform;
-			holder.transform.position = r.transform.position;
-			Part(holder, typeof(SineScaleCandyLossy));
-			r.transform.parent = holder.transform;
-		}
+		PulseHolders(buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl);
 		for (int i = 1; i <= 4; i++) {
 			GameObject frame = new GameObject("buttonPowerupHolder" + i);
 			frame.transform.parent = t;

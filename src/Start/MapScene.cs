@@ -128,15 +128,8 @@ public static partial class SceneBuilders {
 		foreach (Renderer r in new Renderer[] { buttons.pause_Music, buttons.pause_Sound, buttons.settings_Music, buttons.settings_Sound,
 				buttons.language_US, buttons.language_FR, buttons.language_IT, buttons.language_DE, buttons.language_ES, buttons.language_PT })
 			Overlay(r.transform);
-		// SetupBoosters pulses each pre-game booster's parent (SineScaleCandyLossy): each booster gets a holder of its own.
-		foreach (Renderer r in new Renderer[] { buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl,
-				buttons.preGame2_BoosterStripes, buttons.preGame2_BoosterPopping, buttons.preGame2_BoosterSwirl }) {
-			GameObject holder = new GameObject(r.name + "Holder", typeof(SineScaleCandyLossy));
-			holder.transform.parent = r.transform.parent;
-			holder.transform.localPosition = r.transform.localPosition;
-			r.transform.parent = holder.transform;
-			r.transform.localPosition = Vector3.zero;
-		}
+		PulseHolders(buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl,
+			buttons.preGame2_BoosterStripes, buttons.preGame2_BoosterPopping, buttons.preGame2_BoosterSwirl);
 		buttons.default_NextLifeText.gameObject.AddComponent<AutoWrap>();
 		foreach (BitmapText t in new BitmapText[] { buttons.buyLives_Title, buttons.buyLives2_Title, buttons.buySpecial_Title, buttons.buySpecial_DescRed,
 				buttons.mapBlocker_Title, buttons.mapBlocker2_Title, buttons.watchVideos_Title })
@@ -310,6 +303,17 @@ public static partial class SceneBuilders {
 		text.font = mapFont;
 		text.meshSeed = letterSeed;
 		return text;
+	}
+
+	// SetupBoosters (map and level) pulses each pre-game booster's parent (SineScaleCandyLossy): each booster
+	// gets a holder of its own where it stands.
+	static void PulseHolders(params Renderer[] boosters) {
+		foreach (Renderer r in boosters) {
+			GameObject holder = new GameObject(r.name + "Holder", typeof(SineScaleCandyLossy));
+			holder.transform.parent = r.transform.parent;
+			holder.transform.position = r.transform.position;
+			r.transform.parent = holder.transform;
+		}
 	}
 
 	// A UIElement anchored where the object stands on the screen less its margin (the UI camera before the map shrinks it),
