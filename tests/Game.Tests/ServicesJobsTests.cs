@@ -322,10 +322,11 @@ public class ServicesJobsTests : IDisposable
 		return FrameDriver.Find(name).GetComponent<TextMesh>().text;
 	}
 
-	// Clears the support-code panel's field, types a code, submits it and waits for the answer.
+	// Erases what the support-code panel's field holds, types a code, submits it and waits for the answer.
 	static void Submit(string code)
 	{
-		Map().supportCodeClass.str = "";
+		for (int i = Map().supportCodeClass.str.Length; i > 0; i--)
+			FrameDriver.Key("Backspace");
 		FrameDriver.Type(code);
 		FrameDriver.RunSeconds(1f);
 		Assert.True(FrameDriver.Tap("supportCode_Submit"));

@@ -502,6 +502,12 @@ namespace UnityEngine
 					changed = true;
 				}
 			}
+			// A Backspace or Delete key press takes the last character off the focused text control, as on the device.
+			if (IsFocused(c) && c.enabled && Answering && text.Length > 0 && (Input.GetKeyDown(KeyCode.Backspace) || Input.GetKeyDown(KeyCode.Delete)))
+			{
+				text = text.Substring(0, text.Length - 1);
+				changed = true;
+			}
 			c.label = Shown(text, mask);
 			c.value = c.label;
 			return text;
