@@ -54,6 +54,12 @@ static class Program
 
 	static bool Run(string command, string rest, string[] words)
 	{
+		// A native dialog is modal, as on Android: touches and clicks wait for its answer.
+		if ((command == "tap" || command == "click" || command == "drag" || command == "gui") && AndroidBridge.OpenDialog != null)
+		{
+			Console.WriteLine("not delivered: the dialog waits for answer (" + AndroidBridge.OpenDialog + ")");
+			return true;
+		}
 		switch (command)
 		{
 			case "wait": FrameDriver.RunSeconds(Number(words[0])); break;
