@@ -233,7 +233,8 @@ namespace UnityEngine
 			return f.ToString("0.#", CultureInfo.InvariantCulture);
 		}
 
-		// What the screen shows: the visible renderers with their screen rectangles and texts, then the OnGUI controls.
+		// What the screen shows: the visible renderers with their screen rectangles and texts, then the OnGUI controls;
+		// then what is heard: the audio sources playing, with their clips and volumes.
 		public static string Dump()
 		{
 			var sb = new StringBuilder();
@@ -292,6 +293,10 @@ namespace UnityEngine
 			}
 			foreach (GUIControl c in GUI.drawn)
 				sb.AppendLine("  " + c.kind + " \"" + c.label + "\" [" + F(c.rect.x) + " " + F(c.rect.y) + " " + F(c.rect.width) + " " + F(c.rect.height) + "]" + (c.enabled ? "" : " disabled"));
+			foreach (GameObject go in Engine.SceneObjects())
+				foreach (AudioSource a in go.GetComponents<AudioSource>())
+					if (a.isPlaying)
+						sb.AppendLine("  playing " + go.transform.Path() + " \"" + a.clip.name + "\" volume " + a.volume.ToString("0.##", CultureInfo.InvariantCulture));
 			return sb.ToString();
 		}
 	}
