@@ -141,8 +141,15 @@ public static partial class SceneBuilders {
 	}
 
 	static void BuildDevScreen(Type type) {
+		LoadProfile();
 		BuildPersistent();
 		Placeholders.Add(new GameObject(type.Name), type);
+	}
+
+	// The player's profile and language, loaded as the map loads them, before GameManager's Start saves the profile.
+	static void LoadProfile() {
+		if (!PlayerProfile.hasBeenLoaded)
+			PlayerProfile.Load();
 	}
 
 	// The level scene with the level editor active and no level file set.

@@ -209,14 +209,6 @@ public class DevScreensTests : IDisposable
 		return log.Any(l => l.StartsWith(start));
 	}
 
-	// Answers the open dialog with its first button, named as the log printed it.
-	void AnswerFirst()
-	{
-		string dialog = log.Last(l => l.StartsWith("Dialog: "));
-		int open = dialog.IndexOf(" [") + 2;
-		Assert.True(FrameDriver.Answer(dialog.Substring(open, dialog.IndexOf(']', open) - open)));
-	}
-
 	[Fact]
 	public void TheSocialTestScreenDrivesTheSignedInPlayersSavesRequestsAndHelp()
 	{
@@ -238,20 +230,22 @@ public class DevScreensTests : IDisposable
 		Assert.True(Scenes.Until(() => !Shown("Disconnect")));
 	}
 
-	// FakeUI's native dialogs, FakeSoundUI's sounds, BAGUI's analytics, JailBreakTest's clean device, SupportCode's field.
+	// FakeUI, on the player's profile (35 in currency, kept), its native dialogs in the player's language;
+	// FakeSoundUI's sounds, BAGUI's analytics, JailBreakTest's clean device, SupportCode's field.
 	[Fact]
 	public void TheOtherDeveloperScreensButtonsDoWhatTheirHandlersSay()
 	{
-		Start("FakeUI");
+		Start("FakeUI", () => PlayerPrefs.SetInt("premiumCurrency", 35));
 		FrameDriver.RunSeconds(1f);
+		Assert.Equal(35, PlayerPrefs.GetInt("premiumCurrency"));
 		FrameDriver.Gui("IsrotationLocked?");
 		Assert.Contains("Rotation Locked? False", log);
 		FrameDriver.Gui("Show ShowAlertView");
-		AnswerFirst();
+		Assert.True(FrameDriver.Answer("OK"));
 		Assert.Contains("FakeUI::AlertViewOKCallback", log);
 		FrameDriver.Gui("Show YNPopup");
-		AnswerFirst();
-		Assert.Contains("FakeUI::YesNoPopupOKCallback", log);
+		Assert.True(FrameDriver.Answer("Cancel"));
+		Assert.Contains("FakeUI::YesNoPopupCancelCallback", log);
 		FrameDriver.Gui("Show YNPopup");
 		FrameDriver.Gui("Dismiss last Popup");
 		Assert.Contains("Dialog dismissed: title", log);
