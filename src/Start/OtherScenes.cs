@@ -6,6 +6,7 @@
  * the main camera (BuildPersistent); the managers' duplicate checks drop the copies.
  */
 using System;
+using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -161,7 +162,11 @@ public static partial class SceneBuilders {
 		} finally {
 			levelEditorWanted = false;
 		}
-		LayOutLevelEditor((LevelEditor)Object.FindObjectOfType(typeof(LevelEditor)));
+		LevelEditor editor = (LevelEditor)Object.FindObjectOfType(typeof(LevelEditor));
+		LayOutLevelEditor(editor);
+		// With no session file to restore (its RestoreSession runs at 0.125 s), the editor opens on a new level, as New then No makes one.
+		if (!File.Exists(FileManager.GetSavePath() + "_dat"))
+			editor.Invoke("ResetLevel", 0.25f);
 	}
 
 	// Where the editor looks for its buttons: the 49 brushes in seven rows in the bottom sixth of the screen

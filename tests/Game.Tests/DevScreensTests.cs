@@ -333,6 +333,7 @@ public class DevScreensTests : IDisposable
 	{
 		Start("LevelEditor");
 		FrameDriver.RunSeconds(1f);
+		Assert.NotNull(Board().GetCandy(new Match3.Int2(0, 0)).obj);
 		Paint("brush19", 2, 2);
 		Paint("brush2", 3, 3);
 		Paint("brush6", 4, 4);
@@ -357,6 +358,7 @@ public class DevScreensTests : IDisposable
 		FrameDriver.RunSeconds(3f);
 		Assert.Equal(Match3.CandyType.Red, Board().GetCandy(new Match3.Int2(2, 2)).type);
 		Assert.True(Board().IsInputEnabled());
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
 
 	// Runs frames until done() or that many game seconds have passed.
