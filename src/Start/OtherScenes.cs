@@ -64,6 +64,7 @@ public static partial class SceneBuilders {
 
 	// The legacy level list: a button per level (child 0 its number, child 1 three stars) and the MapUI's pause menu.
 	static void BuildDummyMap() {
+		LoadProfile();
 		BuildPersistent();
 		GameObject go = new GameObject("DummyMap");
 		DummyMap dummy = go.AddComponent<DummyMap>();
@@ -73,7 +74,8 @@ public static partial class SceneBuilders {
 			item.file = Resources.Load("level" + (i + 1));
 			item.type = LevelEnum.None;
 			GameObject button = Placeholders.Quad("Level" + (i + 1), go.transform);
-			button.AddComponent<VertexColour2>();
+			// Half transparent while its level is locked.
+			TintWhole(button.AddComponent<VertexColour2>());
 			ChildAt("Number", button.transform);
 			Transform stars = ChildAt("Stars", button.transform).transform;
 			for (int s = 0; s < 3; s++)
@@ -94,9 +96,12 @@ public static partial class SceneBuilders {
 			r.transform.parent = ui.pauseMenu;
 			r.gameObject.AddComponent<BouncePopAnimation>();
 		}
-		// The music and sound buttons: off art on the button, on art on child 0.
-		foreach (Renderer r in new Renderer[] { ui.pause_musicButton, ui.pause_soundButton })
-			ChildAt(r.name + "On", r.transform).AddComponent<BouncePopAnimation>();
+		// The music and sound buttons: off art on the button, on art on child 0; the current setting's art shows.
+		foreach (Renderer r in new Renderer[] { ui.pause_musicButton, ui.pause_soundButton }) {
+			bool on = (r == ui.pause_musicButton ? PlayerProfile.musicVolume : PlayerProfile.soundVolume) > 0;
+			r.enabled = !on;
+			ChildAt(r.name + "On", r.transform).AddComponent<BouncePopAnimation>().renderer.enabled = on;
+		}
 		foreach (Component c in new Component[] { ui.popup_yesButton, ui.popup_noButton, ui.popup_backButton, ui.popup_title, ui.popup_description })
 			c.transform.parent = ui.popupMenu;
 		foreach (Component c in new Component[] { ui.exitGame_yesButton, ui.exitGame_noButton, ui.exitGame_title })
@@ -107,6 +112,12 @@ public static partial class SceneBuilders {
 		}
 		// The menu's cells go below the level buttons' eight rows, so no button lies on another.
 		uiGo.transform.position += new Vector3(0, -8, 0);
+	}
+
+	// A VertexColour2 that tints its whole quad, white until the code changes the tint.
+	static void TintWhole(VertexColour2 colour) {
+		colour.tint = Color.white;
+		colour.vertices = new int[] { 0, 1, 2, 3 };
 	}
 
 	// A blank quad on its parent's place, in front of it.

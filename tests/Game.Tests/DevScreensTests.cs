@@ -292,17 +292,25 @@ public class DevScreensTests : IDisposable
 		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
 
-	// A first run: levels 1 and 2 are open (progress 1), level 3 is locked.
+	// A first run: levels 1 and 2 are open (progress 1), level 3 is locked and dimmed; sound is on.
 	[Fact]
 	public void TheLegacyLevelListStartsAnOpenLevelAndItsPauseGoesToTheMainMenu()
 	{
 		Start("DummyMap");
 		FrameDriver.RunSeconds(1f);
+		Func<string, float> alpha = name => FrameDriver.Find(name).GetComponent<MeshFilter>().mesh.colors[0].a;
+		Assert.Equal(1f, alpha("Level2"));
+		Assert.Equal(0.5f, alpha("Level3"));
 		Assert.True(FrameDriver.Tap("Level3"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("DummyMap", Application.loadedLevelName);
 		Assert.True(FrameDriver.Tap("pauseButton"));
 		FrameDriver.RunSeconds(1f);
+		Assert.False(FrameDriver.Find("pause_soundButton").renderer.enabled);
+		Assert.False(FrameDriver.Find("pause_musicButton").renderer.enabled);
+		Assert.True(FrameDriver.Tap("pause_soundButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(0, PlayerProfile.soundVolume);
 		Assert.True(FrameDriver.Tap("pause_exitButton"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
