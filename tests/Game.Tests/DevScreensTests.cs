@@ -209,14 +209,6 @@ public class DevScreensTests : IDisposable
 		return log.Any(l => l.StartsWith(start));
 	}
 
-	// Answers the open dialog with its first button, named as the log printed it.
-	void AnswerFirst()
-	{
-		string dialog = log.Last(l => l.StartsWith("Dialog: "));
-		int open = dialog.IndexOf(" [") + 2;
-		Assert.True(FrameDriver.Answer(dialog.Substring(open, dialog.IndexOf(']', open) - open)));
-	}
-
 	[Fact]
 	public void TheSocialTestScreenDrivesTheSignedInPlayersSavesRequestsAndHelp()
 	{
@@ -238,20 +230,22 @@ public class DevScreensTests : IDisposable
 		Assert.True(Scenes.Until(() => !Shown("Disconnect")));
 	}
 
-	// FakeUI's native dialogs, FakeSoundUI's sounds, BAGUI's analytics, JailBreakTest's clean device, SupportCode's field.
+	// FakeUI, on the player's profile (35 in currency, kept), its native dialogs in the player's language;
+	// FakeSoundUI's sounds, BAGUI's analytics, JailBreakTest's clean device, SupportCode's field.
 	[Fact]
 	public void TheOtherDeveloperScreensButtonsDoWhatTheirHandlersSay()
 	{
-		Start("FakeUI");
+		Start("FakeUI", () => PlayerPrefs.SetInt("premiumCurrency", 35));
 		FrameDriver.RunSeconds(1f);
+		Assert.Equal(35, PlayerPrefs.GetInt("premiumCurrency"));
 		FrameDriver.Gui("IsrotationLocked?");
 		Assert.Contains("Rotation Locked? False", log);
 		FrameDriver.Gui("Show ShowAlertView");
-		AnswerFirst();
+		Assert.True(FrameDriver.Answer("OK"));
 		Assert.Contains("FakeUI::AlertViewOKCallback", log);
 		FrameDriver.Gui("Show YNPopup");
-		AnswerFirst();
-		Assert.Contains("FakeUI::YesNoPopupOKCallback", log);
+		Assert.True(FrameDriver.Answer("Cancel"));
+		Assert.Contains("FakeUI::YesNoPopupCancelCallback", log);
 		FrameDriver.Gui("Show YNPopup");
 		FrameDriver.Gui("Dismiss last Popup");
 		Assert.Contains("Dialog dismissed: title", log);
@@ -298,17 +292,25 @@ public class DevScreensTests : IDisposable
 		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
 
-	// A first run: levels 1 and 2 are open (progress 1), level 3 is locked.
+	// A first run: levels 1 and 2 are open (progress 1), level 3 is locked and dimmed; sound is on.
 	[Fact]
 	public void TheLegacyLevelListStartsAnOpenLevelAndItsPauseGoesToTheMainMenu()
 	{
 		Start("DummyMap");
 		FrameDriver.RunSeconds(1f);
+		Func<string, float> alpha = name => FrameDriver.Find(name).GetComponent<MeshFilter>().mesh.colors[0].a;
+		Assert.Equal(1f, alpha("Level2"));
+		Assert.Equal(0.5f, alpha("Level3"));
 		Assert.True(FrameDriver.Tap("Level3"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("DummyMap", Application.loadedLevelName);
 		Assert.True(FrameDriver.Tap("pauseButton"));
 		FrameDriver.RunSeconds(1f);
+		Assert.False(FrameDriver.Find("pause_soundButton").renderer.enabled);
+		Assert.False(FrameDriver.Find("pause_musicButton").renderer.enabled);
+		Assert.True(FrameDriver.Tap("pause_soundButton"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(0, PlayerProfile.soundVolume);
 		Assert.True(FrameDriver.Tap("pause_exitButton"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -339,6 +341,7 @@ public class DevScreensTests : IDisposable
 	{
 		Start("LevelEditor");
 		FrameDriver.RunSeconds(1f);
+		Assert.NotNull(Board().GetCandy(new Match3.Int2(0, 0)).obj);
 		Paint("brush19", 2, 2);
 		Paint("brush2", 3, 3);
 		Paint("brush6", 4, 4);
@@ -363,6 +366,7 @@ public class DevScreensTests : IDisposable
 		FrameDriver.RunSeconds(3f);
 		Assert.Equal(Match3.CandyType.Red, Board().GetCandy(new Match3.Int2(2, 2)).type);
 		Assert.True(Board().IsInputEnabled());
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
 
 	// Runs frames until done() or that many game seconds have passed.
