@@ -41,6 +41,7 @@ public static partial class SceneBuilders {
 	}
 
 	static void BuildIntroAnimation() {
+		LoadProfile();
 		BuildPersistent();
 		GameObject go = new GameObject("IntroAnimation", typeof(AudioSource));
 		go.audio.clip = AudioClip.Create("intro", 44100, 1, 44100, false);
