@@ -281,6 +281,9 @@ public static partial class SceneBuilders {
 			SelectLevel select = go.AddComponent<SelectLevel>();
 			select.m_bitmapText = number;
 			select.m_stars = Quads("Star", 5, go.transform);
+			// SetStars keeps a star's local y: the three stars sit just above the button.
+			for (int i = 0; i < 3; i++)
+				select.m_stars[i].transform.localPosition = new Vector3(0, 0.4f, -0.01f);
 			go.AddComponent<UIButtonSound>();
 		} else {
 			number.text = "";

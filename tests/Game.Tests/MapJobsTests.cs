@@ -443,5 +443,9 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(MapButtons.GameState.Default, State());
 		Assert.Equal(0, MapManager.Instance.m_currentMap);
 		Assert.Equal(3, StarsShown(LevelButtons(1)[10]));
+		// each star just above its button
+		Rect button = FrameDriver.ScreenRect(LevelButtons(1)[10]).Value;
+		foreach (GameObject star in LevelButtons(1)[10].GetComponent<SelectLevel>().m_stars.Take(3))
+			Assert.InRange(FrameDriver.ScreenRect(star).Value.yMin, button.yMax - 10, button.yMax + 10);
 	}
 }
