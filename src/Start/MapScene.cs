@@ -115,6 +115,10 @@ public static partial class SceneBuilders {
 		}
 
 		FillScreen(buttons);
+		// The HUD's buttons lie half a grid row below the first row, where no pop-up's button lies.
+		foreach (Renderer r in new Renderer[] { buttons.default_PremiumCurrency, buttons.default_Lives, buttons.default_Pause, buttons.default_Play,
+				buttons.default_Next, buttons.default_Prev })
+			r.transform.position -= new Vector3(0, 0.5f, 0);
 		buttons.settings_Flags = Quads("settings_Flag", 6, buttons.settings.transform);
 		buttons.currency_abGroup0 = Quads("currency_abGroup0_", 6, buttons.currency.transform);
 		buttons.currency_abGroup1 = Quads("currency_abGroup1_", 6, buttons.currency.transform);

@@ -299,6 +299,10 @@ public class MapJobsTests : IDisposable
 		Tap("default_Play");
 		Tap("preGame_Play");
 		Assert.Equal(MapButtons.GameState.BuyLives2, State());
+		Tap("buyLives2_Close");
+		Assert.Equal(MapButtons.GameState.Default, State());
+		Tap("default_Play");
+		Tap("preGame_Play");
 		Tap("buyLives2_Yes");
 		Assert.Equal(PlayerProfile.MAX_LIVES, PlayerPrefs.GetInt("nLives"));
 		Assert.Equal(10, PlayerPrefs.GetInt("premiumCurrency"));
