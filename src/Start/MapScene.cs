@@ -278,19 +278,22 @@ public static partial class SceneBuilders {
 	}
 
 	// A level button: a quad (the hit area), 5 m_stars (3 stars, the friend's face, its frame) and its number.
+	// A locked one has its SelectLevel (MapItem keeps it, to destroy it when the chapter unlocks) but no hit
+	// area: its quad is a child, so a tap on it opens nothing.
 	static GameObject LevelButtonPrefab(string name, bool selectable) {
-		GameObject go = Placeholders.Quad(name, null);
+		GameObject go = selectable ? Placeholders.Quad(name, null) : new GameObject(name);
 		BitmapText number = Text("Number", go.transform);
+		SelectLevel select = go.AddComponent<SelectLevel>();
+		select.m_stars = Quads("Star", 5, go.transform);
+		// SetStars keeps a star's local y: the three stars sit just above the button.
+		for (int i = 0; i < 3; i++)
+			select.m_stars[i].transform.localPosition = new Vector3(0, 0.4f, -0.01f);
 		if (selectable) {
-			SelectLevel select = go.AddComponent<SelectLevel>();
 			select.m_bitmapText = number;
-			select.m_stars = Quads("Star", 5, go.transform);
-			// SetStars keeps a star's local y: the three stars sit just above the button.
-			for (int i = 0; i < 3; i++)
-				select.m_stars[i].transform.localPosition = new Vector3(0, 0.4f, -0.01f);
 			go.AddComponent<UIButtonSound>();
 		} else {
 			number.text = "";
+			Placeholders.Quad("Lock", go.transform).transform.localPosition = Vector3.zero;
 		}
 		return FrameDriver.MakePrefab(go);
 	}

@@ -103,13 +103,13 @@ public class MapJobsTests : IDisposable
 		return Application.openedURLs.LastOrDefault();
 	}
 
-	// The level buttons the current chapter shows, by level number.
+	// The level buttons the current chapter shows, by level number (one each).
 	static Dictionary<int, GameObject> LevelButtons(int chapter)
 	{
 		var buttons = new Dictionary<int, GameObject>();
 		foreach (Transform t in GameObject.Find("Chapter" + chapter).GetComponentsInChildren<Transform>())
 			if (t.name.EndsWith("Level(Clone)"))
-				buttons[(chapter - 1) * 15 + int.Parse(t.parent.name.Substring(t.parent.name.IndexOf("mapLevel") + 8))] = t.gameObject;
+				buttons.Add((chapter - 1) * 15 + int.Parse(t.parent.name.Substring(t.parent.name.IndexOf("mapLevel") + 8)), t.gameObject);
 		return buttons;
 	}
 
@@ -392,6 +392,9 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(45, PlayerProfile.blockerLevel);
 		Assert.Equal(2, MapManager.Instance.m_currentMap);
 		Assert.Equal("UnlockedLevel(Clone)", LevelButtons(3)[31].name);
+		// a locked level opens nothing
+		TapAt(LevelButtons(3)[32]);
+		Assert.Equal(MapButtons.GameState.Default, State());
 
 		// Short of currency, Skip opens the shop.
 		Start("Progress", 30, "blockerProgress", 0, "premiumCurrency", 5);

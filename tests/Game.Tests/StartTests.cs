@@ -80,7 +80,7 @@ public class StartTests
 			var places = new List<Rect>();
 			foreach (Transform t in GameObject.Find("Chapter1").GetComponentsInChildren<Transform>())
 				if (t.name.EndsWith("Level(Clone)"))
-					places.Add(FrameDriver.ScreenRect(t.gameObject).Value);
+					places.Add(FrameDriver.ScreenRect(t.renderer != null ? t.gameObject : t.Find("Lock").gameObject).Value);
 			Assert.Equal(15, places.Count);
 			foreach (Rect a in places)
 				Assert.Single(places, b => a.x < b.xMax && b.x < a.xMax && a.y < b.yMax && b.y < a.yMax);
