@@ -163,6 +163,18 @@ public static partial class SceneBuilders {
 		buttons.default_PremiumCurrency.transform.parent = currencyHolder.transform;
 		Anchored(currencyHolder.transform);
 		Anchored(buttons.default_PremiumCurrencyText.transform);
+		// EnableSearching1 lays the three search spots out around the screen's centre through a UIElement on each spot's parent.
+		foreach (Renderer spot in new Renderer[] { buttons.searching1_a, buttons.searching1_b, buttons.searching1_c }) {
+			GameObject holder = new GameObject(spot.name + "Holder");
+			holder.transform.parent = buttons.searching1.transform;
+			holder.transform.position = new Vector3(0, 0, spot.transform.position.z);
+			spot.transform.parent = holder.transform;
+			spot.transform.localPosition = Vector3.zero;
+			Anchored(holder.transform);
+		}
+		// EnableSearching2 plays the search's win or lose animation.
+		Animated(buttons.searching2_win);
+		Animated(buttons.searching2_lose);
 		// The support code's text field draws whenever it is enabled: it lives in its panel.
 		buttons.supportCodeClass.transform.parent = buttons.supportCode.transform;
 		// The scene opens on the title screen, the map and the black overlay; every pop-up starts hidden.
@@ -181,14 +193,17 @@ public static partial class SceneBuilders {
 			character.localScale = new Vector3(fit, fit, 1);
 	}
 
-	// The map's own AnimationManager objects (characters, chapter backgrounds): blank quads, blank animations
-	// whose layers are made from one mesh seed.
+	// The map's own AnimationManager objects (characters, chapter backgrounds, the search's results): blank quads,
+	// blank animations whose layers are made from one mesh seed.
 	static AnimationManager Character(string name, Transform parent, int layers = 1) {
-		GameObject go = Placeholders.Quad(name, parent);
+		return Animated(Placeholders.Quad(name, parent), layers);
+	}
+
+	static AnimationManager Animated(GameObject go, int layers = 1) {
 		AnimationManager anim = go.AddComponent<AnimationManager>();
 		anim.meshSeed = layerSeed;
 		anim.playOnAwake = false;
-		anim.textAsset = BlankAnimation(name, layers);
+		anim.textAsset = BlankAnimation(go.name, layers);
 		return anim;
 	}
 

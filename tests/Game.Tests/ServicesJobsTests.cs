@@ -535,6 +535,14 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(1.5f);
 		Assert.Equal(videos + 1, PlayerProfile.nVideosPerClue);
 		Assert.Equal(MapButtons.GameState.Searching1, Map().GetState());
+		// a spot picked: the search runs to its find (the first one always finds) and the piece shows
+		Assert.True(FrameDriver.Tap("searching1_a"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(Localization.Get("searching_area"), Map().searching2_desc.text);
+		FrameDriver.RunSeconds(7f);
+		Assert.Equal(1, PlayerProfile.clipboards);
+		Assert.True(Map().watchVideos_ClueParent1.activeInHierarchy);
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
 
 	[Fact]
