@@ -163,6 +163,11 @@ public static partial class SceneBuilders {
 		buttons.default_PremiumCurrency.transform.parent = currencyHolder.transform;
 		Anchored(currencyHolder.transform);
 		Anchored(buttons.default_PremiumCurrencyText.transform);
+		// The leaderboard's rows: MapButtons.6 hides a row with nobody, and its rank, text and faces with it.
+		Transform board = buttons.preGame2.transform;
+		for (int n = 1; n <= 3; n++)
+			foreach (string cell in new string[] { "Rank", "FriendText", "Face", "PlayerFace" })
+				board.Find("preGame2_" + cell + n).parent = board.Find("preGame2_Friend" + n);
 		// EnableSearching1 lays the three search spots out around the screen's centre through a UIElement on each spot's parent.
 		foreach (Renderer spot in new Renderer[] { buttons.searching1_a, buttons.searching1_b, buttons.searching1_c }) {
 			GameObject holder = new GameObject(spot.name + "Holder");

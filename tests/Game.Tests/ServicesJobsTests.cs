@@ -214,6 +214,8 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("Robin\n900", FrameDriver.Find("preGame2_FriendText1").GetComponent<TextMesh>().text);
 		Assert.Equal(Localization.Get("you") + "\n500", FrameDriver.Find("preGame2_FriendText2").GetComponent<TextMesh>().text);
+		// the third row, with nobody, shows nothing
+		Assert.All(new[] { "Rank3", "FriendText3", "Face3", "PlayerFace3" }, n => Assert.Null(FrameDriver.Find("preGame2_" + n)));
 		int port = StandIn.Server.Port;
 		StandIn.Server.Stop();
 		try
