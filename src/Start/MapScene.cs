@@ -109,7 +109,8 @@ public static partial class SceneBuilders {
 			character.GetComponent<MeshFilter>().sharedMesh = box;
 			character.transform.localPosition = Vector3.zero;
 			AnimClips clips = Placeholders.Add<AnimClips>(character.gameObject);
-			clips.textAssets = new TextAsset[] { BlankAnimation("CharacterIdle", 1), BlankAnimation("CharacterTap", 1) };
+			// The tap clip (ActivateCurrentCharacterAnim) has a second layer, so the screen tells it from idle.
+			clips.textAssets = new TextAsset[] { BlankAnimation("CharacterIdle", 1), BlankAnimation("CharacterTap", 2) };
 			item.m_character = character;
 			buttons.mapCharacters[i - 1] = character.transform;
 		}

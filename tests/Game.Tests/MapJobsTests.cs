@@ -338,10 +338,19 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(1, MapManager.Instance.m_currentMap);
 		AnimClips character = Map().mapCharacters[0].GetComponent<AnimClips>();
 		Assert.Equal(0, character.currentClip);
+		string idle = CharacterShown();
 		Tap("Character", 0.1f);
 		Assert.Equal(1, character.currentClip);
+		Assert.NotEqual(idle, CharacterShown());
 		FrameDriver.RunSeconds(2f);
 		Assert.Equal(0, character.currentClip);
+		Assert.Equal(idle, CharacterShown());
+	}
+
+	// What the screen shows of the chapter character.
+	static string CharacterShown()
+	{
+		return string.Join("\n", FrameDriver.Dump().Split('\n').Where(l => l.Contains("/Character")));
 	}
 
 	[Fact]
