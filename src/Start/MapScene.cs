@@ -109,12 +109,17 @@ public static partial class SceneBuilders {
 			character.GetComponent<MeshFilter>().sharedMesh = box;
 			character.transform.localPosition = Vector3.zero;
 			AnimClips clips = Placeholders.Add<AnimClips>(character.gameObject);
-			clips.textAssets = new TextAsset[] { BlankAnimation("CharacterIdle", 1), BlankAnimation("CharacterTap", 1) };
+			// The tap clip (ActivateCurrentCharacterAnim) has a second layer, so the screen tells it from idle.
+			clips.textAssets = new TextAsset[] { BlankAnimation("CharacterIdle", 1), BlankAnimation("CharacterTap", 2) };
 			item.m_character = character;
 			buttons.mapCharacters[i - 1] = character.transform;
 		}
 
 		FillScreen(buttons);
+		// The HUD's buttons lie half a grid row below the first row, where no pop-up's button lies.
+		foreach (Renderer r in new Renderer[] { buttons.default_PremiumCurrency, buttons.default_Lives, buttons.default_Pause, buttons.default_Play,
+				buttons.default_Next, buttons.default_Prev })
+			r.transform.position -= new Vector3(0, 0.5f, 0);
 		buttons.settings_Flags = Quads("settings_Flag", 6, buttons.settings.transform);
 		buttons.currency_abGroup0 = Quads("currency_abGroup0_", 6, buttons.currency.transform);
 		buttons.currency_abGroup1 = Quads("currency_abGroup1_", 6, buttons.currency.transform);
@@ -159,6 +164,23 @@ public static partial class SceneBuilders {
 		buttons.default_PremiumCurrency.transform.parent = currencyHolder.transform;
 		Anchored(currencyHolder.transform);
 		Anchored(buttons.default_PremiumCurrencyText.transform);
+		// The leaderboard's rows: MapButtons.6 hides a row with nobody, and its rank, text and faces with it.
+		Transform board = buttons.preGame2.transform;
+		for (int n = 1; n <= 3; n++)
+			foreach (string cell in new string[] { "Rank", "FriendText", "Face", "PlayerFace" })
+				board.Find("preGame2_" + cell + n).parent = board.Find("preGame2_Friend" + n);
+		// EnableSearching1 lays the three search spots out around the screen's centre through a UIElement on each spot's parent.
+		foreach (Renderer spot in new Renderer[] { buttons.searching1_a, buttons.searching1_b, buttons.searching1_c }) {
+			GameObject holder = new GameObject(spot.name + "Holder");
+			holder.transform.parent = buttons.searching1.transform;
+			holder.transform.position = new Vector3(0, 0, spot.transform.position.z);
+			spot.transform.parent = holder.transform;
+			spot.transform.localPosition = Vector3.zero;
+			Anchored(holder.transform);
+		}
+		// EnableSearching2 plays the search's win or lose animation.
+		Animated(buttons.searching2_win);
+		Animated(buttons.searching2_lose);
 		// The support code's text field draws whenever it is enabled: it lives in its panel.
 		buttons.supportCodeClass.transform.parent = buttons.supportCode.transform;
 		// The scene opens on the title screen, the map and the black overlay; every pop-up starts hidden.
@@ -177,14 +199,17 @@ public static partial class SceneBuilders {
 			character.localScale = new Vector3(fit, fit, 1);
 	}
 
-	// The map's own AnimationManager objects (characters, chapter backgrounds): blank quads, blank animations
-	// whose layers are made from one mesh seed.
+	// The map's own AnimationManager objects (characters, chapter backgrounds, the search's results): blank quads,
+	// blank animations whose layers are made from one mesh seed.
 	static AnimationManager Character(string name, Transform parent, int layers = 1) {
-		GameObject go = Placeholders.Quad(name, parent);
+		return Animated(Placeholders.Quad(name, parent), layers);
+	}
+
+	static AnimationManager Animated(GameObject go, int layers = 1) {
 		AnimationManager anim = go.AddComponent<AnimationManager>();
 		anim.meshSeed = layerSeed;
 		anim.playOnAwake = false;
-		anim.textAsset = BlankAnimation(name, layers);
+		anim.textAsset = BlankAnimation(go.name, layers);
 		return anim;
 	}
 
@@ -274,16 +299,22 @@ public static partial class SceneBuilders {
 	}
 
 	// A level button: a quad (the hit area), 5 m_stars (3 stars, the friend's face, its frame) and its number.
+	// A locked one has its SelectLevel (MapItem keeps it, to destroy it when the chapter unlocks) but no hit
+	// area: its quad is a child, so a tap on it opens nothing.
 	static GameObject LevelButtonPrefab(string name, bool selectable) {
-		GameObject go = Placeholders.Quad(name, null);
+		GameObject go = selectable ? Placeholders.Quad(name, null) : new GameObject(name);
 		BitmapText number = Text("Number", go.transform);
+		SelectLevel select = go.AddComponent<SelectLevel>();
+		select.m_stars = Quads("Star", 5, go.transform);
+		// SetStars keeps a star's local y: the three stars sit just above the button.
+		for (int i = 0; i < 3; i++)
+			select.m_stars[i].transform.localPosition = new Vector3(0, 0.4f, -0.01f);
 		if (selectable) {
-			SelectLevel select = go.AddComponent<SelectLevel>();
 			select.m_bitmapText = number;
-			select.m_stars = Quads("Star", 5, go.transform);
 			go.AddComponent<UIButtonSound>();
 		} else {
 			number.text = "";
+			Placeholders.Quad("Lock", go.transform).transform.localPosition = Vector3.zero;
 		}
 		return FrameDriver.MakePrefab(go);
 	}

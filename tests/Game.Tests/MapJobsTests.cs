@@ -103,13 +103,13 @@ public class MapJobsTests : IDisposable
 		return Application.openedURLs.LastOrDefault();
 	}
 
-	// The level buttons the current chapter shows, by level number.
+	// The level buttons the current chapter shows, by level number (one each).
 	static Dictionary<int, GameObject> LevelButtons(int chapter)
 	{
 		var buttons = new Dictionary<int, GameObject>();
 		foreach (Transform t in GameObject.Find("Chapter" + chapter).GetComponentsInChildren<Transform>())
 			if (t.name.EndsWith("Level(Clone)"))
-				buttons[(chapter - 1) * 15 + int.Parse(t.parent.name.Substring(t.parent.name.IndexOf("mapLevel") + 8))] = t.gameObject;
+				buttons.Add((chapter - 1) * 15 + int.Parse(t.parent.name.Substring(t.parent.name.IndexOf("mapLevel") + 8)), t.gameObject);
 		return buttons;
 	}
 
@@ -299,6 +299,10 @@ public class MapJobsTests : IDisposable
 		Tap("default_Play");
 		Tap("preGame_Play");
 		Assert.Equal(MapButtons.GameState.BuyLives2, State());
+		Tap("buyLives2_Close");
+		Assert.Equal(MapButtons.GameState.Default, State());
+		Tap("default_Play");
+		Tap("preGame_Play");
 		Tap("buyLives2_Yes");
 		Assert.Equal(PlayerProfile.MAX_LIVES, PlayerPrefs.GetInt("nLives"));
 		Assert.Equal(10, PlayerPrefs.GetInt("premiumCurrency"));
@@ -334,10 +338,19 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(1, MapManager.Instance.m_currentMap);
 		AnimClips character = Map().mapCharacters[0].GetComponent<AnimClips>();
 		Assert.Equal(0, character.currentClip);
+		string idle = CharacterShown();
 		Tap("Character", 0.1f);
 		Assert.Equal(1, character.currentClip);
+		Assert.NotEqual(idle, CharacterShown());
 		FrameDriver.RunSeconds(2f);
 		Assert.Equal(0, character.currentClip);
+		Assert.Equal(idle, CharacterShown());
+	}
+
+	// What the screen shows of the chapter character.
+	static string CharacterShown()
+	{
+		return string.Join("\n", FrameDriver.Dump().Split('\n').Where(l => l.Contains("/Character")));
 	}
 
 	[Fact]
@@ -388,6 +401,9 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(45, PlayerProfile.blockerLevel);
 		Assert.Equal(2, MapManager.Instance.m_currentMap);
 		Assert.Equal("UnlockedLevel(Clone)", LevelButtons(3)[31].name);
+		// a locked level opens nothing
+		TapAt(LevelButtons(3)[32]);
+		Assert.Equal(MapButtons.GameState.Default, State());
 
 		// Short of currency, Skip opens the shop.
 		Start("Progress", 30, "blockerProgress", 0, "premiumCurrency", 5);
@@ -443,5 +459,9 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(MapButtons.GameState.Default, State());
 		Assert.Equal(0, MapManager.Instance.m_currentMap);
 		Assert.Equal(3, StarsShown(LevelButtons(1)[10]));
+		// each star just above its button
+		Rect button = FrameDriver.ScreenRect(LevelButtons(1)[10]).Value;
+		foreach (GameObject star in LevelButtons(1)[10].GetComponent<SelectLevel>().m_stars.Take(3))
+			Assert.InRange(FrameDriver.ScreenRect(star).Value.yMin, button.yMax - 10, button.yMax + 10);
 	}
 }

@@ -214,6 +214,8 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("Robin\n900", FrameDriver.Find("preGame2_FriendText1").GetComponent<TextMesh>().text);
 		Assert.Equal(Localization.Get("you") + "\n500", FrameDriver.Find("preGame2_FriendText2").GetComponent<TextMesh>().text);
+		// the third row, with nobody, shows nothing
+		Assert.All(new[] { "Rank3", "FriendText3", "Face3", "PlayerFace3" }, n => Assert.Null(FrameDriver.Find("preGame2_" + n)));
 		int port = StandIn.Server.Port;
 		StandIn.Server.Stop();
 		try
@@ -536,6 +538,14 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(1.5f);
 		Assert.Equal(videos + 1, PlayerProfile.nVideosPerClue);
 		Assert.Equal(MapButtons.GameState.Searching1, Map().GetState());
+		// a spot picked: the search runs to its find (the first one always finds) and the piece shows
+		Assert.True(FrameDriver.Tap("searching1_a"));
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(Localization.Get("searching_area"), Map().searching2_desc.text);
+		FrameDriver.RunSeconds(7f);
+		Assert.Equal(1, PlayerProfile.clipboards);
+		Assert.True(Map().watchVideos_ClueParent1.activeInHierarchy);
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
 	}
 
 	[Fact]
