@@ -511,6 +511,8 @@ public static partial class SceneBuilders {
 		foreach (BitmapText text in new[] { buttons.buyLives_Title, buttons.buyLives_Cost, buttons.buyLives2_Title, buttons.buySpecial_DescRed, buttons.buySpecial2_DescRed })
 			Part(text.gameObject, typeof(AutoWrap));
 		PulseHolders(buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl);
+		// The pre-game's tutorial image starts hidden, as the map's briefing hides it (InGameButtons never switches it).
+		buttons.preGame_Tutorial.enabled = false;
 		for (int i = 1; i <= 4; i++) {
 			GameObject frame = new GameObject("buttonPowerupHolder" + i);
 			frame.transform.parent = t;
@@ -654,7 +656,7 @@ public static partial class SceneBuilders {
 			if (f.FieldType.IsArray || !typeof(Object).IsAssignableFrom(f.FieldType) || (Object)f.GetValue(script) != null
 				|| f.Name == holder.name || !Array.Exists(prefixes, p => f.Name.StartsWith(p)))
 				continue;
-			Object made = Made(f, holder, 1);
+			Object made = Made(f, holder, 2);
 			if (made != null)
 				f.SetValue(script, made);
 		}

@@ -294,7 +294,7 @@ public class LevelJobsTests
 		Assert.True(ShownWithin("winLosePopup"));
 		FrameDriver.RunSeconds(1f);
 		Assert.True(Score() > 60 + 20, "score " + Score());
-		Assert.Equal("" + Score(), FrameDriver.Find("winPopupScoreText").GetComponent<BitmapText>().text);
+		Assert.Matches("winPopupScoreText \\[.*\\] \"" + Score() + "\"", FrameDriver.Dump());
 		// One star: the second needs half way from the first to the third (50025).
 		Assert.True(FrameDriver.Find("winPopupStar1").renderer.enabled && !FrameDriver.Find("winPopupStar2").renderer.enabled);
 		Assert.Equal(8, PlayerProfile.progress);
