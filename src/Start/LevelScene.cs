@@ -299,6 +299,15 @@ public static partial class SceneBuilders {
 		}
 		if (i == 87)
 			ChildQuad("Bounce", go).AddComponent<BouncePopAnimation>();
+		// What the board's code gets from the gobstoppers, the costume box and the ice.
+		if (i >= 31 && i < 37)
+			go.AddComponent<GobstopperAnimation>();
+		if (i == 79)
+			go.AddComponent<GiftBoxAnimation>();
+		if (i == 80) {
+			go.AddComponent<IceVibrate>();
+			go.AddComponent<IceStaggerAppear>();
+		}
 		return FrameDriver.MakePrefab(go);
 	}
 

@@ -228,6 +228,18 @@ public class LevelJobsTests
 	}
 
 	[Fact]
+	public void IceUnderAMatchBreaksTheMatchScoresAndTheBoardRefills()
+	{
+		AddLevel("jobsIce", "", (0, 0, "R0.5.L"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"));
+		Play("jobsIce", 16);
+		Swap(2, 0, 3, 0);
+		Assert.Equal(Match3.MaskType.None, Board().GetMask(new Match3.Int2(0, 0)).type);
+		// Three reds score 60, the ice more.
+		Assert.True(Score() > 60, "score " + Score());
+		Assert.NotEqual(Match3.CandyType.None, Cell(0, 0).type);
+	}
+
+	[Fact]
 	public void ATimedLevelCountsDownFromThreeAndLosesOnTimeOut()
 	{
 		AddLevel("jobsTimed", "nMoves=0 nTime=5", (0, 0, "R"), (1, 0, "R"));
