@@ -149,6 +149,8 @@ public static partial class SceneBuilders {
 		Anchor(buttons.pauseButton, 1, 0, -70, 150);
 		level.movesText.transform.position = level.movesText2.transform.position = new Vector3(1.0f, 5.1f, 0);
 		level.scoreText.transform.position = level.scoreText2.transform.position = new Vector3(2.2f, 5.1f, 0);
+		// The score shows 0 until the first match scores, as the scene held it.
+		level.scoreText.text = level.scoreText2.text = "0";
 		level.objectiveScoreOnly.transform.position = new Vector3(-0.2f, 4.3f, 0);
 		// The bars, titles and score bar of the HUD (world units, 100 pixels each, from the screen's centre).
 		Place(level.topHUD, 0, 5.2f);
@@ -542,7 +544,8 @@ public static partial class SceneBuilders {
 		foreach (string s in new[] { "pause_musicButton", "pause_soundButton" }) {
 			GameObject b = Placeholders.Quad(s, buttons.pauseMenu);
 			b.AddComponent<BouncePopAnimation>();
-			ChildQuad("Off", b).AddComponent<BouncePopAnimation>();
+			// The button shows the setting off; its child, the one InGameButtons shows while the setting is on.
+			ChildQuad("On", b).AddComponent<BouncePopAnimation>();
 			typeof(InGameButtons).GetField(s).SetValue(buttons, b.renderer);
 		}
 		buttons.pause_exitButton.gameObject.AddComponent<BouncePopAnimation>();

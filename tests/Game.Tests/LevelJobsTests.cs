@@ -117,6 +117,7 @@ public class LevelJobsTests
 		Assert.True(Shown("levelInstructions"));
 		Assert.True(Shown("CandyDummy(Clone)"));
 		Assert.Equal("20", Hud("movesText"));
+		Assert.Equal("0", Hud("scoreText"));
 		Assert.True(Level().music.isPlaying && Level().music.enabled);
 		// The pop-ups wait hidden: the board and the HUD are what the screen shows.
 		foreach (string popup in new[] { "winLosePopup", "lose", "timeUp", "shufflePopup", "popupMenu", "pauseMenu", "currency", "fortuneCookiePopup" })
@@ -424,6 +425,8 @@ public class LevelJobsTests
 		Assert.True(FrameDriver.Tap("pauseButton"));
 		FrameDriver.RunSeconds(1f);
 		Assert.True(Shown("pauseMenu"));
+		// Each button shows the look of its setting (on) from the start.
+		Assert.Contains("pause_soundButton/On [", FrameDriver.Dump());
 		Assert.True(FrameDriver.Tap("pause_soundButton"));
 		FrameDriver.RunSeconds(0.5f);
 		Assert.True(FrameDriver.Tap("pause_musicButton"));
