@@ -149,6 +149,8 @@ public static partial class SceneBuilders {
 		Anchor(buttons.pauseButton, 1, 0, -70, 150);
 		level.movesText.transform.position = level.movesText2.transform.position = new Vector3(1.0f, 5.1f, 0);
 		level.scoreText.transform.position = level.scoreText2.transform.position = new Vector3(2.2f, 5.1f, 0);
+		// The score shows 0 until the first match scores, as the scene held it.
+		level.scoreText.text = level.scoreText2.text = "0";
 		level.objectiveScoreOnly.transform.position = new Vector3(-0.2f, 4.3f, 0);
 		// The bars, titles and score bar of the HUD (world units, 100 pixels each, from the screen's centre).
 		Place(level.topHUD, 0, 5.2f);
@@ -299,6 +301,15 @@ public static partial class SceneBuilders {
 		}
 		if (i == 87)
 			ChildQuad("Bounce", go).AddComponent<BouncePopAnimation>();
+		// What the board's code gets from the gobstoppers, the costume box and the ice.
+		if (i >= 31 && i < 37)
+			go.AddComponent<GobstopperAnimation>();
+		if (i == 79)
+			go.AddComponent<GiftBoxAnimation>();
+		if (i == 80) {
+			go.AddComponent<IceVibrate>();
+			go.AddComponent<IceStaggerAppear>();
+		}
 		return FrameDriver.MakePrefab(go);
 	}
 
@@ -511,6 +522,8 @@ public static partial class SceneBuilders {
 		foreach (BitmapText text in new[] { buttons.buyLives_Title, buttons.buyLives_Cost, buttons.buyLives2_Title, buttons.buySpecial_DescRed, buttons.buySpecial2_DescRed })
 			Part(text.gameObject, typeof(AutoWrap));
 		PulseHolders(buttons.preGame_BoosterStripes, buttons.preGame_BoosterPopping, buttons.preGame_BoosterSwirl);
+		// The pre-game's tutorial image starts hidden, as the map's briefing hides it (InGameButtons never switches it).
+		buttons.preGame_Tutorial.enabled = false;
 		for (int i = 1; i <= 4; i++) {
 			GameObject frame = new GameObject("buttonPowerupHolder" + i);
 			frame.transform.parent = t;
@@ -531,7 +544,8 @@ public static partial class SceneBuilders {
 		foreach (string s in new[] { "pause_musicButton", "pause_soundButton" }) {
 			GameObject b = Placeholders.Quad(s, buttons.pauseMenu);
 			b.AddComponent<BouncePopAnimation>();
-			ChildQuad("Off", b).AddComponent<BouncePopAnimation>();
+			// The button shows the setting off; its child, the one InGameButtons shows while the setting is on.
+			ChildQuad("On", b).AddComponent<BouncePopAnimation>();
 			typeof(InGameButtons).GetField(s).SetValue(buttons, b.renderer);
 		}
 		buttons.pause_exitButton.gameObject.AddComponent<BouncePopAnimation>();
@@ -654,7 +668,7 @@ public static partial class SceneBuilders {
 			if (f.FieldType.IsArray || !typeof(Object).IsAssignableFrom(f.FieldType) || (Object)f.GetValue(script) != null
 				|| f.Name == holder.name || !Array.Exists(prefixes, p => f.Name.StartsWith(p)))
 				continue;
-			Object made = Made(f, holder, 1);
+			Object made = Made(f, holder, 2);
 			if (made != null)
 				f.SetValue(script, made);
 		}

@@ -117,6 +117,7 @@ public class LevelJobsTests
 		Assert.True(Shown("levelInstructions"));
 		Assert.True(Shown("CandyDummy(Clone)"));
 		Assert.Equal("20", Hud("movesText"));
+		Assert.Equal("0", Hud("scoreText"));
 		Assert.True(Level().music.isPlaying && Level().music.enabled);
 		// The pop-ups wait hidden: the board and the HUD are what the screen shows.
 		foreach (string popup in new[] { "winLosePopup", "lose", "timeUp", "shufflePopup", "popupMenu", "pauseMenu", "currency", "fortuneCookiePopup" })
@@ -228,6 +229,18 @@ public class LevelJobsTests
 	}
 
 	[Fact]
+	public void IceUnderAMatchBreaksTheMatchScoresAndTheBoardRefills()
+	{
+		AddLevel("jobsIce", "", (0, 0, "R0.5.L"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"));
+		Play("jobsIce", 16);
+		Swap(2, 0, 3, 0);
+		Assert.Equal(Match3.MaskType.None, Board().GetMask(new Match3.Int2(0, 0)).type);
+		// Three reds score 60, the ice more.
+		Assert.True(Score() > 60, "score " + Score());
+		Assert.NotEqual(Match3.CandyType.None, Cell(0, 0).type);
+	}
+
+	[Fact]
 	public void ATimedLevelCountsDownFromThreeAndLosesOnTimeOut()
 	{
 		AddLevel("jobsTimed", "nMoves=0 nTime=5", (0, 0, "R"), (1, 0, "R"));
@@ -294,7 +307,7 @@ public class LevelJobsTests
 		Assert.True(ShownWithin("winLosePopup"));
 		FrameDriver.RunSeconds(1f);
 		Assert.True(Score() > 60 + 20, "score " + Score());
-		Assert.Equal("" + Score(), FrameDriver.Find("winPopupScoreText").GetComponent<BitmapText>().text);
+		Assert.Matches("winPopupScoreText \\[.*\\] \"" + Score() + "\"", FrameDriver.Dump());
 		// One star: the second needs half way from the first to the third (50025).
 		Assert.True(FrameDriver.Find("winPopupStar1").renderer.enabled && !FrameDriver.Find("winPopupStar2").renderer.enabled);
 		Assert.Equal(8, PlayerProfile.progress);
@@ -412,6 +425,8 @@ public class LevelJobsTests
 		Assert.True(FrameDriver.Tap("pauseButton"));
 		FrameDriver.RunSeconds(1f);
 		Assert.True(Shown("pauseMenu"));
+		// Each button shows the look of its setting (on) from the start.
+		Assert.Contains("pause_soundButton/On [", FrameDriver.Dump());
 		Assert.True(FrameDriver.Tap("pause_soundButton"));
 		FrameDriver.RunSeconds(0.5f);
 		Assert.True(FrameDriver.Tap("pause_musicButton"));
