@@ -35,6 +35,7 @@ public static partial class SceneBuilders {
 		MemoryCleaner cleaner = go.AddComponent<MemoryCleaner>();
 		levelParts = new Dictionary<Type, Component>();
 		Wire(cleaner, 2);
+		TintWhole(cleaner.vColor);
 		for (int i = 0; i < 12; i++)
 			Placeholders.Quad("Pip" + i, cleaner.wheelBackground);
 	}
@@ -149,7 +150,7 @@ public static partial class SceneBuilders {
 		Anchor(buttons.pauseButton, 1, 0, -70, 150);
 		level.movesText.transform.position = level.movesText2.transform.position = new Vector3(1.0f, 5.1f, 0);
 		level.scoreText.transform.position = level.scoreText2.transform.position = new Vector3(2.2f, 5.1f, 0);
-		// The score shows 0 until the first match scores, as the scene held it.
+		// The score shows 0 until the first match scores.
 		level.scoreText.text = level.scoreText2.text = "0";
 		level.objectiveScoreOnly.transform.position = new Vector3(-0.2f, 4.3f, 0);
 		// The bars, titles and score bar of the HUD (world units, 100 pixels each, from the screen's centre).

@@ -57,7 +57,13 @@ public class LevelSceneTests
 	public void MemoryCleaningSceneLoadsItsTargetAndRemovesItself()
 	{
 		MemoryCleaner.targetScene = "BasicScene";
-		Enter("MemoryCleaningScene");
+		Scenes.EnterLevel("MemoryCleaningScene", "level1", 1, true);
+		Mesh background = UnityEngine.Object.FindObjectOfType<MemoryCleaner>().vColor.GetComponent<MeshFilter>().mesh;
+		FrameDriver.Frame();
+		Assert.Equal(1f, background.colors[0].a);
+		FrameDriver.RunSeconds(1.5f);
+		Assert.Equal(0f, background.colors[0].a);
+		FrameDriver.RunSeconds(2.5f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<MemoryCleaner>());
 		Assert.Equal("12", Hud("movesText"));
 	}
