@@ -47,6 +47,8 @@ static class Scenes
 		LevelStateMachine.levelFileName = level;
 		Tutorial.tutorialIndex = 0;
 		PlayerProfile.isTutorial = tutorial;
+		// The sound settings of a new install (the profile's statics outlive a test).
+		PlayerProfile.musicVolume = PlayerProfile.soundVolume = 1;
 		if (beforeStart != null)
 			beforeStart();
 		FrameDriver.Start(scene);
