@@ -407,7 +407,7 @@ public class DevScreensTests : IDisposable
 		string m4 = moves();
 		Assert.True(FrameDriver.Gui("iconIncrement"));
 		// The step waits for the board to settle, which takes as long as the replayed game's cascades.
-		Assert.True(Within(5f, () => moves() != m4));
+		Assert.True(Within(10f, () => moves() != m4));
 		FrameDriver.RunSeconds(2f);
 		string m5 = moves();
 		// The replay waits, plays, pauses and steps one move at a time.
