@@ -181,6 +181,9 @@ public class AutoWrap : MonoBehaviour
 			
 			oldText = newText;
 		}
+		
+		bitmapText.text = newText;
+		bitmapText.RebuildText(true);
 	}
 	
 	void ScaleText()
