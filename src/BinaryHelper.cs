@@ -43,12 +43,12 @@ public class BinaryHelper {
 
 	public static String ReadUTF(ref BinaryReader dataStream) {
 
-		int myLength = ReadShort(ref dataStream);
+		int myLength = ReadShort(ref dataStream) & 0xFFFF;
 
 		if (myLength > 0) {
-			char[] myNameChars = dataStream.ReadChars(myLength);
+			byte[] myNameBytes = dataStream.ReadBytes(myLength);
 
-			String myChars = new String(myNameChars);
+			String myChars = System.Text.Encoding.UTF8.GetString(myNameBytes);
 
 			return myChars;
 
