@@ -108,7 +108,7 @@ public class BitmapText : MonoBehaviour {
 		{
 			if(text[i] == '\n')
 			{
-				y -= font.size*characterSize*uiScale*lineSpacing;
+				y -= font.size*characterSize*uiScale*lineSpacing*uiScale2;
 				line++;
 				x = -lineWidths[line]/2.0f;
 				continue;
