@@ -57,7 +57,8 @@ public class BouncePopAnimationLossy : MonoBehaviour {
 			}
 			else
 			{
-				gameObject.SetActive(false);
+				transform.localScale = Vector3.zero;
+				gameObject.SetActive(true);
 			}
 			
 			isHidden = true;
