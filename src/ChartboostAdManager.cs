@@ -31,7 +31,7 @@ public class ChartboostAdManager : MonoBehaviour
 	public string m_appId               = "YOUR_CHARTBOOST_APP_ID";
 	public string m_appSignature  		= "YOUR_CHARTBOOST_APP_SIGNATURE";
 	/// <summary>
-	/// GUI.enabled as it was at the last ShowInterstitial call; true until the first one.
+	/// GUI.enabled as it was at the last ShowInterstitial call made with no show pending; true until the first one.
 	/// </summary>
 	bool m_oldGUIEnabled				= true;
 	
@@ -44,6 +44,8 @@ public class ChartboostAdManager : MonoBehaviour
 
 	void DidFailToLoadInterstitialEvent(string location, Chartboost.CBManager.CBImpressionError error)
 	{
+		GUI.enabled = m_oldGUIEnabled;
+		willShowInterstitial = false;
 		Debug.Log(string.Format("ChartboostAdManager::didFailToLoadInterstitialEvent: {0} at location {1}", error, location));
 	}
 
@@ -196,11 +198,13 @@ public class ChartboostAdManager : MonoBehaviour
 		CacheInterstitial();
 	}
 	/// <summary>
-	/// Unsubscribes every handler and shuts the SDK down; removing a handler that was never added
-	/// has no effect.
+	/// For the persistent instance only, unsubscribes every handler and shuts the SDK down;
+	/// removing a handler that was never added has no effect.
 	/// </summary>
 	void OnDisable()
 	{
+		if (Instance != this)
+			return;
 		// Remove event handlers
 		Chartboost.CBManager.didFailToLoadInterstitialEvent -= DidFailToLoadInterstitialEvent;
 		Chartboost.CBManager.didDismissInterstitialEvent -= DidDismissInterstitialEvent;
@@ -249,7 +253,8 @@ public class ChartboostAdManager : MonoBehaviour
 
     public void ShowInterstitial(string location = null)
     {
-		m_oldGUIEnabled = GUI.enabled;
+		if (!willShowInterstitial)
+			m_oldGUIEnabled = GUI.enabled;
 		Debug.Log("ChartboostAdManager::ShowInterstitial");
 		GUI.enabled = false;
 
