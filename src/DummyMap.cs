@@ -116,5 +116,6 @@ public class DummyMap : MonoBehaviour {
 		{
 			buttonDown.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		}
+		buttonID = -1;
 	}
 }
