@@ -150,6 +150,7 @@ public class FaceAtlas : MonoBehaviour
 		}
 
 		int dim = GetAtlasDim();
+		dim = Mathf.Clamp(dim, MIN_DIM, MAX_DIM);
 		int imageWidth = dim;
 		int imageHeight = dim;
 
