@@ -205,8 +205,8 @@ public class FriendPlayerData {
 	public LevelResult result = new LevelResult();
 	public string ToXML() {
 		var xml = string.Empty;
-		xml += "<id>" + id + "</id>\n";
-		xml += "<name>" + name + "</name>\n";
+		xml += "<id>" + System.Security.SecurityElement.Escape(id) + "</id>\n";
+		xml += "<name>" + System.Security.SecurityElement.Escape(name) + "</name>\n";
 		xml += "<avatar>" + (avatar != null ? avatar.name : string.Empty) + "</avatar>\n";
 		xml += "<level>" + level.ToString() + "</level>\n";
 		xml += "<stars>" + stars.ToString() + "</stars>\n";
