@@ -80,10 +80,7 @@ public static class FileManager {
 		return path;
 	}
 	
-	// A path without a folder (the editor's dated backup) goes to GetSavePath().
 	public static void Save (string path, ref Match3 m3, ref LevelData d) {
-		if(!Path.IsPathRooted(path))
-			path = GetSavePath() + path;
 		string dir = Path.GetDirectoryName(path);
 		if(dir.Length > 0 && !Directory.Exists(dir))
 			Directory.CreateDirectory(dir);

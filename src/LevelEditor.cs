@@ -1834,7 +1834,7 @@ public class LevelEditor : MonoBehaviour {
 		// also save the level as a backup
 		// with level<d>_<m>_<yyyy>.txt
 		
-		string bakFilename = "level"+System.DateTime.Today.Day+"_"+System.DateTime.Today.Month+"_"+System.DateTime.Today.Year+".txt";
+		string bakFilename = path+"level"+System.DateTime.Today.Day+"_"+System.DateTime.Today.Month+"_"+System.DateTime.Today.Year+".txt";
 		
 		FileManager.Save(bakFilename, ref mainState, ref data);
 		
@@ -1913,6 +1913,8 @@ public class LevelEditor : MonoBehaviour {
 		botIteration = 0;
 		
 		botIndex = 0;
+
+		nBotIterations = Mathf.Max (nBotIterations, 1);
 
 		botScores = new int[nBotIterations];
 
@@ -2500,7 +2502,7 @@ public class LevelEditor : MonoBehaviour {
 		
 		r.height*=0.75f;
 		
-		for(int i=0;i<Mathf.Min (botMovesRequired2.Length-1, 7);i++) {
+		for(int i=0;i<Mathf.Min (botMovesRequired2.Length, 7);i++) {
 			
 			if(botMovesRequired2[i]>0) {
 				
@@ -2606,6 +2608,12 @@ public class LevelEditor : MonoBehaviour {
 	}
 	
 	void BotStopButtonPressed () {
+		
+		isBotActive = false;
+		
+		checkBotOnFrame = false;
+		
+		CancelInvoke ("BotRunButtonPressed");
 		
 		mainState.StopBot ();
 		
