@@ -238,8 +238,8 @@ public class LevelStateMachine : MonoBehaviour
 	{
 		switch(index)
 		{
-			case 1: return objective1.position;
-			case 2: return objective2.position;
+			case 1: return objective2.position;
+			case 2: return objective3.position;
 			case 3: return objective1.position;
 		}
 
