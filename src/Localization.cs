@@ -87,7 +87,7 @@ public class Localization {
 			{
 				ctn1++;
 				s1 = result[i].ToString() + s1;
-				if (i > 0)
+				if (i > 0 && result[i-1] != '-')
 				{
 					if (ctn1 == 3 || ctn1 == 6 || ctn1 == 9 || ctn1 == 12)
 					{
