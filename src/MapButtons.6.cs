@@ -962,10 +962,9 @@ public partial class MapButtons : MonoBehaviour
                 switch (id2)
                 {
                     case "-":
-                        // Unlike the first row, this test does not look at scores[1], so on the
-                        // progress level with blockerProgress below 0 the score shows as "-" even
-                        // when it is above 0.
-                        if (LevelStateMachine.levelIndex == PlayerProfile.progress && PlayerProfile.blockerProgress < 0)
+                        // As in the first row, on the progress level with blockerProgress below 0
+                        // a score of exactly 0 is shown as "-".
+                        if (LevelStateMachine.levelIndex == PlayerProfile.progress && scores[1] <= 0 && PlayerProfile.blockerProgress < 0)
                         {
                             this.preGame2_FriendText2.text = names[1] + "\n-";
                         }
@@ -1003,9 +1002,9 @@ public partial class MapButtons : MonoBehaviour
                 switch (id3)
                 {
                     case "-":
-                        // As in the second row, the "-" replacement depends only on the level and
-                        // blockerProgress, not on scores[2].
-                        if (LevelStateMachine.levelIndex == PlayerProfile.progress && PlayerProfile.blockerProgress < 0)
+                        // As in the second row, the "-" replacement applies only on the progress
+                        // level with blockerProgress below 0 and a score of exactly 0.
+                        if (LevelStateMachine.levelIndex == PlayerProfile.progress && scores[2] <= 0 && PlayerProfile.blockerProgress < 0)
                         {
                             this.preGame2_FriendText3.text = names[2] + "\n-";
                         }
