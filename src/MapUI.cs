@@ -275,6 +275,7 @@ public class MapUI : MonoBehaviour
         {
             buttonDown.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
         }
+        buttonID = -1;
     }
 
     private void Update_PauseMenu()
