@@ -64,7 +64,7 @@ public partial class Match3 : MonoBehaviour
 
                     RemoveJellyAt(pos, toCheck);
 
-                    if (GetCandy(pos).modifier != CandyModifier.EmptyCell)
+                    if (GetCandy(toCheck).modifier != CandyModifier.EmptyCell)
                     {
                         GetCandy(toCheck).destroyThis = true;
                     }
