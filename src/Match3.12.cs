@@ -507,7 +507,7 @@ public partial class Match3 : MonoBehaviour
                     }
 
                     if(!found)
-                        FindEmptyVSlot(pos,2,nV,CandyModifier.ColourBomb);
+                        FindEmptyVSlot(pos,0,nV,CandyModifier.ColourBomb);
                 }
                 else
                 {
@@ -954,7 +954,7 @@ public partial class Match3 : MonoBehaviour
                 while(!wtf && tries < 10)
                 {
                     tries++;
-                    p = UnityEngine.Random.Range(0,nX*nY-1);
+                    p = UnityEngine.Random.Range(0,nX*nY);
                     int y = (int)Mathf.Floor(p*1f/nX);
                     int x = p - y*nX;
                     t = new Int2(x,y);
@@ -1190,7 +1190,7 @@ public partial class Match3 : MonoBehaviour
         {
             float speed = 0.4f;
 
-            for(int j=0;j<nX;j++)
+            for(int j=0;j<nY;j++)
             {
                 if(array[i,j].obj)
                 {
