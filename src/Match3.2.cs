@@ -586,7 +586,10 @@ public partial class Match3 : MonoBehaviour {
 			
 			try {
 				selectedCandy.transform.parent = GetCandy(pos).obj.transform;
-			} catch {}
+			} catch {
+				Destroy(selectedCandy);
+				return;
+			}
 			
 			Vector3 paretPos = new Vector3(selectedCandy.transform.parent.position.x, selectedCandy.transform.parent.position.y, selectedCandy.transform.parent.position.z - 0.05f);
 			selectedCandy.transform.position = paretPos;
