@@ -279,10 +279,10 @@ public partial class Match3 : MonoBehaviour
                 if (iv)
                 {
                     iv.Invoke("Play", GetCandy(pos).deathDelay - 0.35f);
-                }
 
-                iv.transform.parent = go.transform;
-                Object.Destroy(iv.gameObject, delay + 0.05f);
+                    iv.transform.parent = go.transform;
+                    Object.Destroy(iv.gameObject, delay + 0.05f);
+                }
             }
 
             if (GetCandy(pos).deathDelay < 0.35f)
@@ -434,7 +434,7 @@ public partial class Match3 : MonoBehaviour
                 Debug.Log(GetMask(cheatPos));
             }
 
-            if (Input.GetKey(KeyCode.LeftShift))
+            if (Input.GetKey(KeyCode.LeftShift) && IsValidIndex(cheatPos))
             {
                 GetCandy(cheatPos).modifier = CandyModifier.IceBomb;
                 CreateCandyModel(cheatPos);
