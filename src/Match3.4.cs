@@ -93,7 +93,7 @@ public partial class Match3 : MonoBehaviour
 	{
 		if(CanRandomizeCandy(pos))
 		{
-			int index = Mathf.RoundToInt(UnityEngine.Random.value * (nRandomColours - 1));
+			int index = UnityEngine.Random.Range(0, nRandomColours);
 			
 			switch(index)
 			{
@@ -608,7 +608,8 @@ public partial class Match3 : MonoBehaviour
 					}
 					else
 					{
-						GetCandy(selected).modifier = CandyModifier.None;
+						GetCandy(swap).modifier = CandyModifier.None;
+						GetCandy(swap).type = CandyType.None;
 						posCBomb = new Int2(swap.x, swap.y);
 						
 						colourBombPos = new Int2(swap.x, swap.y);
@@ -949,7 +950,7 @@ public partial class Match3 : MonoBehaviour
 						}
 					}
 					
-					Destroy(trail, Time.time + GetCandy(pos).deathDelay + 1.5f);
+					Destroy(trail, GetCandy(pos).deathDelay + 1.5f);
 				}
 				
 			}
