@@ -61,7 +61,7 @@ public partial class Match3 : MonoBehaviour
 	                }
 	            }
 
-				if (PlayerProfile.movesUntilNextCostume <= 0 && !isBot && !slowBot && PlayerProfile.costumeProgress < 3 && level.CanSpawnGifts() && hasSpawnedCostumeBox == false)
+				if (PlayerProfile.movesUntilNextCostume <= 0 && !isBot && !slowBot && PlayerProfile.costumeProgress < 3 && level.CanSpawnGifts() && hasSpawnedCostumeBox == false && spawnTapped == false)
 				{
 					hasSpawnedCostumeBox = true;
 					GetCandy(pos).modifier = CandyModifier.CostumeContainer;
@@ -901,11 +901,11 @@ public partial class Match3 : MonoBehaviour
 		Int2 pos2=new Int2(powerUpPos.x,0);
 		for (int j=0; j<nY; j++)
 		{
+			pos2.y=j;
 			if (PlayerProfile.soundVolume>0&&IsBoundary(pos2)==false)
 			{
 				FXSoundManager.Instance.PlaySound("pu_candy_removed_booster",j*0.08f+0.08f);
 			}
-			pos2.y=j;
 			ShakeCandy(pos2,0,false);
 		}
 
@@ -954,11 +954,11 @@ public partial class Match3 : MonoBehaviour
 		Int2 pos2=new Int2(0,powerUpPos.y);
 		for (int i=0; i<nX; i++)
 		{
+			pos2.x=i;
 			if (IsBoundary(pos2)==false&&PlayerProfile.soundVolume>0)
 			{
 				FXSoundManager.Instance.PlaySound("pu_candy_removed_booster",i*0.08f+0.08f);
 			}
-			pos2.x=i;
 			ShakeCandy(pos2,0,false);
 		}
 		
