@@ -93,7 +93,7 @@ public partial class Match3 : MonoBehaviour {
 		Match3.Int2 footPos = new Match3.Int2(trueLastChocolatePos.x, trueLastChocolatePos.y);
 		bool sameRot = true;
 		if (Mathf.Abs(footPos.x - from.x) > 1 || Mathf.Abs(footPos.y - from.y) > 1 || (IsValidIndex(footPos) == false)) {
-			footPos = new Match3.Int2(trueLastChocolatePos.x, trueLastChocolatePos.y);
+			footPos = new Match3.Int2(lastChocolatePos.x, lastChocolatePos.y);
 			if (Mathf.Abs(footPos.x - from.x) > 1 || Mathf.Abs(footPos.y - from.y) > 1 || (IsValidIndex(footPos) == false)) {
 				footPos = new Match3.Int2(bestNearbyChocolate.x, bestNearbyChocolate.y);
 			}
