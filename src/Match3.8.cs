@@ -707,7 +707,7 @@ public partial class Match3 : MonoBehaviour {
 		bool destroyedSomething = false;
 		Int2 nextPos = new Int2(pos.x, pos.y);
 		if(waveDelay <= 0) {
-			waveDelay = (pos.y < nX * 0.25f || pos.y > nX * 0.75) ? 0.08f : 0.15f;
+			waveDelay = (pos.y < nY * 0.25f || pos.y > nY * 0.75) ? 0.08f : 0.15f;
 		}
 		for(int i = pos.y; i < nY; i++) {		
 			nextPos.y = i ;
