@@ -14,7 +14,7 @@ public partial class Match3 : MonoBehaviour {
                 Vector3 end3 = IndexToWorld(end);
                 end3.x += 0.05f;
                 GameObject obj = (GameObject)Instantiate(flameJetHit, end3 + gap, Quaternion.Euler(0, 0, 0));
-                obj.GetComponent<ParticleSystem>().startDelay = (lastGoodX - 1 - pos.x) * 1.0f / stripeSpeed;
+                obj.GetComponent<ParticleSystem>().startDelay = (lastGoodX - pos.x) * 1.0f / stripeSpeed;
                 obj.GetComponent<ParticleSystem>().Play();
                 break;
             }
@@ -41,7 +41,7 @@ public partial class Match3 : MonoBehaviour {
         end1.x -= 0.05f;
         end2.x += 0.05f;
         float dur1 = (pos.x - lastGoodX) * 1.0f / stripeSpeed;
-        float dur2 = (finish2.x - 1 - pos.x) * 1.0f / stripeSpeed;
+        float dur2 = (finish2.x - pos.x) * 1.0f / stripeSpeed;
         obj1.GetComponent<PolyTrailMoveTo>().duration = dur1;
         obj2.GetComponent<PolyTrailMoveTo>().duration = dur2;
         obj1.GetComponent<PolyTrailMoveTo>().SetTarget(end1, Time.time);
