@@ -111,7 +111,7 @@ public partial class Match3 : MonoBehaviour
             int index = 0;
             if (this.stripes.Count > 1)
             {
-                index = Random.Range(0, this.stripes.Count - 1);
+                index = Random.Range(0, this.stripes.Count);
             }
 
             Int2 candy = (Int2)this.stripes[index];
@@ -182,7 +182,7 @@ public partial class Match3 : MonoBehaviour
             int index = 0;
             if (this.stripes.Count > 1)
             {
-                index = Random.Range(0, this.stripes.Count - 1);
+                index = Random.Range(0, this.stripes.Count);
             }
 
             Int2 candy = (Int2)this.stripes[index];
