@@ -31,7 +31,7 @@ public class MathHelper {
 	public static int Min(int[] arr, int N){
 		int _min = arr[0];
 		for(int i=1; i<N; i++){
-			if(arr[i] < _min && arr[i] > 0){
+			if((arr[i] < _min || _min <= 0) && arr[i] > 0){
 				_min = arr[i];
 			}
 		}
@@ -42,7 +42,7 @@ public class MathHelper {
 		int _min = arr[0];
 		int _pos = 0;
 		for(int i=1; i<N; i++){
-			if(arr[i] < _min && arr[i] > 0){
+			if((arr[i] < _min || _min <= 0) && arr[i] > 0){
 				_min = arr[i];
 				_pos = i;
 			}
