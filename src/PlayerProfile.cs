@@ -288,6 +288,7 @@ public class PlayerProfile {
 		string path = FileManager.GetDataPath () + "score.txt";
 		FileStream starsFile = new FileStream (path, FileMode.Open, FileAccess.Read);
 		BinaryReader reader = new BinaryReader (starsFile);
+		try {
 
 		int header = reader.ReadInt32();
 
@@ -302,8 +303,10 @@ public class PlayerProfile {
 			break;
 		}
 
+		} finally {
 		reader.Close ();
 		starsFile.Close ();
+		}
 	}
 
 	public static int GetNStars()
@@ -311,9 +314,10 @@ public class PlayerProfile {
 		string path = FileManager.GetDataPath () + "score.txt";
 		FileStream starsFile = new FileStream (path, FileMode.Open, FileAccess.Read);
 		BinaryReader reader = new BinaryReader (starsFile);
+		int count = -1;
+		try {
 		
 		int header = reader.ReadInt32();
-		int count = -1;
 		
 		switch (header) {
 			case 1: {
@@ -322,8 +326,10 @@ public class PlayerProfile {
 			break;
 		}
 		
+		} finally {
 		reader.Close ();
 		starsFile.Close ();
+		}
 
 		return count;
 	}
@@ -352,7 +358,7 @@ public class PlayerProfile {
 			writer.Write (data2);
 		} else {
 			writer.Seek (4, SeekOrigin.Begin);
-			ushort num2 = (ushort) index;
+			ushort num2 = (ushort) (index + 1);
 			writer.Write (num2);
 
 			for (int n = count; n < index + 1; ++n) {
@@ -1511,9 +1517,15 @@ public class PlayerProfile {
 	private static void EnableNotifications(bool result)
 	{
 		if (result) {
+			if (DateTime.Now < nextClue && progress > 0) {
+				GameManager.SendNotification ("Snoopy's Sugar Drop", Localization.Get ("notify_video"), nextClue, true);
+			}
 			if (DateTime.Now < allClues) {
 				GameManager.SendNotification ("Snoopy's Sugar Drop", Localization.Get ("notify2"), allClues, true);
 			}
+		} else {
+			GameManager.CancelAllLocalNotifications ();
+			GameManager.ClearLocalNotifications ();
 		}
 	}
 
@@ -1747,8 +1759,6 @@ public class PlayerProfile {
 	public static void GetDLCSuccess(string DLCVersion, Dictionary<string, byte[]> DLCFiles)
 	{
 		string saveBase = Application.persistentDataPath + System.IO.Path.DirectorySeparatorChar + "DLC" + System.IO.Path.DirectorySeparatorChar;
-		vDLC = DLCVersion;
-		PlayerPrefs.SetString ("vDLC", vDLC);
 
 		try {
 			if (!Directory.Exists (saveBase)) {
@@ -1776,6 +1786,8 @@ public class PlayerProfile {
 					stream.Write(entry.Value, 0, entry.Value.Length);
 				}
 			}
+			vDLC = DLCVersion;
+			PlayerPrefs.SetString ("vDLC", vDLC);
 		} catch (Exception e) {
 			Debug.Log ("Error: " + e.Message);
 		}
