@@ -128,7 +128,7 @@ public class PolyTrailMoveTo : MonoBehaviour {
 				
 					if (lerp)
 					{
-						float t = Mathf.Clamp01((Time.time - startTime)/duration);
+						float t = Mathf.Clamp01((Time.time - startTime - (riseOutOfBox ? 3.0f*riseT : 0.0f))/duration);
 											
 						t = Mathf.Sin(t*Mathf.PI*0.5f);
 						
