@@ -54,8 +54,6 @@ public class RandomAnim : MonoBehaviour
 			Destroy(this);
 			return;
 		}
-
-		m_animationManager = GetComponent<AnimationManager>();
 		
 		baseScale = -1f;
 		
@@ -74,10 +72,10 @@ public class RandomAnim : MonoBehaviour
 	{
 		baseScale = -1f;
 		
-		PlayBaseAnimation();
-		
 		if(m_animationManager != null)
 		{
+			PlayBaseAnimation();
+			
 			m_animationManager.Stop();
 			m_animationManager.Play();
 		}
@@ -101,7 +99,7 @@ public class RandomAnim : MonoBehaviour
 	{
 		Debug.Log("Play Random Animation");
 			
-		int randomId = (int)(Random.value*m_randomAnimations.Length);
+		int randomId = Random.Range(0, m_randomAnimations.Length);
 		
 		m_animationManager.currentFrame = 0;
 		
