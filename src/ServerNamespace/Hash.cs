@@ -57,8 +57,11 @@ namespace ServerNamespace
 
 		public static string MD5(byte[] bytes)
 		{
-			MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
-			byte[] hashArray = x.ComputeHash(bytes);
+			byte[] hashArray;
+			using (MD5CryptoServiceProvider x = new MD5CryptoServiceProvider())
+			{
+				hashArray = x.ComputeHash(bytes);
+			}
 			string strHash = string.Empty;
 			for (int i = 0; i < hashArray.Length; ++i)
 			{
