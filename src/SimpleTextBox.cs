@@ -74,12 +74,13 @@ public class SimpleTextBox : MonoBehaviour {
 		GUILayout.EndArea();
 		
 		
+		Rect sr = new Rect(NeededScreen.x + r.x * uiScale, NeededScreen.y + r.y * uiScale, r.width * uiScale, r.height * uiScale);
 		if (Input.GetMouseButtonDown(0)) {
 			lastClick = Time.time;
-			if (Input.mousePosition.x > r.x) {
-				if (Input.mousePosition.x < r.x + (r.width+15)) {
-					if (Input.mousePosition.y < Screen.height - r.y) {
-						if (Input.mousePosition.y > Screen.height - (r.y + r.height))
+			if (Input.mousePosition.x > sr.x) {
+				if (Input.mousePosition.x < sr.x + (sr.width+15*uiScale)) {
+					if (Input.mousePosition.y < Screen.height - sr.y) {
+						if (Input.mousePosition.y > Screen.height - (sr.y + sr.height))
 							isScrolling = true;
 					}
 				}
@@ -89,7 +90,7 @@ public class SimpleTextBox : MonoBehaviour {
 		if (Input.GetMouseButtonUp(0))
 			isScrolling = false;
 		
-		if (isScrolling && Time.time > lastClick + 0.1f) {
+		if (isScrolling && Event.current.type == EventType.Repaint && Time.time > lastClick + 0.1f) {
 			offsetY += Input.GetAxis("Mouse Y") * scrollSpeed;
 			offsetY = Mathf.Clamp(offsetY, 0, maxOffset);
 		}
