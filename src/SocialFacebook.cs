@@ -477,6 +477,10 @@ public class SocialFacebook : SocialItem
 				if(e != null && e.Message != null)
 					Debug.Log("GetFriendsPictures error "+e.Message);
 			}
+			finally
+			{
+				www.Dispose();
+			}
 		}
 		Debug.Log("SocialFacebook::GetFriendsPicture after foreach");
 		
