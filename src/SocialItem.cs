@@ -109,9 +109,7 @@ public class SocialItem : ManagedItem
 			FriendsData.Add(friendData.Id, friendData);
 		}
 		
-		if(m_debugFriends.Contains(friendData))
-			m_debugFriends.Remove(friendData);
-		else
+		if(!m_debugFriends.Contains(friendData))
 			m_debugFriends.Add(friendData);
 		}catch(System.Exception e){
 		if(e != null && e.Message != null)
