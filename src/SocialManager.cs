@@ -271,9 +271,9 @@ public class SocialManager : Manager<SocialItem> {
 		LoadFromXML = true;
 		
 		try {
-			XmlReader reader = XmlReader.Create(Application.persistentDataPath + "/Social/" + XMLFile);
 			XmlDocument doc = new XmlDocument();
-			doc.Load(reader);
+			using (XmlReader reader = XmlReader.Create(Application.persistentDataPath + "/Social/" + XMLFile))
+				doc.Load(reader);
 			
 			XmlNodeList nodeList = doc.SelectNodes("/SocialManager/*");
 			
@@ -297,7 +297,7 @@ public class SocialManager : Manager<SocialItem> {
 						}
 						Log("Social Item found " + _item.m_type.ToString());
 					}
-					if (n.Name == "lastrefresh") {
+					if (n.Name == "lastrefresh" && _item != null) {
 						_item.SetLastRefresh(Convert.ToDateTime(n.InnerText.Trim()));
 					}
 					if (n.Name == "Player") {
@@ -361,6 +361,7 @@ public class SocialManager : Manager<SocialItem> {
 		    "\ndiff " + DateTime.Now.Subtract(lastEdited).ToString() + " / total seconds : " + DateTime.Now.Subtract(lastEdited).TotalSeconds);
 		if (DateTime.Now.Subtract(lastEdited).TotalSeconds > DataRefreshTimer) {
 			Log("RefreshData TRUE");
+			return true;
 		} else {
 			Log("RefreshData FALSE");
 		}
