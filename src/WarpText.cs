@@ -66,6 +66,7 @@ public class WarpText : MonoBehaviour {
 		if (meshes != null) {
 			foreach (GameObject go in meshes) {
 				if (go != null) {
+					Destroy(go.GetComponent<MeshFilter>().sharedMesh);
 					Destroy(go);
 				}
 			}
@@ -139,6 +140,11 @@ public class WarpText : MonoBehaviour {
 		
 			// Reset at newline
 			if (textMesh.text[i] == '\n') {
+				if (meshes[i] != null) {
+					Destroy(meshes[i].GetComponent<MeshFilter>().sharedMesh);
+					Destroy(meshes[i]);
+					meshes[i] = null;
+				}
 				cx = 0;
 				cy -= fSize * size * textMesh.lineSpacing;
 				line += 1;
@@ -211,7 +217,7 @@ public class WarpText : MonoBehaviour {
 			}
 			
 			Mesh theMesh;
-			if (newMeshes) {
+			if (newMeshes || meshes[i] == null) {
 				theMesh = new Mesh();
 				theMesh.MarkDynamic();	// Reduces mesh overhead... should do the same in normal meshes
 			}
@@ -250,7 +256,7 @@ public class WarpText : MonoBehaviour {
 			}
 			
 			// Create required mesh object
-			if (newMeshes) {
+			if (newMeshes || meshes[i] == null) {
 				
 				// New children take the font's material and are parented here, so they move with
 				// this object.
