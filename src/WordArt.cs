@@ -197,8 +197,8 @@ public class WordArt : MonoBehaviour {
 			}
 		}
 		
-		left.position = new Vector3(leftx,leftY0+boomHeight,left.position.z);
-		right.position = new Vector3(rightx,rightY0+boomHeight,right.position.z);
+		left.localPosition = new Vector3(leftx,leftY0+boomHeight,left.localPosition.z);
+		right.localPosition = new Vector3(rightx,rightY0+boomHeight,right.localPosition.z);
 		
 		color.a = alpha;
 		fontMaterial.SetColor("_TintColor", color);
@@ -212,8 +212,8 @@ public class WordArt : MonoBehaviour {
 			rightText2.warp[0].phase = phase0;
 			left.transform.localScale = Vector3.one;
 			right.transform.localScale = Vector3.one;
-			left.position = new Vector3(left0,leftY0+boomHeight,left.position.z);
-			right.position = new Vector3(right0,rightY0+boomHeight,right.position.z);
+			left.localPosition = new Vector3(left0,leftY0+boomHeight,left.localPosition.z);
+			right.localPosition = new Vector3(right0,rightY0+boomHeight,right.localPosition.z);
 			gameObject.SetActive(false);
 			enabled = false;
 		}
@@ -221,19 +221,21 @@ public class WordArt : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Rest positions are re-read from the current local positions, and both words are pushed
-	/// outward by xOffset.
+	/// Rest positions are read once from the local positions on the first call, and both words are
+	/// pushed outward from them by xOffset.
 	/// </summary>
 	void ResetPositions() {
 		left.transform.localScale = Vector3.one;
 		right.transform.localScale = Vector3.one;
+		if (!isSetup) {
+			left0 = left.localPosition.x;
+			right0 = right.localPosition.x;
+			leftY0 = left.localPosition.y;
+			rightY0 = right.localPosition.y;
+		}
 		isSetup = true;
-		left0 = left.localPosition.x;
-		right0 = right.localPosition.x;
-		leftY0 = left.localPosition.y;
-		rightY0 = right.localPosition.y;
-		left.localPosition = new Vector3(left.localPosition.x-xOffset,left.localPosition.y,left.localPosition.z);
-		right.localPosition = new Vector3(left.localPosition.x+xOffset,left.localPosition.y,left.localPosition.z);
+		left.localPosition = new Vector3(left0-xOffset,leftY0,left.localPosition.z);
+		right.localPosition = new Vector3(right0+xOffset,rightY0,right.localPosition.z);
 		leftText.warp[0].phase = phase0;
 		leftText2.warp[0].phase = phase0;
 		rightText.warp[0].phase = phase0;
