@@ -1648,6 +1648,7 @@ public class InGameButtons : MonoBehaviour {
 			bounceBack = buttonDown;
 			buttonDown = null;
 		}
+		buttonID = -1;
 	}
 	
 	void UpdateBounceBack() {

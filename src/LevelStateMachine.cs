@@ -3259,6 +3259,7 @@ public class LevelStateMachine : MonoBehaviour
 				}
 			}
 		}
+		buttonID = -1;
 	}
 	
 	void UpdateBounceBack()

@@ -143,6 +143,7 @@ public class MainMenu : MonoBehaviour {
 			bounceBack = buttonDown;
 			buttonDown = null;
 		}
+		buttonID = -1;
 	}
 	
 	void UpdateBounceBack() {

@@ -181,6 +181,7 @@ public partial class MapButtons : MonoBehaviour
         }
 
         isButtonDown = false;
+        buttonID = -1;
     }
 
     private void UpdateBounceBack()
