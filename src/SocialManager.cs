@@ -345,6 +345,7 @@ public class SocialManager : Manager<SocialItem> {
 			userData.Picture = www.texture;
 			userData.Picture.wrapMode = TextureWrapMode.Clamp;
 		}
+		www.Dispose();
 	}
 
 	public bool RefreshData()
