@@ -28,6 +28,13 @@ public class ServicesJobsTests : IDisposable
 	{
 		string data = Scenes.NewData();
 		Start(data);
+		// a score file of two levels from an earlier run: the level completed below lies past its end
+		using (BinaryWriter w = new BinaryWriter(File.Create(FileManager.GetDataPath() + "score.txt")))
+		{
+			w.Write(1);
+			w.Write((ushort)2);
+			w.Write(new byte[10]);
+		}
 		PlayerProfile.SetProgress(12);
 		PlayerProfile.AddCurrency(13);
 		PlayerProfile.AddBooster(2, 2);
@@ -206,7 +213,9 @@ public class ServicesJobsTests : IDisposable
 		FrameDriver.RunSeconds(1f);
 		// an earlier test's game of this player on the server is not restored
 		FrameDriver.Answer("Cancel");
-		// the briefing of level 3 lists Robin above the player
+		// the briefing of level 3 lists Robin above the player, now at level 3 with a score there (as on the last
+		// level, which a win does not move past)
+		PlayerProfile.SetProgress(3);
 		Assert.True(FrameDriver.Tap("titleScreen_Play"));
 		FrameDriver.RunSeconds(1f);
 		Rect button = FrameDriver.ScreenRect(LevelButton(3).gameObject).Value;
@@ -216,6 +225,8 @@ public class ServicesJobsTests : IDisposable
 		Assert.Equal(Localization.Get("you") + "\n500", FrameDriver.Find("preGame2_FriendText2").GetComponent<TextMesh>().text);
 		// the third row, with nobody, shows nothing
 		Assert.All(new[] { "Rank3", "FriendText3", "Face3", "PlayerFace3" }, n => Assert.Null(FrameDriver.Find("preGame2_" + n)));
+		// another run, offline: the statics start over
+		PlayerProfile.isPlayingLastLevel = false;
 		int port = StandIn.Server.Port;
 		StandIn.Server.Stop();
 		try

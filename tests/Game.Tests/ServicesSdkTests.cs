@@ -127,6 +127,14 @@ public class ServicesSdkTests
 		Seconds(1.1f);
 		Assert.False(ChartboostAdManager.Instance.IsImpressionVisible());
 		Assert.True(GUI.enabled);
+		// asked for while the SDK is down: it starts again and shows the ad once cached
+		Chartboost.CBBinding.destroy();
+		ChartboostAdManager.Instance.ShowInterstitial();
+		Seconds(0.2f);
+		Assert.True(ChartboostAdManager.Instance.IsImpressionVisible());
+		Seconds(1.5f);
+		Assert.False(ChartboostAdManager.Instance.IsImpressionVisible());
+		Assert.True(GUI.enabled);
 	}
 
 	[Fact]
