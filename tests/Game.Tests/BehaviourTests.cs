@@ -427,5 +427,13 @@ public class BehaviourTests
 		Mesh b = warp.transform.GetChild(1).GetComponent<MeshFilter>().mesh;
 		Assert.True(b.vertices[0].x > a.vertices[0].x);
 		Assert.NotEqual(0f, a.vertices[0].y - a.vertices[1].y, 3);
+		// A text of the same length with its newline elsewhere rebuilds into its letters.
+		TextMesh mesh = warp.GetComponent<TextMesh>();
+		mesh.text = "A\nB";
+		warp.RebuildText();
+		mesh.text = "AB\n";
+		warp.RebuildText();
+		FrameDriver.Frame();
+		Assert.Equal(2, warp.transform.childCount);
 	}
 }

@@ -33,6 +33,12 @@ public class DisplayTests
 		Assert.True(two > 0f);
 		// Two more letters of the placeholder font, 28 font pixels apart.
 		Assert.Equal(two + 2 * 28f * UI.GetScale(), TextWidth(text), 4);
+		// Auto-wrapped in a region two words wide, the last word goes to a line of its own.
+		AutoWrap wrap = text.gameObject.AddComponent<AutoWrap>();
+		wrap.textRegion = new Vector2(300f, 250f);
+		text.text = "AAAA BBBB CCCC";
+		wrap.Apply();
+		Assert.Equal("AAAA BBBB\nCCCC", text.text);
 	}
 
 	[Fact]

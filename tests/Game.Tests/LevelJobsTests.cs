@@ -202,6 +202,12 @@ public class LevelJobsTests
 		Play("jobsStripes", 7);
 		Swap(4, 4, 5, 4, 5f);
 		Assert.True(Score() >= 20 * 17, "score " + Score());
+		// A colour bomb swapped with a striped candy: the stripe stays to fire and the bomb's cell empties.
+		AddLevel("jobsBombStripe", "", (4, 4, "R7.0.L"), (5, 4, "O1.0.L"));
+		Play("jobsBombStripe", 7);
+		Swap(4, 4, 5, 4, 1f);
+		Assert.Equal(Match3.CandyModifier.HStriped, Cell(4, 4).modifier);
+		Assert.Equal(Match3.CandyType.None, Cell(5, 4).type);
 	}
 
 	[Fact]
@@ -216,6 +222,8 @@ public class LevelJobsTests
 		AddLevel("jobsIngredient", "nRed=10 nIngredient1=1", (0, 0, "R0.0.LX"), (1, 0, "R"), (2, 0, "B"), (3, 0, "R"), (0, 1, "R11.0.L"));
 		Play("jobsIngredient", 7);
 		Assert.Equal("0/1 0/10", Objectives());
+		// The ingredient flies to the icon of its count (the first slot's: objectiveScore2).
+		Assert.Equal(Level().objective2.position, Level().GetObjectivePosForIngredient(0));
 		Swap(2, 0, 3, 0, 4f);
 		string[] done = Objectives().Split(' ');
 		// A basin of two stripes swapped together.
