@@ -301,6 +301,12 @@ public class DevScreensTests : IDisposable
 		Func<string, float> alpha = name => FrameDriver.Find(name).GetComponent<MeshFilter>().mesh.colors[0].a;
 		Assert.Equal(1f, alpha("Level2"));
 		Assert.Equal(0.5f, alpha("Level3"));
+		// Level2 pressed and dragged off, then a drag from empty space released on it: no fresh press, no level.
+		Vector2 level2 = FrameDriver.ScreenRect("Level2").Value.center;
+		FrameDriver.Drag(level2.x, level2.y, 320f, 150f);
+		FrameDriver.Drag(320f, 150f, level2.x, level2.y);
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal("DummyMap", Application.loadedLevelName);
 		Assert.True(FrameDriver.Tap("Level3"));
 		FrameDriver.RunSeconds(1f);
 		Assert.Equal("DummyMap", Application.loadedLevelName);
@@ -388,10 +394,28 @@ public class DevScreensTests : IDisposable
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "level1.txt"), Path.Combine(data, "Levels", "currentLevel.txt"));
 		});
 		FrameDriver.RunSeconds(1f);
+		// X during the first (calibrating) run stops the bot for good.
+		Func<bool> running = () => GUI.drawn.Any(c => c.label == "Calibrating Bot" || c.label.StartsWith("Running Bot"));
+		Assert.True(FrameDriver.Gui("iconBot"));
+		Assert.True(Within(1f, () => Shown("Calibrating Bot")));
+		Press("X", 0);
+		Assert.False(Within(4f, running));
+		// An emptied Games field (0 games) still runs the bot to its summary.
+		Assert.True(FrameDriver.Gui("iconSettings"));
+		Press("3", 1);
+		FrameDriver.Key("Backspace");
+		Assert.True(FrameDriver.Gui("iconBot"));
+		Assert.True(Within(120f, () => Shown("Watch Game")));
+		Assert.DoesNotContain(log, l => l.StartsWith("Error: System."));
+		FrameDriver.Key("Backspace");
+		FrameDriver.Type("3");
+		Assert.True(FrameDriver.Gui("iconSettings"));
 		Assert.True(FrameDriver.Gui("iconBot"));
 		Assert.True(Within(120f, () => Shown("Watch Game")));
 		Assert.True(Shown("SUMMARY OF BOT GAMES"));
 		Assert.True(Shown("3/3"));
+		// one replay button per game won, the last game's too
+		Assert.Equal(3, GUI.drawn.Count(c => c.kind == "Button" && c.label.StartsWith("Moves: ")));
 		Assert.True(FrameDriver.Gui("Watch Game"));
 		Func<string> moves = () => FrameDriver.Find("movesText").GetComponent<UIText>().text;
 		string m0 = moves();

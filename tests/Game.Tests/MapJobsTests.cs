@@ -320,6 +320,12 @@ public class MapJobsTests : IDisposable
 	{
 		Start();
 		Tap("titleScreen_Play", 2f);
+		// Pause pressed and dragged off, then a drag from elsewhere released on it: no fresh press, no pause.
+		Rect pause = FrameDriver.ScreenRect("default_Pause").Value;
+		FrameDriver.Drag(pause.center.x, pause.center.y, pause.center.x, pause.yMax + 60f);
+		FrameDriver.Drag(pause.center.x, pause.yMax + 60f, pause.center.x, pause.center.y);
+		FrameDriver.RunSeconds(1f);
+		Assert.Equal(MapButtons.GameState.Default, State());
 		Tap("default_Pause");
 		Assert.Equal(MapButtons.GameState.Pause, State());
 		Tap("pause_Return");
@@ -428,8 +434,11 @@ public class MapJobsTests : IDisposable
 		Assert.Equal(MapButtons.GameState.NextClue, State());
 		Tap("nextClue_NotifyMe");
 		Assert.Equal(0, PlayerPrefs.GetInt("notify"));
+		log.Clear();
 		Tap("nextClue_NotifyMe");
 		Assert.Equal(1, PlayerPrefs.GetInt("notify"));
+		// the untick cancelled the scheduled notices; the tick schedules the next video's again
+		Assert.Contains(log, l => l.StartsWith("###### SendNotification: " + Localization.Get("notify_video")));
 		// the day goes by
 		PlayerProfile.nextClue = DateTime.Now;
 		FrameDriver.RunSeconds(1f);
