@@ -464,19 +464,18 @@ public class Tutorial : MonoBehaviour
 		}
 		if (animationTarget != null)
 		{
-			float single = Mathf.Sin((Time.time - startTime) * 6f);
-			animationTarget.localScale = Vector3.one * (1f + 0.075f * single);
+			float pulse = Mathf.Sin((Time.time - startTime) * 6f);
+			animationTarget.localScale = Vector3.one * (1f + 0.075f * pulse);
 			if (glowCandy != null)
 			{
-				glowCandy.renderer.material.SetColor("_TintColor", this.glowCol * (single + 1f) * 0.3f);
+				glowCandy.renderer.material.SetColor("_TintColor", this.glowCol * (pulse + 1f) * 0.3f);
 				if (glowCandy.transform.childCount > 0)
 				{
-					glowCandy.transform.GetChild(0).localScale = new Vector3(0.7f + 0.15f * (1f + 1f * single), 0.7f + 0.15f * (1f + 1f * single), 0.7f + 0.15f * (1f + 1f * single));
+					glowCandy.transform.GetChild(0).localScale = new Vector3(0.7f + 0.15f * (1f + 1f * pulse), 0.7f + 0.15f * (1f + 1f * pulse), 0.7f + 0.15f * (1f + 1f * pulse));
 				}
 			}
 		}
-		int num = Tutorial.tutorialIndex;
-		if (num != 14)
+		if (Tutorial.tutorialIndex != 14)
 		{
 			return;
 		}
@@ -490,9 +489,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 5, 5, 6, 5 };
-				int[] numArray2 = new int[] { 4, 5, 5, 6 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray2));
+				int[] xs = new int[] { 5, 5, 6, 5 };
+				int[] ys = new int[] { 4, 5, 5, 6 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial0_0"));
 				canOpenPauseMenu = false;
@@ -513,9 +512,9 @@ public class Tutorial : MonoBehaviour
 			case 2:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray3 = new int[] { 3, 4, 4, 5 };
-				int[] numArray4 = new int[] { 3, 4, 3, 3 };
-				mainState.HighlightCells(CreatePositions(numArray3, numArray4));
+				int[] xs = new int[] { 3, 4, 4, 5 };
+				int[] ys = new int[] { 3, 4, 3, 3 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial0_1"));
 				AnimateCandy(4, 4);
@@ -535,9 +534,9 @@ public class Tutorial : MonoBehaviour
 			case 4:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray5 = new int[] { 6, 6, 7, 6 };
-				int[] numArray6 = new int[] { 4, 5, 6, 6 };
-				mainState.HighlightCells(CreatePositions(numArray5, numArray6));
+				int[] xs = new int[] { 6, 6, 7, 6 };
+				int[] ys = new int[] { 4, 5, 6, 6 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial0_2"));
 				AnimateCandy(7, 6);
@@ -589,12 +588,12 @@ public class Tutorial : MonoBehaviour
 
 	private Match3.Int2[] CreatePositions(int[] x, int[] y)
 	{
-		Match3.Int2[] int2 = new Match3.Int2[(int)x.Length];
-		for (int i = 0; i < (int)x.Length; i++)
+		Match3.Int2[] positions = new Match3.Int2[x.Length];
+		for (int i = 0; i < x.Length; i++)
 		{
-			int2[i] = new Match3.Int2(x[i], y[i]);
+			positions[i] = new Match3.Int2(x[i], y[i]);
 		}
-		return int2;
+		return positions;
 	}
 
 	private void IncrementTutorial1()
@@ -613,9 +612,9 @@ public class Tutorial : MonoBehaviour
 			case 1:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 5, 5, 5, 6, 5 };
-				int[] numArray1 = new int[] { 4, 5, 6, 6, 7 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 5, 5, 5, 6, 5 };
+				int[] ys = new int[] { 4, 5, 6, 6, 7 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				ShowMessage(Localization.Get("tutorial1_0"));
 				canOpenPauseMenu = false;
 				AnimateCandy(6, 6);
@@ -634,9 +633,9 @@ public class Tutorial : MonoBehaviour
 			case 3:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray2 = new int[] { 5 };
-				int[] numArray3 = new int[] { 4 };
-				mainState.HighlightCells(CreatePositions(numArray2, numArray3));
+				int[] xs = new int[] { 5 };
+				int[] ys = new int[] { 4 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
 				ShowMessage(Localization.Get("tutorial1_1"));
@@ -645,9 +644,9 @@ public class Tutorial : MonoBehaviour
 			}
 			case 4:
 			{
-				int[] numArray4 = new int[] { 5, 4, 5, 6 };
-				int[] numArray5 = new int[] { 4, 3, 3, 3 };
-				mainState.HighlightCells(CreatePositions(numArray4, numArray5));
+				int[] xs = new int[] { 5, 4, 5, 6 };
+				int[] ys = new int[] { 4, 3, 3, 3 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				ShowMessage(Localization.Get("tutorial1_2"));
 				break;
 			}
@@ -683,7 +682,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed1(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 1:
@@ -696,7 +695,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -710,7 +709,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -718,28 +717,28 @@ public class Tutorial : MonoBehaviour
 			case 6:
 			case 7:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip1()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 7)
 		{
 			if (tutorialPhase == 8)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial2()
@@ -749,9 +748,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 4, 5, 6, 7, 5, 5 };
-				int[] numArray1 = new int[] { 5, 5, 5, 5, 6, 4 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 4, 5, 6, 7, 5, 5 };
+				int[] ys = new int[] { 5, 5, 5, 5, 6, 4 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				AnimateCandy(4, 5);
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial2_0"));
@@ -772,9 +771,9 @@ public class Tutorial : MonoBehaviour
 			case 2:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray2 = new int[] { 5 };
-				int[] numArray3 = new int[] { 4 };
-				mainState.HighlightCells(CreatePositions(numArray2, numArray3));
+				int[] xs = new int[] { 5 };
+				int[] ys = new int[] { 4 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
 				tutorialPhase = tutorialPhase + 1;
@@ -784,9 +783,9 @@ public class Tutorial : MonoBehaviour
 			}
 			case 3:
 			{
-				int[] numArray4 = new int[] { 5, 4, 5, 6 };
-				int[] numArray5 = new int[] { 4, 3, 3, 3 };
-				mainState.HighlightCells(CreatePositions(numArray4, numArray5));
+				int[] xs = new int[] { 5, 4, 5, 6 };
+				int[] ys = new int[] { 4, 3, 3, 3 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial2_2"));
 				break;
@@ -826,7 +825,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed2(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 1:
@@ -839,7 +838,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -853,35 +852,35 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
 			case 6:
 			case 7:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip2()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 6)
 		{
 			if (tutorialPhase == 7)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial3()
@@ -891,9 +890,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 4, 4 };
-				int[] numArray1 = new int[] { 5, 6 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 4, 4 };
+				int[] ys = new int[] { 5, 6 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial3_0"));
 				canOpenPauseMenu = false;
@@ -935,7 +934,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed3(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 1:
@@ -948,35 +947,35 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
 			case 3:
 			case 4:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip3()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 3)
 		{
 			if (tutorialPhase == 4)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial4()
@@ -986,9 +985,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 2, 3, 4, 5, 6, 4 };
-				int[] numArray1 = new int[] { 4, 4, 4, 4, 4, 5 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 2, 3, 4, 5, 6, 4 };
+				int[] ys = new int[] { 4, 4, 4, 4, 4, 5 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial4_0"));
 				canOpenPauseMenu = false;
@@ -1009,9 +1008,9 @@ public class Tutorial : MonoBehaviour
 			case 2:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray2 = new int[] { 4 };
-				int[] numArray3 = new int[] { 4 };
-				mainState.HighlightCells(CreatePositions(numArray2, numArray3));
+				int[] xs = new int[] { 4 };
+				int[] ys = new int[] { 4 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
 				tutorialPhase = tutorialPhase + 1;
@@ -1021,9 +1020,9 @@ public class Tutorial : MonoBehaviour
 			}
 			case 3:
 			{
-				int[] numArray4 = new int[] { 4, 4 };
-				int[] numArray5 = new int[] { 4, 3 };
-				mainState.HighlightCells(CreatePositions(numArray4, numArray5));
+				int[] xs = new int[] { 4, 4 };
+				int[] ys = new int[] { 4, 3 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial4_2"));
 				break;
@@ -1063,7 +1062,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed4(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 1:
@@ -1076,7 +1075,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -1090,35 +1089,35 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
 			case 6:
 			case 7:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip4()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 6)
 		{
 			if (tutorialPhase == 7)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial5()
@@ -1128,9 +1127,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 2, 3, 4, 5, 6, 2, 3, 4, 5, 6, 3, 4, 5 };
-				int[] numArray1 = new int[] { 4, 4, 4, 4, 4, 5, 5, 5, 5, 5, 6, 6, 6 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 2, 3, 4, 5, 6, 2, 3, 4, 5, 6, 3, 4, 5 };
+				int[] ys = new int[] { 4, 4, 4, 4, 4, 5, 5, 5, 5, 5, 6, 6, 6 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
 				tutorialPhase = tutorialPhase + 1;
@@ -1140,9 +1139,9 @@ public class Tutorial : MonoBehaviour
 			}
 			case 1:
 			{
-				int[] numArray2 = new int[] { 2, 3, 4, 5, 6, 4 };
-				int[] numArray3 = new int[] { 4, 4, 4, 4, 4, 5 };
-				mainState.HighlightCells(CreatePositions(numArray2, numArray3));
+				int[] xs = new int[] { 2, 3, 4, 5, 6, 4 };
+				int[] ys = new int[] { 4, 4, 4, 4, 4, 5 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial5_1"));
 				AnimateCandy(4, 5);
@@ -1183,7 +1182,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed5(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 2:
@@ -1196,35 +1195,35 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
 			case 4:
 			case 5:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip5()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 4)
 		{
 			if (tutorialPhase == 5)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial6()
@@ -1234,9 +1233,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 4, 4, 4, 4, 5 };
-				int[] numArray1 = new int[] { 7, 6, 5, 4, 5 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 4, 4, 4, 4, 5 };
+				int[] ys = new int[] { 7, 6, 5, 4, 5 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				ShowMessage(Localization.Get("tutorial6_0"));
 				canOpenPauseMenu = false;
@@ -1259,9 +1258,9 @@ public class Tutorial : MonoBehaviour
 			{
 				darkenBackground.FadeIn();
 				tutorialPhase = tutorialPhase + 1;
-				int[] numArray2 = new int[] { 4, 4, 4, 3, 5 };
-				int[] numArray3 = new int[] { 4, 3, 2, 2, 2 };
-				mainState.HighlightCells(CreatePositions(numArray2, numArray3));
+				int[] xs = new int[] { 4, 4, 4, 3, 5 };
+				int[] ys = new int[] { 4, 3, 2, 2, 2 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				AnimateCandy(4, 3);
 				ShowMessage(Localization.Get("tutorial6_1"));
 				break;
@@ -1301,7 +1300,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed6(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 1:
@@ -1314,7 +1313,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -1328,35 +1327,35 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
 			case 5:
 			case 6:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip6()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 5)
 		{
 			if (tutorialPhase == 6)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial7()
@@ -1366,9 +1365,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 1, 2, 3, 5, 6, 7, 1, 2, 3, 5, 6, 7, 2, 3, 5, 6 };
-				int[] numArray1 = new int[] { 3, 3, 3, 3, 3, 3, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 1, 2, 3, 5, 6, 7, 1, 2, 3, 5, 6, 7, 2, 3, 5, 6 };
+				int[] ys = new int[] { 3, 3, 3, 3, 3, 3, 2, 2, 2, 2, 2, 2, 1, 1, 1, 1 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
@@ -1399,16 +1398,16 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip7()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial8()
@@ -1418,9 +1417,9 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray = new int[] { 2, 3, 4, 5, 6 };
-				int[] numArray1 = new int[] { 4, 4, 4, 4, 4 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				int[] xs = new int[] { 2, 3, 4, 5, 6 };
+				int[] ys = new int[] { 4, 4, 4, 4, 4 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
@@ -1451,16 +1450,16 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip8()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial9()
@@ -1470,19 +1469,19 @@ public class Tutorial : MonoBehaviour
 			case 0:
 			{
 				darkenBackground.FadeIn();
-				int[] numArray;
-				int[] numArray1;
+				int[] xs;
+				int[] ys;
 				if (Screen.width <= Screen.height)
 				{
-					numArray = new int[] { 0, 8, 4 };
-					numArray1 = new int[] { 5, 5, 1 };
+					xs = new int[] { 0, 8, 4 };
+					ys = new int[] { 5, 5, 1 };
 				}
 				else
 				{
-					numArray = new int[] { 0, 8 };
-					numArray1 = new int[] { 5, 5 };
+					xs = new int[] { 0, 8 };
+					ys = new int[] { 5, 5 };
 				}
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				tutorialPhase = tutorialPhase + 1;
 				nextClick = Time.time + 0.25f;
 				waitForClick = true;
@@ -1513,16 +1512,16 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip9()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial10()
@@ -1562,16 +1561,16 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip10()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial11()
@@ -1611,16 +1610,16 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip11()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial12()
@@ -1660,16 +1659,16 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip12()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial13()
@@ -1715,24 +1714,24 @@ public class Tutorial : MonoBehaviour
 
 	private bool ShowTip13()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 1)
 		{
-			flag = true;
+			show = true;
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void IncrementTutorial14()
 	{
-		int[] numArray;
-		int[] numArray1;
-		UIElement uIElement;
-		Match3.Int2 int2 = new Match3.Int2(4, 7);
+		int[] xs;
+		int[] ys;
+		UIElement uiElement;
+		Match3.Int2 cell = new Match3.Int2(4, 7);
 		switch (tutorialPhase)
 		{
 			case 0:
@@ -1761,18 +1760,18 @@ public class Tutorial : MonoBehaviour
 				faces.transform.GetChild(0).gameObject.renderer.enabled = false;
 				faces.transform.GetChild(1).gameObject.renderer.enabled = true;
 				faces.transform.GetChild(2).gameObject.renderer.enabled = false;
-				uIElement = mainState.inGameButtons.buttonPowerup1.transform.parent.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.8f;
-				uIElement.landscapeScreenPos.z = -0.8f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.buttonFrame1.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.801f;
-				uIElement.landscapeScreenPos.z = -0.801f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.button1Text.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.82f;
-				uIElement.landscapeScreenPos.z = -0.82f;
-				uIElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonPowerup1.transform.parent.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.8f;
+				uiElement.landscapeScreenPos.z = -0.8f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonFrame1.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.801f;
+				uiElement.landscapeScreenPos.z = -0.801f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.button1Text.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.82f;
+				uiElement.landscapeScreenPos.z = -0.82f;
+				uiElement.UpdateUI();
 				ShowMessage(Localization.Get("tutorial14_1"));
 				break;
 			}
@@ -1782,22 +1781,22 @@ public class Tutorial : MonoBehaviour
 				faces.transform.GetChild(0).gameObject.renderer.enabled = false;
 				faces.transform.GetChild(1).gameObject.renderer.enabled = true;
 				faces.transform.GetChild(2).gameObject.renderer.enabled = false;
-				uIElement = mainState.inGameButtons.buttonPowerup1.transform.parent.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.1f;
-				uIElement.landscapeScreenPos.z = -0.1f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.buttonFrame1.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.101f;
-				uIElement.landscapeScreenPos.z = -0.101f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.button1Text.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.12f;
-				uIElement.landscapeScreenPos.z = -0.12f;
-				uIElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonPowerup1.transform.parent.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.1f;
+				uiElement.landscapeScreenPos.z = -0.1f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonFrame1.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.101f;
+				uiElement.landscapeScreenPos.z = -0.101f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.button1Text.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.12f;
+				uiElement.landscapeScreenPos.z = -0.12f;
+				uiElement.UpdateUI();
 				AnimateCandy(4, 7);
-				numArray = new int[] { 4 };
-				numArray1 = new int[] { 7 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				xs = new int[] { 4 };
+				ys = new int[] { 7 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				ShowMessage(Localization.Get("tutorial14_2"));
 				break;
 			}
@@ -1808,7 +1807,7 @@ public class Tutorial : MonoBehaviour
 				tutorialPhase = tutorialPhase + 1;
 				CancelInvoke();
 				Invoke("IncrementTutorial14", 3f);
-				mainState.PremiumPowerUp1(int2);
+				mainState.PremiumPowerUp1(cell);
 				mainState.inGameButtons.button1Text.gameObject.SetActive(false);
 				mainState.inGameButtons.buttonFrame1.gameObject.SetActive(false);
 				HideMessage();
@@ -1818,9 +1817,9 @@ public class Tutorial : MonoBehaviour
 			case 4:
 			{
 				darkenBackground.FadeIn();
-				numArray = new int[] { 3, 4, 5, 5 };
-				numArray1 = new int[] { 5, 5, 5, 6 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				xs = new int[] { 3, 4, 5, 5 };
+				ys = new int[] { 5, 5, 5, 6 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				AnimateCandy(5, 6);
 				tutorialPhase = tutorialPhase + 1;
 				faces.transform.GetChild(0).gameObject.renderer.enabled = true;
@@ -1847,39 +1846,39 @@ public class Tutorial : MonoBehaviour
 				faces.transform.GetChild(0).gameObject.renderer.enabled = false;
 				faces.transform.GetChild(1).gameObject.renderer.enabled = false;
 				faces.transform.GetChild(2).gameObject.renderer.enabled = true;
-				uIElement = mainState.inGameButtons.buttonPowerup3.transform.parent.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.8f;
-				uIElement.landscapeScreenPos.z = -0.8f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.buttonFrame3.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.801f;
-				uIElement.landscapeScreenPos.z = -0.801f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.button3Text.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.82f;
-				uIElement.landscapeScreenPos.z = -0.82f;
-				uIElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonPowerup3.transform.parent.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.8f;
+				uiElement.landscapeScreenPos.z = -0.8f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonFrame3.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.801f;
+				uiElement.landscapeScreenPos.z = -0.801f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.button3Text.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.82f;
+				uiElement.landscapeScreenPos.z = -0.82f;
+				uiElement.UpdateUI();
 				ShowMessage(Localization.Get("tutorial14_3"));
 				break;
 			}
 			case 7:
 			{
 				tutorialPhase = tutorialPhase + 1;
-				uIElement = mainState.inGameButtons.buttonPowerup3.transform.parent.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.1f;
-				uIElement.landscapeScreenPos.z = -0.1f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.buttonFrame3.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.101f;
-				uIElement.landscapeScreenPos.z = -0.101f;
-				uIElement.UpdateUI();
-				uIElement = mainState.inGameButtons.button3Text.gameObject.GetComponent<UIElement>();
-				uIElement.screenPos.z = -0.12f;
-				uIElement.landscapeScreenPos.z = -0.12f;
-				uIElement.UpdateUI();
-				numArray = new int[] { 1, 2, 3, 4, 5, 6, 7 };
-				numArray1 = new int[] { 4, 4, 4, 4, 4, 4, 4 };
-				mainState.HighlightCells(CreatePositions(numArray, numArray1));
+				uiElement = mainState.inGameButtons.buttonPowerup3.transform.parent.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.1f;
+				uiElement.landscapeScreenPos.z = -0.1f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.buttonFrame3.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.101f;
+				uiElement.landscapeScreenPos.z = -0.101f;
+				uiElement.UpdateUI();
+				uiElement = mainState.inGameButtons.button3Text.gameObject.GetComponent<UIElement>();
+				uiElement.screenPos.z = -0.12f;
+				uiElement.landscapeScreenPos.z = -0.12f;
+				uiElement.UpdateUI();
+				xs = new int[] { 1, 2, 3, 4, 5, 6, 7 };
+				ys = new int[] { 4, 4, 4, 4, 4, 4, 4 };
+				mainState.HighlightCells(CreatePositions(xs, ys));
 				ShowMessage(Localization.Get("tutorial14_4"));
 				break;
 			}
@@ -1942,7 +1941,7 @@ public class Tutorial : MonoBehaviour
 
 	private bool IsMoveAllowed14(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 5:
@@ -1955,7 +1954,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -1963,28 +1962,28 @@ public class Tutorial : MonoBehaviour
 			case 10:
 			case 11:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private bool ShowTip14()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase != 10)
 		{
 			if (tutorialPhase == 11)
 			{
-				flag = true;
+				show = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private void Update14()
@@ -2031,8 +2030,8 @@ public class Tutorial : MonoBehaviour
 			{
 				if (Input.GetMouseButtonDown(0))
 				{
-					Match3.Int2 int2 = new Match3.Int2(4, 7);
-					if (UI.IsMouseOverButton(mainState.GetCandy(int2).obj.transform.GetChild(0).renderer, 50, 1f))
+					Match3.Int2 cell = new Match3.Int2(4, 7);
+					if (UI.IsMouseOverButton(mainState.GetCandy(cell).obj.transform.GetChild(0).renderer, 50, 1f))
 					{
 						IncrementTutorial14();
 					}
@@ -2079,14 +2078,14 @@ public class Tutorial : MonoBehaviour
 			{
 				if (Input.GetMouseButtonDown(0))
 				{
-					Match3.Int2 int21 = new Match3.Int2(1, 4);
+					Match3.Int2 cell = new Match3.Int2(1, 4);
 					for (int num = 1; num < 8; num++)
 					{
-						int21 = new Match3.Int2(num, 4);
-						if (UI.IsMouseOverButton(mainState.GetCandy(int21).obj.transform.GetChild(0).renderer, 50, 1f))
+						cell = new Match3.Int2(num, 4);
+						if (UI.IsMouseOverButton(mainState.GetCandy(cell).obj.transform.GetChild(0).renderer, 50, 1f))
 						{
 							mainState.animCBFastball.transform.localPosition = new Vector3(mainState.animCBFastball.transform.localPosition.x, mainState.animCBFastball.transform.localPosition.y, -0.9f);
-							mainState.PremiumPowerUp3(int21);
+							mainState.PremiumPowerUp3(cell);
 							IncrementTutorial14();
 							break;
 						}
@@ -2384,54 +2383,42 @@ public class Tutorial : MonoBehaviour
 
 	private void HighlightCell(int x, int y)
 	{
-		Match3.Int2 int2 = new Match3.Int2(x, y);
-		Vector3 vector3 = mainState.GetCandy(int2).obj.transform.position;
-		if (vector3.z > -0.5f)
+		Match3.Int2 cell = new Match3.Int2(x, y);
+		if (mainState.GetCandy(cell).obj.transform.position.z > -0.5f)
 		{
-			mainState.GetCandy(int2).obj.transform.position = mainState.GetCandy(int2).obj.transform.position + new Vector3(0f, 0f, -1f);
+			mainState.GetCandy(cell).obj.transform.position = mainState.GetCandy(cell).obj.transform.position + new Vector3(0f, 0f, -1f);
 		}
-		bool flag = false;
-		int num1 = Tutorial.tutorialIndex;
-		if (num1 == 5)
+		bool moveWholeMask = Tutorial.tutorialIndex == 5;
+		if (moveWholeMask)
 		{
-			flag = true;
-		}
-		if (flag)
-		{
-			if (mainState.GetMask(int2).obj.transform.position.z > -0.5f)
+			if (mainState.GetMask(cell).obj.transform.position.z > -0.5f)
 			{
-				mainState.GetMask(int2).obj.transform.position = mainState.GetMask(int2).obj.transform.position + new Vector3(0f, 0f, -1f);
+				mainState.GetMask(cell).obj.transform.position = mainState.GetMask(cell).obj.transform.position + new Vector3(0f, 0f, -1f);
 			}
 		}
 		else
 		{
-			Vector3 vector31 = mainState.GetMask(int2).obj.transform.GetChild(mainState.GetMask(int2).obj.transform.childCount - 1).position;
-			if (vector31.z > -0.5f)
+			if (mainState.GetMask(cell).obj.transform.GetChild(mainState.GetMask(cell).obj.transform.childCount - 1).position.z > -0.5f)
 			{
-				mainState.GetMask(int2).obj.transform.GetChild(mainState.GetMask(int2).obj.transform.childCount - 1).position = mainState.GetMask(int2).obj.transform.GetChild(mainState.GetMask(int2).obj.transform.childCount - 1).position + new Vector3(0f, 0f, -1f);
+				mainState.GetMask(cell).obj.transform.GetChild(mainState.GetMask(cell).obj.transform.childCount - 1).position = mainState.GetMask(cell).obj.transform.GetChild(mainState.GetMask(cell).obj.transform.childCount - 1).position + new Vector3(0f, 0f, -1f);
 			}
 		}
 	}
 
 	private void UnHighlightCell(int x, int y)
 	{
-		Match3.Int2 int2 = new Match3.Int2(x, y);
-		mainState.GetCandy(int2).obj.transform.position = mainState.GetCandy(int2).obj.transform.position + new Vector3(0f, 0f, 1f);
-		bool flag = false;
-		int num1 = Tutorial.tutorialIndex;
-		if (num1 == 5)
+		Match3.Int2 cell = new Match3.Int2(x, y);
+		mainState.GetCandy(cell).obj.transform.position = mainState.GetCandy(cell).obj.transform.position + new Vector3(0f, 0f, 1f);
+		bool moveWholeMask = Tutorial.tutorialIndex == 5;
+		if (!moveWholeMask)
 		{
-			flag = true;
-		}
-		if (!flag)
-		{
-			mainState.GetMask(int2).obj.transform.GetChild(mainState.GetMask(int2).obj.transform.childCount - 1).position = mainState.GetMask(int2).obj.transform.GetChild(mainState.GetMask(int2).obj.transform.childCount - 1).position + new Vector3(0f, 0f, 1f);
+			mainState.GetMask(cell).obj.transform.GetChild(mainState.GetMask(cell).obj.transform.childCount - 1).position = mainState.GetMask(cell).obj.transform.GetChild(mainState.GetMask(cell).obj.transform.childCount - 1).position + new Vector3(0f, 0f, 1f);
 		}
 		else
 		{
 			try
 			{
-				mainState.GetMask(int2).obj.transform.position = mainState.GetMask(int2).obj.transform.position + new Vector3(0f, 0f, 1f);
+				mainState.GetMask(cell).obj.transform.position = mainState.GetMask(cell).obj.transform.position + new Vector3(0f, 0f, 1f);
 			}
 			catch
 			{
@@ -2443,10 +2430,10 @@ public class Tutorial : MonoBehaviour
 	private void AnimateCandy(int x, int y)
 	{
 		StopAnimation();
-		Match3.Int2 int2 = new Match3.Int2(x, y);
-		animationTarget = mainState.GetCandy(int2).obj.transform;
+		Match3.Int2 cell = new Match3.Int2(x, y);
+		animationTarget = mainState.GetCandy(cell).obj.transform;
 		startTime = Time.time;
-		glowCandy = mainState.CreateGlowingCandy2(int2);
+		glowCandy = mainState.CreateGlowingCandy2(cell);
 	}
 
 	private void StopAnimation()
@@ -2464,245 +2451,245 @@ public class Tutorial : MonoBehaviour
 
 	public bool IsMoveAllowed(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialIndex)
 		{
 			case 0:
 			{
-				flag = IsMoveAllowed0(ref selected, ref swap);
+				allowed = IsMoveAllowed0(ref selected, ref swap);
 				break;
 			}
 			case 1:
 			{
-				flag = IsMoveAllowed1(ref selected, ref swap);
+				allowed = IsMoveAllowed1(ref selected, ref swap);
 				break;
 			}
 			case 2:
 			{
-				flag = IsMoveAllowed2(ref selected, ref swap);
+				allowed = IsMoveAllowed2(ref selected, ref swap);
 				break;
 			}
 			case 3:
 			{
-				flag = IsMoveAllowed3(ref selected, ref swap);
+				allowed = IsMoveAllowed3(ref selected, ref swap);
 				break;
 			}
 			case 4:
 			{
-				flag = IsMoveAllowed4(ref selected, ref swap);
+				allowed = IsMoveAllowed4(ref selected, ref swap);
 				break;
 			}
 			case 5:
 			{
-				flag = IsMoveAllowed5(ref selected, ref swap);
+				allowed = IsMoveAllowed5(ref selected, ref swap);
 				break;
 			}
 			case 6:
 			{
-				flag = IsMoveAllowed6(ref selected, ref swap);
+				allowed = IsMoveAllowed6(ref selected, ref swap);
 				break;
 			}
 			case 7:
 			{
-				flag = IsMoveAllowed7(ref selected, ref swap);
+				allowed = IsMoveAllowed7(ref selected, ref swap);
 				break;
 			}
 			case 8:
 			{
-				flag = IsMoveAllowed8(ref selected, ref swap);
+				allowed = IsMoveAllowed8(ref selected, ref swap);
 				break;
 			}
 			case 9:
 			{
-				flag = IsMoveAllowed9(ref selected, ref swap);
+				allowed = IsMoveAllowed9(ref selected, ref swap);
 				break;
 			}
 			case 10:
 			{
-				flag = IsMoveAllowed10(ref selected, ref swap);
+				allowed = IsMoveAllowed10(ref selected, ref swap);
 				break;
 			}
 			case 11:
 			{
-				flag = IsMoveAllowed11(ref selected, ref swap);
+				allowed = IsMoveAllowed11(ref selected, ref swap);
 				break;
 			}
 			case 12:
 			{
-				flag = IsMoveAllowed12(ref selected, ref swap);
+				allowed = IsMoveAllowed12(ref selected, ref swap);
 				break;
 			}
 			case 13:
 			{
-				flag = IsMoveAllowed13(ref selected, ref swap);
+				allowed = IsMoveAllowed13(ref selected, ref swap);
 				break;
 			}
 			case 14:
 			{
-				flag = IsMoveAllowed14(ref selected, ref swap);
+				allowed = IsMoveAllowed14(ref selected, ref swap);
 				break;
 			}
 			case 15:
 			{
-				flag = IsMoveAllowed15(ref selected, ref swap);
+				allowed = IsMoveAllowed15(ref selected, ref swap);
 				break;
 			}
 			case 16:
 			{
-				flag = IsMoveAllowed16(ref selected, ref swap);
+				allowed = IsMoveAllowed16(ref selected, ref swap);
 				break;
 			}
 			case 17:
 			{
-				flag = IsMoveAllowed17(ref selected, ref swap);
+				allowed = IsMoveAllowed17(ref selected, ref swap);
 				break;
 			}
 			case 18:
 			{
-				flag = IsMoveAllowed18(ref selected, ref swap);
+				allowed = IsMoveAllowed18(ref selected, ref swap);
 				break;
 			}
 			case 19:
 			{
-				flag = IsMoveAllowed19(ref selected, ref swap);
+				allowed = IsMoveAllowed19(ref selected, ref swap);
 				break;
 			}
 			case 20:
 			{
-				flag = IsMoveAllowed20(ref selected, ref swap);
+				allowed = IsMoveAllowed20(ref selected, ref swap);
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	public bool ShowTip()
 	{
-		bool flag = false;
+		bool show = false;
 		switch (tutorialIndex)
 		{
 			case 0:
 			{
-				flag = ShowTip0();
+				show = ShowTip0();
 				break;
 			}
 			case 1:
 			{
-				flag = ShowTip1();
+				show = ShowTip1();
 				break;
 			}
 			case 2:
 			{
-				flag = ShowTip2();
+				show = ShowTip2();
 				break;
 			}
 			case 3:
 			{
-				flag = ShowTip3();
+				show = ShowTip3();
 				break;
 			}
 			case 4:
 			{
-				flag = ShowTip4();
+				show = ShowTip4();
 				break;
 			}
 			case 5:
 			{
-				flag = ShowTip5();
+				show = ShowTip5();
 				break;
 			}
 			case 6:
 			{
-				flag = ShowTip6();
+				show = ShowTip6();
 				break;
 			}
 			case 7:
 			{
-				flag = ShowTip7();
+				show = ShowTip7();
 				break;
 			}
 			case 8:
 			{
-				flag = ShowTip8();
+				show = ShowTip8();
 				break;
 			}
 			case 9:
 			{
-				flag = ShowTip9();
+				show = ShowTip9();
 				break;
 			}
 			case 10:
 			{
-				flag = true;
+				show = true;
 				break;
 			}
 			case 11:
 			{
-				flag = true;
+				show = true;
 				break;
 			}
 			case 12:
 			{
-				flag = true;
+				show = true;
 				break;
 			}
 			case 13:
 			{
-				flag = true;
+				show = true;
 				break;
 			}
 			case 14:
 			{
-				flag = ShowTip14();
+				show = ShowTip14();
 				break;
 			}
 			case 15:
 			{
-				flag = ShowTip15();
+				show = ShowTip15();
 				break;
 			}
 			case 16:
 			{
-				flag = ShowTip16();
+				show = ShowTip16();
 				break;
 			}
 			case 17:
 			{
-				flag = ShowTip17();
+				show = ShowTip17();
 				break;
 			}
 			case 18:
 			{
-				flag = ShowTip18();
+				show = ShowTip18();
 				break;
 			}
 			case 19:
 			{
-				flag = ShowTip19();
+				show = ShowTip19();
 				break;
 			}
 			case 20:
 			{
-				flag = ShowTip20();
+				show = ShowTip20();
 				break;
 			}
 		}
-		return flag;
+		return show;
 	}
 
 	private bool ShowTip0()
 	{
-		bool flag = false;
+		bool show = false;
 		if (tutorialPhase == 7)
 		{
-			flag = true;
+			show = true;
 		}
-		return flag;
+		return show;
 	}
 
 	private bool IsMoveAllowed0(ref Match3.Int2 selected, ref Match3.Int2 swap)
 	{
-		bool flag = false;
+		bool allowed = false;
 		switch (tutorialPhase)
 		{
 			case 1:
@@ -2715,7 +2702,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -2729,7 +2716,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -2743,7 +2730,7 @@ public class Tutorial : MonoBehaviour
 					selected.y = selected0.y;
 					swap.x = swap0.x;
 					swap.y = swap0.y;
-					flag = true;
+					allowed = true;
 				}
 				break;
 			}
@@ -2751,11 +2738,11 @@ public class Tutorial : MonoBehaviour
 			case 7:
 			case 8:
 			{
-				flag = true;
+				allowed = true;
 				break;
 			}
 		}
-		return flag;
+		return allowed;
 	}
 
 	private void ShowMessage(string str)
