@@ -40,17 +40,17 @@ public partial class MapButtons : MonoBehaviour
 		}
 		if (Input.GetMouseButtonUp(0))
 		{
-			bool flag = false;
+			bool playActionSound = false;
 			// The else-if chain runs at most one action per release, in this order: currency
 			// button, close, yes, no.
 			if (this.CheckMouseUp(this.default_PremiumCurrency, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				this.SetState(MapButtons.GameState.Currency);
 			}
 			else if (this.CheckMouseUp(this.buyBooster_Close, 25, false))
 			{
-				flag = true;
+				playActionSound = true;
 				if (this.isPreGame2)
 				{
 					this.SetState(MapButtons.GameState.PreGame2);
@@ -62,7 +62,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if (this.CheckMouseUp(this.buyBooster_Yes, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				// itemType picks the booster to grant, and it does not equal the id passed to
 				// AddBooster: 1 grants 2, 2 grants 3, 3 grants 1. Any other itemType buys nothing
 				// but still reaches the server save below.
@@ -182,7 +182,7 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if (this.CheckMouseUp(this.buyBooster_No, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				if (this.isPreGame2)
 				{
 					this.SetState(MapButtons.GameState.PreGame2);
@@ -192,9 +192,9 @@ public partial class MapButtons : MonoBehaviour
 					this.SetState(MapButtons.GameState.PreGame);
 				}
 			}
-			// flag tells ReleaseButton whether a button action fired on this release; a release on
+			// playActionSound tells ReleaseButton whether a button action fired on this release; a release on
 			// empty space passes false.
-			this.ReleaseButton(flag, false);
+			this.ReleaseButton(playActionSound, false);
 		}
 	}
 
@@ -214,8 +214,6 @@ public partial class MapButtons : MonoBehaviour
 		}
 		if (Input.GetMouseButtonUp(0))
 		{
-			bool flag = false;
-			bool isDisabled = false;
 			if (this.CheckMouseUp(this.facebookPrompt_Close, 0, true))
 			{
 				this.SetState(MapButtons.GameState.TitleScreen);
@@ -232,7 +230,7 @@ public partial class MapButtons : MonoBehaviour
 				}
 				this.SetState(MapButtons.GameState.TitleScreen);
 			}
-			this.ReleaseButton(flag, isDisabled);
+			this.ReleaseButton(false, false);
 		}
 	}
 
@@ -254,11 +252,11 @@ public partial class MapButtons : MonoBehaviour
 		}
 		if (Input.GetMouseButtonUp(0))
 		{
-			bool flag = false;
-			bool isDisabled = false;
+			bool playActionSound = false;
+			bool stopSound = false;
 			if (this.CheckMouseUp(this.pause_Exit, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				// The Exiting state is set at once, and LoadMenu runs 0.25 s later through Invoke,
 				// which needs the method name to match.
 				this.SetState(MapButtons.GameState.Exiting);
@@ -266,24 +264,24 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if (this.CheckMouseUp(this.pause_Return, 0, true))
 			{
-				// Return passes isDisabled = true to ReleaseButton instead of flag, unlike the
+				// Return passes stopSound = true to ReleaseButton instead of playActionSound, unlike the
 				// other pause buttons.
-				isDisabled = true;
+				stopSound = true;
 				this.SetState(MapButtons.GameState.Default);
 			}
 			else if (this.CheckMouseUp(this.pause_Music, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				// Passing false means the pause button's look is updated as well as the settings
 				// button's.
 				this.ToggleMusic(false);
 			}
 			else if (this.CheckMouseUp(this.pause_Sound, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				this.ToggleSound(false);
 			}
-			this.ReleaseButton(flag, isDisabled);
+			this.ReleaseButton(playActionSound, stopSound);
 		}
 	}
 
@@ -307,10 +305,10 @@ public partial class MapButtons : MonoBehaviour
 		}
 		if (Input.GetMouseButtonUp(0))
 		{
-			bool flag = false;
+			bool playActionSound = false;
 			if (this.CheckMouseUp(this.titleScreen_Play, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				// A first play (hasWatchedIntro below 1) goes to the intro scene after 0.1 s;
 				// later plays load the map after 0.125 s.
 				if (PlayerProfile.hasWatchedIntro < 1)
@@ -324,29 +322,29 @@ public partial class MapButtons : MonoBehaviour
 			}
 			else if (this.CheckMouseUp(this.titleScreen_Settings, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				this.SetState(MapButtons.GameState.Settings);
 			}
 			else if (this.CheckMouseUp(this.titleScreen_Help, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				base.Invoke("OpenHelp", 0.25f);
 			}
 			else if (this.CheckMouseUp(this.titleScreen_More, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				base.Invoke("OpenMoreGames", 0.25f);
 			}
 			else if (this.CheckMouseUp(this.titleScreen_Facebook, 0, true))
 			{
-				flag = true;
+				playActionSound = true;
 				if (GameManager.Instance != null)
 				{
 					base.StartCoroutine(SocialManager.Instance.GetComponent<FaceAtlas>().LoadAtlas(null));
 					GameManager.Instance.SocialConnect(SocialType.FACEBOOK);
 				}
 			}
-			this.ReleaseButton(flag, false);
+			this.ReleaseButton(playActionSound, false);
 		}
 	}
 
@@ -453,12 +451,12 @@ public partial class MapButtons : MonoBehaviour
 			this.default_NextLifeText.gameObject.SetActive(false);
 			this.default_NextLifeText.gameObject.SetActive(true);
 			this.darkenBackground.FadeIn(false);
-			// The popup choice happens only when arriving from the title screen. flag ensures that
+			// The popup choice happens only when arriving from the title screen. popupChosen ensures that
 			// only the first matching popup is chosen, in this order: clue discovered, then help
 			// friends, then the blocker or thought bubble.
 			if (this.prevState == MapButtons.GameState.TitleScreen)
 			{
-				bool flag = false;
+				bool popupChosen = false;
 				if (!MapManager.Instance.m_dragging && !GameManager.Instance.isPerformingPurchase)
 				{
 					if (PlayerProfile.blockerProgress > -1 && PlayerProfile.lastBlockerProgress > -1)
@@ -469,10 +467,10 @@ public partial class MapButtons : MonoBehaviour
 							// above zero grants one clue. For example, blockerProgress 1 becomes
 							// 2, and the per-clue video counter is reset both in memory and in
 							// PlayerPrefs.
-							int num = GameManager.Instance.CountValidatedRequests(ref this.helpIDs);
-							if (num > 0)
+							int validatedCount = GameManager.Instance.CountValidatedRequests(ref this.helpIDs);
+							if (validatedCount > 0)
 							{
-								this.nValidatedHelp = num;
+								this.nValidatedHelp = validatedCount;
 								PlayerProfile.SetBlockerProgress(PlayerProfile.blockerProgress + 1);
 								PlayerProfile.SetNextClue();
 								this.mapBlocker.GetComponent<BouncePopAnimationLossy>().CancelInvoke();
@@ -491,7 +489,7 @@ public partial class MapButtons : MonoBehaviour
 								}
 								PlayerProfile.nVideosPerClue = 0;
 								PlayerPrefs.SetInt("nVideosPerClue", 0);
-								flag = true;
+								popupChosen = true;
 							}
 							// The validated requests are deleted whenever any exist, even when the
 							// count came back as zero.
@@ -499,12 +497,12 @@ public partial class MapButtons : MonoBehaviour
 						}
 						this.CheckTimers();
 					}
-					if (!flag && this.state == MapButtons.GameState.Default && GameManager.Instance != null && GameManager.Instance.HasFriendsRequests())
+					if (!popupChosen && this.state == MapButtons.GameState.Default && GameManager.Instance != null && GameManager.Instance.HasFriendsRequests())
 					{
 						this.SetState(MapButtons.GameState.HelpFriends);
-						flag = true;
+						popupChosen = true;
 					}
-					if (!flag && PlayerProfile.blockerProgress > -1)
+					if (!popupChosen && PlayerProfile.blockerProgress > -1)
 					{
 						if (PlayerProfile.lastBlockerProgress > -1)
 						{
@@ -601,17 +599,17 @@ public partial class MapButtons : MonoBehaviour
 			this.darkenBackground.FadeIn(true);
 			// Picks the clue image set from blockerLevel, for example (60 - 30) / 15 = 2, and caps
 			// it at the last child when there are too few images.
-			int num2 = (PlayerProfile.blockerLevel - 30) / 15;
-			if (num2 > this.mapBlocker_ClueParent1.childCount - 1)
+			int clueIndex = (PlayerProfile.blockerLevel - 30) / 15;
+			if (clueIndex > this.mapBlocker_ClueParent1.childCount - 1)
 			{
-				Debug.LogWarning("Clue images are missing; n = " + num2);
-				num2 = this.mapBlocker_ClueParent1.childCount - 1;
+				Debug.LogWarning("Clue images are missing; n = " + clueIndex);
+				clueIndex = this.mapBlocker_ClueParent1.childCount - 1;
 			}
 			// Clue slot k is shown once blockerProgress exceeds k - 1. Only the item for the next
 			// clue is shown, and the action buttons give way to Next at progress 3.
-			this.mapBlocker_ClueParent1.GetChild(num2).gameObject.SetActive(PlayerProfile.blockerProgress > 0);
-			this.mapBlocker_ClueParent2.GetChild(num2).gameObject.SetActive(PlayerProfile.blockerProgress > 1);
-			this.mapBlocker_ClueParent3.GetChild(num2).gameObject.SetActive(PlayerProfile.blockerProgress > 2);
+			this.mapBlocker_ClueParent1.GetChild(clueIndex).gameObject.SetActive(PlayerProfile.blockerProgress > 0);
+			this.mapBlocker_ClueParent2.GetChild(clueIndex).gameObject.SetActive(PlayerProfile.blockerProgress > 1);
+			this.mapBlocker_ClueParent3.GetChild(clueIndex).gameObject.SetActive(PlayerProfile.blockerProgress > 2);
 			this.mapBlocker_Item1.gameObject.SetActive(PlayerProfile.blockerProgress == 0);
 			this.mapBlocker_Item2.gameObject.SetActive(PlayerProfile.blockerProgress == 1);
 			this.mapBlocker_Item3.gameObject.SetActive(PlayerProfile.blockerProgress == 2);
@@ -697,15 +695,15 @@ public partial class MapButtons : MonoBehaviour
 			}
 			this.mapBlocker2_Title.RebuildText(false);
 			this.darkenBackground.FadeIn(true);
-			int num2 = (PlayerProfile.blockerLevel - 30) / 15;
-			if (num2 > this.mapBlocker2_ClueParent1.childCount - 1)
+			int clueIndex = (PlayerProfile.blockerLevel - 30) / 15;
+			if (clueIndex > this.mapBlocker2_ClueParent1.childCount - 1)
 			{
-				Debug.LogWarning("Clue images are missing; n = " + num2);
-				num2 = this.mapBlocker2_ClueParent1.childCount - 1;
+				Debug.LogWarning("Clue images are missing; n = " + clueIndex);
+				clueIndex = this.mapBlocker2_ClueParent1.childCount - 1;
 			}
-			this.mapBlocker2_ClueParent1.GetChild(num2).gameObject.SetActive(PlayerProfile.blockerProgress > 0);
-			this.mapBlocker2_ClueParent2.GetChild(num2).gameObject.SetActive(PlayerProfile.blockerProgress > 1);
-			this.mapBlocker2_ClueParent3.GetChild(num2).gameObject.SetActive(PlayerProfile.blockerProgress > 2);
+			this.mapBlocker2_ClueParent1.GetChild(clueIndex).gameObject.SetActive(PlayerProfile.blockerProgress > 0);
+			this.mapBlocker2_ClueParent2.GetChild(clueIndex).gameObject.SetActive(PlayerProfile.blockerProgress > 1);
+			this.mapBlocker2_ClueParent3.GetChild(clueIndex).gameObject.SetActive(PlayerProfile.blockerProgress > 2);
 			// newClueFound animates only the slot that matches the current progress (progress 2
 			// pops slot 2). It is then cleared so that reopening the panel does not replay the
 			// animation.
@@ -714,13 +712,13 @@ public partial class MapButtons : MonoBehaviour
 				switch (PlayerProfile.blockerProgress)
 				{
 				case 1:
-					this.mapBlocker2_ClueParent1.GetChild(num2).gameObject.GetComponent<BouncePopAnimationLossy>().StartAnimation();
+					this.mapBlocker2_ClueParent1.GetChild(clueIndex).gameObject.GetComponent<BouncePopAnimationLossy>().StartAnimation();
 					break;
 				case 2:
-					this.mapBlocker2_ClueParent2.GetChild(num2).gameObject.GetComponent<BouncePopAnimationLossy>().StartAnimation();
+					this.mapBlocker2_ClueParent2.GetChild(clueIndex).gameObject.GetComponent<BouncePopAnimationLossy>().StartAnimation();
 					break;
 				case 3:
-					this.mapBlocker2_ClueParent3.GetChild(num2).gameObject.GetComponent<BouncePopAnimationLossy>().StartAnimation();
+					this.mapBlocker2_ClueParent3.GetChild(clueIndex).gameObject.GetComponent<BouncePopAnimationLossy>().StartAnimation();
 					break;
 				}
 				this.newClueFound = false;
@@ -820,11 +818,11 @@ public partial class MapButtons : MonoBehaviour
 				this.watchVideos_ClueIcon.SetActive(true);
 				// The clue index is derived and capped the same way as in the blocker panels,
 				// using mapBlocker2_ClueParent1 as the size for all three sets.
-				int num = (PlayerProfile.blockerLevel - 30) / 15;
-				if (num > this.mapBlocker2_ClueParent1.childCount - 1)
+				int clueIndex = (PlayerProfile.blockerLevel - 30) / 15;
+				if (clueIndex > this.mapBlocker2_ClueParent1.childCount - 1)
 				{
-					Debug.LogWarning("Clue image out of bounds: " + num + " Using the last image in the stack");
-					num = this.mapBlocker2_ClueParent1.childCount - 1;
+					Debug.LogWarning("Clue image out of bounds: " + clueIndex + " Using the last image in the stack");
+					clueIndex = this.mapBlocker2_ClueParent1.childCount - 1;
 				}
 				// The icon copies the UVs and vertices of the clue image for the current
 				// blockerProgress, so it shows that clue without a mesh of its own. Progress
@@ -832,16 +830,16 @@ public partial class MapButtons : MonoBehaviour
 				switch (PlayerProfile.blockerProgress)
 				{
 				case 1:
-					this.watchVideos_Icon.mesh.uv = this.mapBlocker2_ClueParent1.GetChild(num).GetChild(0).GetComponent<MeshFilter>().mesh.uv;
-					this.watchVideos_Icon.mesh.vertices = this.mapBlocker2_ClueParent1.GetChild(num).GetChild(0).GetComponent<MeshFilter>().mesh.vertices;
+					this.watchVideos_Icon.mesh.uv = this.mapBlocker2_ClueParent1.GetChild(clueIndex).GetChild(0).GetComponent<MeshFilter>().mesh.uv;
+					this.watchVideos_Icon.mesh.vertices = this.mapBlocker2_ClueParent1.GetChild(clueIndex).GetChild(0).GetComponent<MeshFilter>().mesh.vertices;
 					break;
 				case 2:
-					this.watchVideos_Icon.mesh.uv = this.mapBlocker2_ClueParent2.GetChild(num).GetChild(0).GetComponent<MeshFilter>().mesh.uv;
-					this.watchVideos_Icon.mesh.vertices = this.mapBlocker2_ClueParent2.GetChild(num).GetChild(0).GetComponent<MeshFilter>().mesh.vertices;
+					this.watchVideos_Icon.mesh.uv = this.mapBlocker2_ClueParent2.GetChild(clueIndex).GetChild(0).GetComponent<MeshFilter>().mesh.uv;
+					this.watchVideos_Icon.mesh.vertices = this.mapBlocker2_ClueParent2.GetChild(clueIndex).GetChild(0).GetComponent<MeshFilter>().mesh.vertices;
 					break;
 				default:
-					this.watchVideos_Icon.mesh.uv = this.mapBlocker2_ClueParent3.GetChild(num).GetChild(0).GetComponent<MeshFilter>().mesh.uv;
-					this.watchVideos_Icon.mesh.vertices = this.mapBlocker2_ClueParent3.GetChild(num).GetChild(0).GetComponent<MeshFilter>().mesh.vertices;
+					this.watchVideos_Icon.mesh.uv = this.mapBlocker2_ClueParent3.GetChild(clueIndex).GetChild(0).GetComponent<MeshFilter>().mesh.uv;
+					this.watchVideos_Icon.mesh.vertices = this.mapBlocker2_ClueParent3.GetChild(clueIndex).GetChild(0).GetComponent<MeshFilter>().mesh.vertices;
 					break;
 				}
 				break;

@@ -109,11 +109,11 @@ public partial class MapButtons : MonoBehaviour
             if ( Time.time + 0.125f > nextClick ) nextClick = Time.time + 0.125f;
             if ( button != null && playSound )
             {
-                UIButtonSound da = button.transform.parent.GetComponent<UIButtonSound>();
-                if ( da == null )
-                    da = button.transform.GetComponent<UIButtonSound>();
+                UIButtonSound buttonSound = button.transform.parent.GetComponent<UIButtonSound>();
+                if ( buttonSound == null )
+                    buttonSound = button.transform.GetComponent<UIButtonSound>();
                 if ( UISoundManager.Instance != null )
-                    UISoundManager.Instance.PlayActionSound( da );
+                    UISoundManager.Instance.PlayActionSound( buttonSound );
             }
         }
 
@@ -150,9 +150,9 @@ public partial class MapButtons : MonoBehaviour
 
             buttonDown.localScale = new Vector3( 0.8f, 1.0f, 0.8f );
 
-            UIButtonSound da = button.transform.parent.GetComponent<UIButtonSound>();
+            UIButtonSound buttonSound = button.transform.parent.GetComponent<UIButtonSound>();
             if ( UISoundManager.Instance != null )
-                UISoundManager.Instance.PlayDownSound( da );
+                UISoundManager.Instance.PlayDownSound( buttonSound );
         }
     }
     private void ReleaseButton( bool playActionSound = false, bool stopSound = false )
@@ -163,15 +163,15 @@ public partial class MapButtons : MonoBehaviour
             // full size before the released one replaces it.
             if ( bounceBack != null ) bounceBack.localScale = Vector3.one;
 
-            UIButtonSound da = buttonDown.parent.GetComponent<UIButtonSound>();
+            UIButtonSound buttonSound = buttonDown.parent.GetComponent<UIButtonSound>();
             // stopSound silences the release; otherwise playActionSound picks the action sound
             // over the plain release sound.
             if ( UISoundManager.Instance != null && !stopSound )
             {
                 if ( playActionSound )
-                    UISoundManager.Instance.PlayActionSound( da );
+                    UISoundManager.Instance.PlayActionSound( buttonSound );
                 else
-                    UISoundManager.Instance.PlayReleaseSound( da );
+                    UISoundManager.Instance.PlayReleaseSound( buttonSound );
             }
 
             startBounceBack = Time.time;

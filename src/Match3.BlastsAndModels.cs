@@ -83,12 +83,12 @@ public partial class Match3 : MonoBehaviour
 
     private bool RemoveJellyAt(Match3.Int2 pos, Match3.Int2 pos2)
     {
-        bool flag = false;
+        bool jellyCleared = false;
         if (!ProtectsJelly(pos2))
         {
             if (GetMask(pos2).type == Match3.MaskType.Jelly1)
             {
-                flag = true;
+                jellyCleared = true;
                 SetNextMoveToAt(Time.time + 0.9f);
                 GetMask(pos2).type = Match3.MaskType.None;
                 this.level.JellyCleared(pos2);
@@ -98,12 +98,12 @@ public partial class Match3 : MonoBehaviour
                     Vector3 position = IndexToWorld(pos2);
                     position.z -= 0.2f;
                     GameObject obj = (GameObject)Instantiate(this.silverFoilFX, position, Quaternion.identity);
-                    float num = GetCandy(pos).deathDelay + 0.4f;
-                    obj.particleSystem.startDelay = num;
+                    float effectDelay = GetCandy(pos).deathDelay + 0.4f;
+                    obj.particleSystem.startDelay = effectDelay;
                     obj.particleSystem.Play();
                     if (obj.transform.childCount > 0)
                     {
-                        obj.transform.GetChild(0).GetComponent<AutoDestruct>().duration = num;
+                        obj.transform.GetChild(0).GetComponent<AutoDestruct>().duration = effectDelay;
                         obj.transform.GetChild(0).GetComponent<AutoDestruct>().enabled = true;
                     }
                 }
@@ -117,18 +117,18 @@ public partial class Match3 : MonoBehaviour
                     Vector3 position = IndexToWorld(pos2);
                     position.z -= 0.2f;
                     GameObject obj = (GameObject)Instantiate(this.goldFoilFX, position, Quaternion.identity);
-                    float num = GetCandy(pos).deathDelay;
-                    obj.particleSystem.startDelay = num;
+                    float effectDelay = GetCandy(pos).deathDelay;
+                    obj.particleSystem.startDelay = effectDelay;
                     obj.particleSystem.Play();
                     if (obj.transform.childCount > 0)
                     {
-                        obj.transform.GetChild(0).GetComponent<AutoDestruct>().duration = num;
+                        obj.transform.GetChild(0).GetComponent<AutoDestruct>().duration = effectDelay;
                         obj.transform.GetChild(0).GetComponent<AutoDestruct>().enabled = true;
                     }
                 }
             }
         }
-        return flag;
+        return jellyCleared;
     }
 
     private void AnchorCandies(Match3.Int2 pos)
@@ -201,23 +201,23 @@ public partial class Match3 : MonoBehaviour
                 toCheck.y = j;
                 if (IsMoveable(toCheck) && GetTranslator(toCheck))
                 {
-                    float num = 1.25f;
-                    float num2 = 2.5f;
-                    float num4 = 0.4f;
+                    float delayDivisor = 1.25f;
+                    float pushStrength = 2.5f;
+                    float falloffRadius = 0.4f;
 
                     if (isBigBlast)
                     {
-                        num2 *= 1.25f;
-                        num4 *= 1.25f;
+                        pushStrength *= 1.25f;
+                        falloffRadius *= 1.25f;
                     }
 
-                    Vector3 vector = IndexToWorld(toCheck) - IndexToWorld(blastPos);
-                    float magnitude = vector.magnitude;
-                    vector = (magnitude > 0f) ? vector.normalized : vector;
-                    Vector3 vector2 = num2 * vector * Mathf.Exp(-Mathf.Pow(magnitude, 2f) / Mathf.Pow(num4, 2f));
-                    if (vector2.magnitude > 0.025f)
+                    Vector3 direction = IndexToWorld(toCheck) - IndexToWorld(blastPos);
+                    float magnitude = direction.magnitude;
+                    direction = (magnitude > 0f) ? direction.normalized : direction;
+                    Vector3 push = pushStrength * direction * Mathf.Exp(-Mathf.Pow(magnitude, 2f) / Mathf.Pow(falloffRadius, 2f));
+                    if (push.magnitude > 0.025f)
                     {
-                        GetTranslator(toCheck).AddVelocity(vector2, magnitude / num);
+                        GetTranslator(toCheck).AddVelocity(push, magnitude / delayDivisor);
                     }
                 }
                 if ((i == blastPos.x) && (j == blastPos.y) && (GetCandy(blastPos).modifier != CandyModifier.None))
@@ -283,10 +283,10 @@ public partial class Match3 : MonoBehaviour
 
     private bool TriggerBombs(Match3.Int2 pos)
     {
-        bool flag = false;
+        bool triggered = false;
         if (GetCandy(pos).modifier == Match3.CandyModifier.SmallBomb)
         {
-            flag = true;
+            triggered = true;
             GetCandy(pos).modifier = Match3.CandyModifier.None;
             SquareBlast(pos, 1);
             GetCandy(pos).destroyThis = true;
@@ -301,7 +301,7 @@ public partial class Match3 : MonoBehaviour
         else if (GetCandy(pos).modifier == Match3.CandyModifier.BigBomb)
         {
             UnFreeze(pos);
-            flag = true;
+            triggered = true;
             GetCandy(pos).modifier = Match3.CandyModifier.None;
             SquareBlast(pos, 2);
             GetCandy(pos).destroyThis = true;
@@ -318,7 +318,7 @@ public partial class Match3 : MonoBehaviour
             UnFreeze(pos);
             this.nextCBombDelay = 0f;
             this.cBombDelay = 0f;
-            flag = true;
+            triggered = true;
             SetMajorityTarget();
             PlayCBombAnim(targetType);
             colourBombPos = new Match3.Int2(pos.x, pos.y);
@@ -329,7 +329,7 @@ public partial class Match3 : MonoBehaviour
         else if ((GetCandy(pos).modifier == Match3.CandyModifier.IceBombTriggered))
         {
             UnFreeze(pos);
-            flag = true;
+            triggered = true;
             GetCandy(pos).modifier = Match3.CandyModifier.None;
             IceBombBlast(pos);
             UnFreeze(pos);
@@ -338,7 +338,7 @@ public partial class Match3 : MonoBehaviour
         else if (GetCandy(pos).modifier == Match3.CandyModifier.BoardBombTriggered)
         {
             UnFreeze(pos);
-            flag = true;
+            triggered = true;
             GetCandy(pos).modifier = Match3.CandyModifier.None;
             BoardBombBlast(pos);
             UnFreeze(pos);
@@ -347,7 +347,7 @@ public partial class Match3 : MonoBehaviour
         else if (GetCandy(pos).modifier == Match3.CandyModifier.MarshmallowTriggered)
         {
             UnFreeze(pos);
-            flag = true;
+            triggered = true;
             GetCandy(pos).modifier = Match3.CandyModifier.None;
             GetCandy(pos).deathDelay = 0;
             SetNextMoveToAt(Time.time + 0.5f);
@@ -355,7 +355,7 @@ public partial class Match3 : MonoBehaviour
             UnFreeze(pos);
             DestroyCandy(pos);
         }
-        return flag;
+        return triggered;
     }
 
     private void MarshmallowFX(Match3.Int2 pos)

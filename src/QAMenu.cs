@@ -136,12 +136,12 @@ public class QAMenu : MonoBehaviour {
 			
 			pos = new Rect(50, 50, buttonW, buttonH);
 			
-			float yyyyy = 7;
+			float rowGap = 7;
 			
-			pos.y -= yyyyy*5;
+			pos.y -= rowGap*5;
 			GUI.Label(pos, "LEVELS");
 			
-			pos.y += pos.height - yyyyy*1.5f;
+			pos.y += pos.height - rowGap*1.5f;
 			if ( GUI.Button (pos, "Reset Game"))
 			{
 				reloadRequired = true;
@@ -150,7 +150,7 @@ public class QAMenu : MonoBehaviour {
 			}
 			
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			if ( GUI.Button (pos, "Unlock All"))
 			{
 				reloadRequired = true;
@@ -159,7 +159,7 @@ public class QAMenu : MonoBehaviour {
 				SetNewLevel();
 			}
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			if ( GUI.Button (pos, "Lock All"))
 			{
 				reloadRequired = true;
@@ -169,7 +169,7 @@ public class QAMenu : MonoBehaviour {
 			}
 			
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			pos.x += 10;
 			
 			pos.width *= 0.25f;
@@ -216,7 +216,7 @@ public class QAMenu : MonoBehaviour {
 			
 			
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			pos.x = 50;
 			
 			GUI.Label(pos, "CURRENCY");
@@ -252,7 +252,7 @@ public class QAMenu : MonoBehaviour {
 			
 			
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			pos.x = 50;
 			GUI.Label(pos, "GAMEPLAY");
 			
@@ -295,7 +295,7 @@ public class QAMenu : MonoBehaviour {
 			
 			
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			pos.x = 50;
 			
 			// auto lose
@@ -335,7 +335,7 @@ public class QAMenu : MonoBehaviour {
 			
 			
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			pos.x = 50;
 			
 			// lives
@@ -354,7 +354,7 @@ public class QAMenu : MonoBehaviour {
 			
 			GUI.Label(pos, "GIFTS");
 			
-			pos.y += pos.height - yyyyy*1.5f;
+			pos.y += pos.height - rowGap*1.5f;
 			
 			if ( GUI.Button (pos, "Clear"))
 			{				
@@ -363,7 +363,7 @@ public class QAMenu : MonoBehaviour {
 				PlayerPrefs.SetInt("nCookiesCollected", PlayerProfile.nCookiesCollected);
 			}
 				
-			pos.y += pos.height+yyyyy;
+			pos.y += pos.height+rowGap;
 			
 			if ( GUI.Button (pos, "Max Out"))
 			{			
@@ -377,7 +377,7 @@ public class QAMenu : MonoBehaviour {
 			
 			pos.x += 10;
 
-			pos.y += pos.height+yyyyy;
+			pos.y += pos.height+rowGap;
 				
 			if ( GUI.Button (pos, "-"))
 			{				
@@ -433,7 +433,7 @@ public class QAMenu : MonoBehaviour {
 			
 			pos.x = 330;
 			
-			pos.y += pos.height+yyyyy*2;
+			pos.y += pos.height+rowGap*2;
 			
 			
 			if (spawnCookie == true)
@@ -462,14 +462,14 @@ public class QAMenu : MonoBehaviour {
 			
 			GUI.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			
-			yyyyy = 7;
+			rowGap = 7;
 			
 			if (spawnBox == true)
 			{
 				GUI.color = new Color(0.5f, 1.0f, 0.5f, 1.0f);
 			}
 			
-			pos.y += pos.height+yyyyy;
+			pos.y += pos.height+rowGap;
 			
 			if ( GUI.Button (pos, "Spawn Box"))
 			{
@@ -492,7 +492,7 @@ public class QAMenu : MonoBehaviour {
 			
 			GUI.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			
-			pos.y += pos.height+yyyyy;
+			pos.y += pos.height+rowGap;
 		
 		
 		
@@ -506,14 +506,14 @@ public class QAMenu : MonoBehaviour {
 
 			GUI.Label(pos, "MISC");	
 				
-			pos.y += pos.height - yyyyy;
+			pos.y += pos.height - rowGap;
 			
 			if (GUI.Button(pos, "Get DLC"))
 			{
 				GameManager.Instance.GetDLC();
 			}
 			
-			pos.y += pos.height + yyyyy;
+			pos.y += pos.height + rowGap;
 			
 			if (GUI.Button(pos, "To Blocker"))
 			{			
@@ -531,7 +531,7 @@ public class QAMenu : MonoBehaviour {
 				reloadRequired = true;
 			}
 		
-			pos.y += pos.height*1 + yyyyy;
+			pos.y += pos.height*1 + rowGap;
 			
 			if (GUI.Button(pos, "Row / Col Assist"))
 			{
@@ -578,7 +578,7 @@ public class QAMenu : MonoBehaviour {
 					pos = new Rect(50,610, buttonW, buttonH);
 			}
 			
-			Rect ppp = pos;
+			Rect facebookHeaderPos = pos;
 				
 			GUI.Label(pos, "FACEBOOK");
 			
@@ -594,7 +594,7 @@ public class QAMenu : MonoBehaviour {
 			GUI.Label(pos, "[ "+name + " ]");	
 			
 			
-			pos.y += pos.height*0.75f + yyyyy*0.5f;
+			pos.y += pos.height*0.75f + rowGap*0.5f;
 			
 			if ( GUI.Button (pos, "Get Help"))
 			{
@@ -603,7 +603,7 @@ public class QAMenu : MonoBehaviour {
 				socialTestUI.FakeValidatedRequests(3);
 			}
 			
-			pos.y += pos.height + yyyyy*0.75f;
+			pos.y += pos.height + rowGap*0.75f;
 			
 			if ( GUI.Button (pos, "Send Help"))
 			{
@@ -612,14 +612,14 @@ public class QAMenu : MonoBehaviour {
 				socialTestUI.FakeHelpRequests(3);
 			} 
 			
-			pos.y += pos.height + yyyyy*0.75f;
+			pos.y += pos.height + rowGap*0.75f;
 			
 			if ( GUI.Button (pos, "Fake Friends"))
 			{
 				PlayerProfile.useFakeFriends = !PlayerProfile.useFakeFriends;
 			}
 			
-			float zzzzzzzzzzzz = pos.x;
+			float buttonX = pos.x;
 			
 			pos.x += pos.width;
 			
@@ -642,12 +642,12 @@ public class QAMenu : MonoBehaviour {
 			
 			pos.width *= 3.0f;
 			
-			pos.x = zzzzzzzzzzzz;
+			pos.x = buttonX;
 
 			
 			if (Screen.height > Screen.width)
 			{
-				pos = ppp;
+				pos = facebookHeaderPos;
 				pos.y -= pos.height*1.19f-60;
 				pos.x =330;
 			}
@@ -658,7 +658,7 @@ public class QAMenu : MonoBehaviour {
 			
 			GUI.Label(pos, "LOCALIZATION");
 			
-			pos.y += pos.height*0.65f + yyyyy;
+			pos.y += pos.height*0.65f + rowGap;
 			
 			if ( GUI.Button (pos, "Localization"))
 			{
@@ -666,7 +666,7 @@ public class QAMenu : MonoBehaviour {
 				reloadRequired = true;
 			}
 			
-			zzzzzzzzzzzz = pos.x;
+			buttonX = pos.x;
 			
 			pos.x += pos.width;
 			
@@ -689,19 +689,19 @@ public class QAMenu : MonoBehaviour {
 			
 			pos.width *= 3.0f;
 			
-			pos.x = zzzzzzzzzzzz;
+			pos.x = buttonX;
 			
 			
-			pos.y += pos.height - yyyyy*0.5f; 
+			pos.y += pos.height - rowGap*0.5f; 
 			GUI.Label(pos, "AB TESTING");
 		
 			
-			pos.y += yyyyy*0.75f;
+			pos.y += rowGap*0.75f;
 			
 			Rect site = pos;
 			
 			pos.y += pos.height;
-			pos.y -= yyyyy*1.85f;
+			pos.y -= rowGap*1.85f;
 			pos.x += 10;
 			
 			pos.width *= 0.25f;
@@ -734,7 +734,7 @@ public class QAMenu : MonoBehaviour {
 			
 			site = pos;
 			
-			pos.y += 2*pos.height-yyyyy*2;
+			pos.y += 2*pos.height-rowGap*2;
 			pos.x += 10;
 			
 			pos.width *= 0.25f;
@@ -787,7 +787,7 @@ public class QAMenu : MonoBehaviour {
 			
 			pos = site;
 			
-			pos.y += pos.height*2.5f +yyyyy*2;
+			pos.y += pos.height*2.5f +rowGap*2;
 				
 			GUI.Label(pos, "UPGRADES");
 			
@@ -795,7 +795,7 @@ public class QAMenu : MonoBehaviour {
 			
 			if (PlayerProfile.itemSpike > 0 || PlayerProfile.itemWoodstock > 0)
 			{
-				pos.y += pos.height-yyyyy*1.0f;
+				pos.y += pos.height-rowGap*1.0f;
 				
 				if ( GUI.Button (pos, "Discard"))
 				{
@@ -820,7 +820,7 @@ public class QAMenu : MonoBehaviour {
 			}
 			else
 			{
-					pos.y += pos.height-yyyyy*1.0f;
+					pos.y += pos.height-rowGap*1.0f;
 				
 					if ( GUI.Button (pos, "Get All"))
 					{
@@ -842,13 +842,13 @@ public class QAMenu : MonoBehaviour {
 			
 			if (Screen.width < Screen.height)
 			{
-				pos.y += pos.height*0 - yyyyy*0.5f;
+				pos.y += pos.height*0 - rowGap*0.5f;
 				
 				pos.x -= pos.width*1.4f;
 			}
 			else
 			{
-					pos.y += pos.height*1.25f - yyyyy*0.5f;
+					pos.y += pos.height*1.25f - rowGap*0.5f;
 			}
 			
 			pos.y -= pos.height*0.25f;
