@@ -1199,27 +1199,27 @@ public class LevelStateMachine : MonoBehaviour
 		// Clues
 		if(data.nJelly > 0 && numObj == 0)
 		{
-			int temp = (int)Mathf.Floor((float)data.nJelly / 3.0f);
-			int temp2 = data.nJelly - (temp * (3));
-			int divSprocket1 = temp;
-			int divSprocket2 = temp;
-			int divSprocket3 = temp;
-			if(temp2 > 0)
-				divSprocket1 = temp + 1;
-			if(temp2 > 1)
-				divSprocket2 = temp + 1;
-			divSprocket3 = temp;
+			int share = (int)Mathf.Floor((float)data.nJelly / 3.0f);
+			int remainder = data.nJelly - (share * (3));
+			int divSprocket1 = share;
+			int divSprocket2 = share;
+			int divSprocket3 = share;
+			if(remainder > 0)
+				divSprocket1 = share + 1;
+			if(remainder > 1)
+				divSprocket2 = share + 1;
+			divSprocket3 = share;
 			
-			int temp_ = (int)Mathf.Floor((float)data.nJelly_ / 3.0f);
-			int temp2_ = data.nJelly_ - (temp_ * (3));
-			int divSprocket1_ = temp_;
-			int divSprocket2_ = temp_;
-			int divSprocket3_ = temp_;
-			if(temp2_ > 0)
-				divSprocket1_ = temp_ + 1;
-			if(temp2_ > 1)
-				divSprocket2_ = temp_ + 1;
-			divSprocket3_ = temp_;
+			int share_ = (int)Mathf.Floor((float)data.nJelly_ / 3.0f);
+			int remainder_ = data.nJelly_ - (share_ * (3));
+			int divSprocket1_ = share_;
+			int divSprocket2_ = share_;
+			int divSprocket3_ = share_;
+			if(remainder_ > 0)
+				divSprocket1_ = share_ + 1;
+			if(remainder_ > 1)
+				divSprocket2_ = share_ + 1;
+			divSprocket3_ = share_;
 			
 			if(data.nJelly > 2)
 			{

@@ -81,21 +81,21 @@ public class Localization {
 		switch (prefix)
 		{
 		case "en":
-			string s1 = string.Empty;
-			int ctn1 = 0;
+			string grouped = string.Empty;
+			int digitCount = 0;
 			for (int i=result.Length-1;i>=0;i--)
 			{
-				ctn1++;
-				s1 = result[i].ToString() + s1;
+				digitCount++;
+				grouped = result[i].ToString() + grouped;
 				if (i > 0 && result[i-1] != '-')
 				{
-					if (ctn1 == 3 || ctn1 == 6 || ctn1 == 9 || ctn1 == 12)
+					if (digitCount == 3 || digitCount == 6 || digitCount == 9 || digitCount == 12)
 					{
-						s1 = "," + s1;
+						grouped = "," + grouped;
 					}
 				}
 			}
-			result = s1;
+			result = grouped;
 			break;
 		}
 		return result;

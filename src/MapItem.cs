@@ -188,7 +188,7 @@ public class MapItem : ManagedItem {
                             pos = new Vector3(pos.x, pos.y, transform.position.z-0.2f );
                 
 							Vector3 size = MapManager.Instance.m_mapCamera.WorldToScreenPoint( backgroundMeshes[index].renderer.bounds.max ) - MapManager.Instance.m_mapCamera.WorldToScreenPoint( backgroundMeshes[index].renderer.bounds.min );
-							float screenScale = (float)size.x/(float)m_background.GetPackedImageInstance().GetSubImage(imageIndex).w;
+							float screenScale = size.x/(float)m_background.GetPackedImageInstance().GetSubImage(imageIndex).w;
 							
 							GameObject tLevelGO = null;
 							

@@ -49,8 +49,8 @@ public class MapScreenItem : MonoBehaviour {
 			offset = m_3_2;
 		}
 		
-		offset.x = (float)m_reference.x * 1000f / (float)Mathf.Max(Screen.width, Screen.height) * 1f * UI.GetUIScale();
-		offset.y = (float)m_reference.y * 1000f / (float)Mathf.Max(Screen.width, Screen.height) * 1f * UI.GetUIScale();
+		offset.x = m_reference.x * 1000f / (float)Mathf.Max(Screen.width, Screen.height) * 1f * UI.GetUIScale();
+		offset.y = m_reference.y * 1000f / (float)Mathf.Max(Screen.width, Screen.height) * 1f * UI.GetUIScale();
 			
 		transform.localPosition = new Vector3(offset.x, offset.y, transform.localPosition.z);
 		

@@ -249,7 +249,7 @@ public partial class Match3 : MonoBehaviour
     {
         bool result = false;
         Int2 index = new Int2(pos.x, pos.y);
-        float num = pos.y < this.nY * 0.25f || pos.y > this.nY * 0.75 ? 0.08f : 0.15f;
+        float waveDelay = pos.y < this.nY * 0.25f || pos.y > this.nY * 0.75 ? 0.08f : 0.15f;
         for (int i = pos.y; i < this.nY; i++)
         {
             index.y = i;
@@ -266,7 +266,7 @@ public partial class Match3 : MonoBehaviour
                     this.RemoveJellyAt(index, index);
                     this.GetCandy(index).destroyThis = true;
                     this.GetCandy(index).destroySpecial = true;
-                    this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.y - pos.y)) + deathDelay;
+                    this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.y - pos.y)) + deathDelay;
                     if (this.DestroyedBySpecialCandy(index))
                     {
                         result = true;
@@ -280,7 +280,7 @@ public partial class Match3 : MonoBehaviour
                         this.RemoveJellyAt(index, index);
                         this.GetCandy(index).destroyThis = true;
                         this.GetCandy(index).destroySpecial = true;
-                        this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.y - pos.y)) + deathDelay - 0.2f;
+                        this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.y - pos.y)) + deathDelay - 0.2f;
                         if (this.DestroyedBySpecialCandy(index))
                         {
                             result = true;
@@ -290,7 +290,7 @@ public partial class Match3 : MonoBehaviour
                     if (this.IsMoveable(index))
                     {
                         this.GetTranslator(index).SetSpringTightness(2f);
-                        this.GetTranslator(index).AddVelocity(new Vector3(0f, 0.75f, 0f), (num * Mathf.Abs(index.y - pos.y)) + deathDelay);
+                        this.GetTranslator(index).AddVelocity(new Vector3(0f, 0.75f, 0f), (waveDelay * Mathf.Abs(index.y - pos.y)) + deathDelay);
                     }
 
                     break;
@@ -314,7 +314,7 @@ public partial class Match3 : MonoBehaviour
                     this.RemoveJellyAt(index, index);
                     this.GetCandy(index).destroyThis = true;
                     this.GetCandy(index).destroySpecial = true;
-                    this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.y - pos.y)) + deathDelay;
+                    this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.y - pos.y)) + deathDelay;
                     if (this.DestroyedBySpecialCandy(index))
                     {
                         result = true;
@@ -328,7 +328,7 @@ public partial class Match3 : MonoBehaviour
                         this.RemoveJellyAt(index, index);
                         this.GetCandy(index).destroyThis = true;
                         this.GetCandy(index).destroySpecial = true;
-                        this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.y - pos.y)) + deathDelay - 0.2f;
+                        this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.y - pos.y)) + deathDelay - 0.2f;
                         if (this.DestroyedBySpecialCandy(index))
                         {
                             result = true;
@@ -338,7 +338,7 @@ public partial class Match3 : MonoBehaviour
                     if (this.IsMoveable(index))
                     {
                         this.GetTranslator(index).SetSpringTightness(2f);
-                        this.GetTranslator(index).AddVelocity(new Vector3(0f, -0.75f, 0f), (num * Mathf.Abs(index.y - pos.y)) + deathDelay);
+                        this.GetTranslator(index).AddVelocity(new Vector3(0f, -0.75f, 0f), (waveDelay * Mathf.Abs(index.y - pos.y)) + deathDelay);
                     }
 
                     break;
@@ -353,7 +353,7 @@ public partial class Match3 : MonoBehaviour
     {
         bool result = false;
         Int2 index = new Int2(pos.x, pos.y);
-        float num = pos.x < this.nX * 0.25f || pos.x > this.nX * 0.75 ? 0.08f : 0.15f;
+        float waveDelay = pos.x < this.nX * 0.25f || pos.x > this.nX * 0.75 ? 0.08f : 0.15f;
         for (int i = pos.x; i < this.nX; i++)
         {
             index.x = i;
@@ -370,7 +370,7 @@ public partial class Match3 : MonoBehaviour
                     this.RemoveJellyAt(index, index);
                     this.GetCandy(index).destroyThis = true;
                     this.GetCandy(index).destroySpecial = true;
-                    this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.x - pos.x)) + deathDelay;
+                    this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.x - pos.x)) + deathDelay;
                     if (this.DestroyedBySpecialCandy(index))
                     {
                         result = true;
@@ -384,7 +384,7 @@ public partial class Match3 : MonoBehaviour
                         this.RemoveJellyAt(index, index);
                         this.GetCandy(index).destroyThis = true;
                         this.GetCandy(index).destroySpecial = true;
-                        this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f;
+                        this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f;
                         if (this.DestroyedBySpecialCandy(index))
                         {
                             result = true;
@@ -394,7 +394,7 @@ public partial class Match3 : MonoBehaviour
                     if (this.IsMoveable(index))
                     {
                         this.GetTranslator(index).SetSpringTightness(2f);
-                        this.GetTranslator(index).AddVelocity(new Vector3(0.75f, 0f, 0f), (num * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f);
+                        this.GetTranslator(index).AddVelocity(new Vector3(0.75f, 0f, 0f), (waveDelay * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f);
                     }
 
                     break;
@@ -418,7 +418,7 @@ public partial class Match3 : MonoBehaviour
                     this.RemoveJellyAt(index, index);
                     this.GetCandy(index).destroyThis = true;
                     this.GetCandy(index).destroySpecial = true;
-                    this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.x - pos.x)) + deathDelay;
+                    this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.x - pos.x)) + deathDelay;
                     if (this.DestroyedBySpecialCandy(index))
                     {
                         result = true;
@@ -432,7 +432,7 @@ public partial class Match3 : MonoBehaviour
                         this.RemoveJellyAt(index, index);
                         this.GetCandy(index).destroyThis = true;
                         this.GetCandy(index).destroySpecial = true;
-                        this.GetCandy(index).deathDelay = (num * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f;
+                        this.GetCandy(index).deathDelay = (waveDelay * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f;
                         if (this.DestroyedBySpecialCandy(index))
                         {
                             result = true;
@@ -442,7 +442,7 @@ public partial class Match3 : MonoBehaviour
                     if (this.IsMoveable(index))
                     {
                         this.GetTranslator(index).SetSpringTightness(2f);
-                        this.GetTranslator(index).AddVelocity(new Vector3(-0.75f, 0f, 0f), (num * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f);
+                        this.GetTranslator(index).AddVelocity(new Vector3(-0.75f, 0f, 0f), (waveDelay * Mathf.Abs(index.x - pos.x)) + deathDelay - 0.2f);
                     }
 
                     break;

@@ -920,7 +920,7 @@ public partial class Match3 : MonoBehaviour
 			if(IsValidMatch(pos) && GetCandy(pos).type == targetType)
 			{
 				GetCandy(pos).destroyThis = true;
-				GetCandy(pos).deathDelay = (float)pos.x * 0.1f + 1.1f + colourBombDelay + cBombDelay;
+				GetCandy(pos).deathDelay = pos.x * 0.1f + 1.1f + colourBombDelay + cBombDelay;
 				if(PlayerProfile.soundVolume > 0)
 				{
 					FXSoundManager.Instance.PlaySound("pu_rainbow_hit", GetCandy(pos).deathDelay, 1);

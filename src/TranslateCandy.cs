@@ -27,7 +27,7 @@ public class TranslateCandy : MonoBehaviour {
 	Vector3 target = Vector3.zero;
 	Vector3 queuedTarget = Vector3.zero;
 	public Vector3 v = Vector3.zero;
-	Vector3 v2 = Vector3.zero;
+	Vector3 queuedVelocity = Vector3.zero;
 	
 	public ArrayList waypoints = new ArrayList();
 	public ArrayList teleport = new ArrayList();
@@ -74,8 +74,8 @@ public class TranslateCandy : MonoBehaviour {
 	void CheckQueueV () {
 		if (Time.time > velocityTime) {
 			isQueuedV = false;
-			v = v2;
-			v2 *= 0f;
+			v = queuedVelocity;
+			queuedVelocity *= 0f;
 
 			if (v.magnitude > MAX_V) {
 				v = v.normalized * MAX_V;
@@ -286,7 +286,7 @@ public class TranslateCandy : MonoBehaviour {
 	}
 	
 	public void AddVelocity (Vector3 newVelocity, float delay) {
-		v2 += newVelocity;
+		queuedVelocity += newVelocity;
 		velocityTime = Time.time + delay;
 		isQueuedV = true;
 		
