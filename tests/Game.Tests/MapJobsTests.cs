@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the jobs of the title screen, the settings and the map, each played from the start as the host plays it.
+// The jobs of the title screen, the settings and the map, each played from the start as the host plays it.
 public class MapJobsTests : IDisposable
 {
 	readonly List<string> log = new List<string>();
