@@ -667,7 +667,7 @@ public class AnimationManager : MonoBehaviour {
 		}
 		if (textAsset != null) {
 			SwitchAnimation(ref textAsset);
-		} else {
+		} else if (resourceFile != null) {
 			SwitchAnimation(resourceFile.name);
 		}
 

@@ -520,7 +520,7 @@ public class GameManager : Manager<ManagedItem>
             }
             if (m_friendsPlaying != null) {
                 for (int i = 0; i < PlayerProfile.MAX_LEVEL; i++) {
-                    if (m_friendsPlaying[i] != null && m_friendsPlaying[i].Count > 2) {
+                    if (m_friendsPlaying[i] != null && m_friendsPlaying[i].Count > 1) {
                         for (int j = 0; j < m_friendsPlaying[i].Count; j++) {
                             for (int k = 0; k < m_friendsPlaying[i].Count; k++) {
                                 if (m_friendsPlaying[i][j].score > m_friendsPlaying[i][k].score) {
@@ -618,7 +618,7 @@ public class GameManager : Manager<ManagedItem>
         UnityEngine.Debug.Log("Sort results");
         if (m_friendsPlaying != null) {
             for (int i = 0; i < PlayerProfile.MAX_LEVEL; i++) {
-                if (m_friendsPlaying[i] != null && m_friendsPlaying[i].Count > 2) {
+                if (m_friendsPlaying[i] != null && m_friendsPlaying[i].Count > 1) {
                     for (int j = 0; j < m_friendsPlaying[i].Count; j++) {
                         for (int k = 0; k < m_friendsPlaying[i].Count; k++) {
                             if (m_friendsPlaying[i][j].score > m_friendsPlaying[i][k].score) {

@@ -627,6 +627,13 @@ public class SocialItem : ManagedItem
 		{
 			xml += "\t<"+reader.Name+">\n";
 			FriendsData.Clear();
+			while(reader.Read() && reader.IsStartElement("SocialUserData"))
+			{
+				SocialUserData friendData = new SocialUserData();
+				friendData.Type = m_type;
+				friendData.FromXML(reader, ref xml);
+				AddFriend(friendData);
+			}
 			xml += "\t</"+reader.Name+">\n";
 		}
 		else

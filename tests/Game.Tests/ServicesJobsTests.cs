@@ -179,6 +179,7 @@ public class ServicesJobsTests : IDisposable
 	}
 
 	const string Robin = "100000000000002";
+	const string Sam = "100000000000003";
 
 	// A friend's game on the server, saved as the game saves it, with that progress and a score on each level.
 	static void SaveOnServer(string id, int progress, int score)
@@ -201,7 +202,9 @@ public class ServicesJobsTests : IDisposable
 	{
 		string data = Scenes.NewData();
 		Start(data);
-		// Robin has played to level 4: his last level played is the third
+		// Sam has played the first level only, with 1200; Robin has played to level 4 (his last level played is the
+		// third), with 900 on each
+		SaveOnServer(Sam, 2, 1200);
 		SaveOnServer(Robin, 4, 900);
 		// the player is at level 4 too, with 500 on each level
 		for (int i = 0; i < 3; i++)
@@ -211,6 +214,8 @@ public class ServicesJobsTests : IDisposable
 		Assert.True(FrameDriver.Tap("titleScreen_Facebook"));
 		Assert.True(Scenes.Until(() => LevelButton(3).facebookID == Robin));
 		FrameDriver.RunSeconds(1f);
+		// the friends on the first level are ranked by score
+		Assert.Equal(new[] { 1200, 900 }, GameManager.Instance.GetFriendsResultsAtLevel(0).Select(f => f.score));
 		// an earlier test's game of this player on the server is not restored
 		FrameDriver.Answer("Cancel");
 		// the briefing of level 3 lists Robin above the player, now at level 3 with a score there (as on the last
